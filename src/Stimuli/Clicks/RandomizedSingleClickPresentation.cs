@@ -1,0 +1,86 @@
+using System.Threading;
+using BGC.Audio;
+using UnityEngine;
+
+namespace Stimuli.Clicks
+{
+    [PropertyChoiceTitle("Randomized")]
+    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int) GenerationPhase.Trial, "GenFreq123")]
+    public class RandomizedSingleClickPresentation : RandomizingStimulusPropertyGroup, ISingleClickPresentationOptions
+    {
+        [DisplayInputField("GenerationFrequency")] public GenerationPhase GenerationFrequency { get; set; }
+
+        private AudioChannel _audioChannel;
+        private readonly ThreadLocal<AudioChannel> _threadLocalAudioChannel = new ThreadLocal<AudioChannel>(() => AudioChannel.Both);
+
+        private AudioChannel AudioChannel
+        {
+            get
+            {
+                switch (GenerationFrequency)
+                {
+                    case GenerationPhase.Instance:
+                        return GetRandomValue();
+                    case GenerationPhase.Interval:
+                        return _threadLocalAudioChannel.Value;
+                    case GenerationPhase.Trial:
+                    case GenerationPhase.Task:
+                        return _audioChannel;
+                    default:
+                        Debug.LogError($"Unexpected GenerationPhase: {GenerationFrequency}");
+                        return _audioChannel;
+                }
+            }
+            set
+            {
+                switch (GenerationFrequency)
+                {
+                    case GenerationPhase.Interval:
+                        _threadLocalAudioChannel.Value = value;
+                        break;
+                    case GenerationPhase.Trial:
+                    case GenerationPhase.Task:
+                        _audioChannel = value;
+                        break;
+                    case GenerationPhase.Instance:
+                        // ignore setting
+                        break;
+                    default:
+                        Debug.LogError($"Unexpected GenerationPhase: {GenerationFrequency}");
+                        _audioChannel = value;
+                        break;
+                }
+            }
+        }
+
+        AudioChannel ISingleClickPresentationOptions.GetLeadingAudioChannel()
+        {
+            return AudioChannel;
+        }
+
+        private AudioChannel GetRandomValue()
+        {
+            return (AudioChannel) Randomizer.Next(0, 2);
+        }
+
+        public override void InitiatePhase(GenerationPhase phase)
+        {
+            switch (phase)
+            {
+                case GenerationPhase.Task:
+                    AudioChannel = GetRandomValue();
+                    break;
+                case GenerationPhase.Interval:
+                case GenerationPhase.Trial:
+                    if (phase == GenerationFrequency)
+                        AudioChannel = GetRandomValue();
+                    break;
+                case GenerationPhase.Instance:
+                    break;
+                default:
+                    Debug.LogError($"Unexpected GenerationPhase value: {phase}");
+                    break;
+            }
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using RALNOFEN.Localization;
+
+namespace Stimuli.SpatialRelease
+{
+    [PropertyChoiceTitle("Fixed Talker", "", ChoiceRenderingModifier.Normal)]
+    [EnumDropdownDisplay("Talker", "Talker", 0, "GetTalkersList")]
+    public class FixedTalker : StimulusPropertyGroup, ITalkerSelection
+    {
+        [DisplayInputField("Talker")]
+        public Talker Talker { get; set; }
+
+        Talker ITalkerSelection.GetTalker() => Talker;
+        List<Talker> ITalkerSelection.GetTalkers() => new List<Talker> { Talker };
+
+        public static List<ValueNamePair> GetTalkersList()
+        {
+            var list = new List<ValueNamePair>();
+
+            for (var num = Talker._0; num < Talker.MAX; num++)
+            {
+                list.Add(new ValueNamePair((int)num, num.ToCleanString()));
+            }
+
+            return list;
+        }
+    }
+}
