@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 using TMPro;
 
-using RALNOFEN.Mobile;
+using BGC.Mobile;
 
 
 public class AddBatteryStagePanelControl : MonoBehaviour {

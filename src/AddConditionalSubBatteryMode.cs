@@ -4,8 +4,8 @@ using System.Linq;
 
 using UnityEngine;
 
-using RALNOFEN.UI.Dialogs;
-using RALNOFEN.Scripting;
+using BGC.UI.Dialogs;
+using BGC.Scripting;
 
 public class AddConditionalSubBatteryMode : AddSpecialModeBase {
     public override string Name => "Conditional SubBattery";

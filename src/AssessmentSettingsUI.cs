@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
-using RALNOFEN.UI.Dialogs;
-using RALNOFEN.UI.Panels;
+using BGC.UI.Dialogs;
+using BGC.UI.Panels;
 using Theme;
 using TabButtonState = Theme.Tabs.TabButtonState;
 using Stimuli;

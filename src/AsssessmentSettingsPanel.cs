@@ -1,4 +1,4 @@
-using RALNOFEN.UI.Panels;
+using BGC.UI.Panels;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

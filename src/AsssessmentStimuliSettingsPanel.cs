@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using RALNOFEN.UI.Panels;
+using BGC.UI.Panels;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -6,8 +6,8 @@ using System;
 using System.Linq;
 using Serialization;
 using Stimuli;
-using RALNOFEN.UI.Dialogs;
-using RALNOFEN.UI.Panels;
+using BGC.UI.Dialogs;
+using BGC.UI.Panels;
 
 public class BatteryCustomizationUI : ModePanel
 {
@@ -212,7 +212,7 @@ public class BatteryCustomizationUI : ModePanel
             batteryName = "tempTest";
         }
 
-        tempBatteryInfo = new BatteryInfo(batteryName, batteryDescriptionInputField.text, readOnly: false);
+        tempBatteryInfo = new BatteryInfo(batteryName, batteryDescriptionInputField.text, standard: false);
         tempBatteryInfo.batteryStages.AddRange(batteryStageInfoList.Select(x => x.StageInfo));
 
         menuManager.RunBattery(tempBatteryInfo);
@@ -400,7 +400,7 @@ public class BatteryCustomizationUI : ModePanel
     private BatteryInfo SerializeCurrentBattery()
     {
         BatteryInfo currentBattery = new BatteryInfo(batteryNameInputField.text.Trim(),
-            batteryDescriptionInputField.text.Trim(), readOnly: false);
+            batteryDescriptionInputField.text.Trim(), standard: false);
         currentBattery.batteryStages.AddRange(batteryStageInfoList.Select(x => x.StageInfo.Clone()));
 
         return currentBattery;

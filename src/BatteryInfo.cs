@@ -6,15 +6,15 @@
  * into local ones.
  */
 using System.Collections.Generic;
-using RALNOFEN.Jobs;
+using BGC.Jobs;
 using LightJson;
 using System;
-using RALNOFEN.Scripting;
-using RALNOFEN.MathU;
-using RALNOFEN.Progression;
-using RALNOFEN.Mobile.Jobs;
-using RALNOFEN.Mobile.Analytics;
-using RALNOFEN.Mobile.Analytics.Messages;
+using BGC.Scripting;
+using BGC.MathU;
+using BGC.Progression;
+using BGC.Mobile.Jobs;
+using BGC.Mobile.Analytics;
+using BGC.Mobile.Analytics.Messages;
 using UnityEngine;
 
 public class BatteryInfo

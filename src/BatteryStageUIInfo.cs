@@ -1,6 +1,6 @@
 using System;
-using RALNOFEN.Extensions;
-using RALNOFEN.Mathematics;
+using BGC.Extensions;
+using BGC.Mathematics;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -12,9 +12,9 @@ using System;
 using System.Collections.Generic;
 using LightJson;
 using UnityEngine;
-using RALNOFEN.Scripting;
+using BGC.Scripting;
 using Stimuli;
-using RALNOFEN.Progression;
+using BGC.Progression;
 using System.Reflection;
 using Serialization;
 
@@ -231,7 +231,7 @@ public class ConditionalSubBatteryStageInfo : BatteryStageInfo {
     /// Built only by UpdateStateVarRectifier from scriptText and never serialized, so it is null
     /// after loading or cloning until the rectifier pass has run on this stage.
     /// </summary>
-    public RALNOFEN.Scripting.Script scriptObject;
+    public BGC.Scripting.Script scriptObject;
     ///A scriptObject that represents the condition for whether or not
     ///this will execute this batteryStage.
     public override BatteryStageType StageType {
@@ -971,5 +971,395 @@ public readonly struct ReportStageElement {
     /// </summary>
     public ReportStageElement ApplyType(Type newType) {
         return new ReportStageElement(label: label, type: newType, key: key);
+    }
+}
+
+/// <summary>
+/// Embeds a saved battery, looked up by name, which always runs in place of this stage.
+/// </summary>
+public class SubBatteryStageInfo : BatteryStageInfo
+{
+    public string stageName = "";
+    public string batteryName = "";
+
+    public override BatteryStageType StageType
+    {
+        get
+        {
+            return BatteryStageType.SubBattery;
+        }
+    }
+
+    public override string DisplayText
+    {
+        get
+        {
+            return "SubBattery: " + stageName + " (" + batteryName + ")";
+        }
+    }
+
+    public override string DisplayName
+    {
+        get
+        {
+            return stageName + " (" + batteryName + ")";
+        }
+    }
+
+    /// <summary>
+    /// Looked up through BatterySerialization on every read, and null when no such battery is saved.
+    /// </summary>
+    public BatteryInfo Battery
+    {
+        get
+        {
+            return BatterySerialization.GetBattery(batteryName);
+        }
+    }
+
+    public SubBatteryStageInfo(string stageName, string batteryName)
+    {
+        this.stageName = stageName;
+        this.batteryName = batteryName;
+    }
+
+    public SubBatteryStageInfo(JsonObject data)
+    {
+        this.stageName = data["StageName"];
+        this.batteryName = data["BatteryName"];
+    }
+
+    protected override void SerializeInto(JsonObject data)
+    {
+        data.Add("StageName", stageName);
+        data.Add("BatteryName", batteryName);
+    }
+
+    /// <summary>
+    /// Walks the embedded battery's stages from last to first, as the conditional stage does.
+    /// </summary>
+    public override void UpdateStateVarRectifier(InputRectificationContainer rectifier)
+    {
+        BatteryInfo battery = Battery;
+        if (battery != null)
+        {
+            for (int i = battery.batteryStages.Count - 1; i >= 0; i--)
+            {
+                battery.batteryStages[i].UpdateStateVarRectifier(rectifier);
+            }
+        }
+    }
+}
+
+/// <summary>
+/// Refers by name to a shared assessment kept outside the battery file.
+/// </summary>
+public class SharedAssessmentStageInfo : AssessmentStageInfo
+{
+    public string assessmentName = "";
+
+    /// <summary>
+    /// Always SharedAssessment, even when the assessment is missing: the editor handles a null
+    /// Assessment on this type.
+    /// </summary>
+    public override BatteryStageType StageType
+    {
+        get
+        {
+            return BatteryStageType.SharedAssessment;
+        }
+    }
+
+    public override string DisplayText
+    {
+        get
+        {
+            return "Shared: " + assessmentName;
+        }
+    }
+
+    public override string DisplayName
+    {
+        get
+        {
+            return assessmentName;
+        }
+    }
+
+    /// <summary>
+    /// Looked up through AssessmentSerialization on every read, and null when none is saved.
+    /// </summary>
+    public override AssessmentInfo Assessment
+    {
+        get
+        {
+            return AssessmentSerialization.GetSharedAssessment(assessmentName);
+        }
+    }
+
+    public SharedAssessmentStageInfo(string assessmentName)
+    {
+        this.assessmentName = assessmentName;
+    }
+
+    public SharedAssessmentStageInfo(JsonObject data)
+    {
+        this.assessmentName = data["AssessmentName"];
+    }
+
+    protected override void SerializeInto(JsonObject data)
+    {
+        data.Add("AssessmentName", assessmentName);
+    }
+
+    public override void UpdateStateVarRectifier(InputRectificationContainer rectifier)
+    {
+        AssessmentInfo assessment = Assessment;
+        if (assessment != null)
+        {
+            AssessmentExtensions.ExtractVariables(assessment, rectifier);
+        }
+    }
+}
+
+/// <summary>
+/// Runs the Run function of a script against the battery's shared context.
+/// </summary>
+public class ScriptStageInfo : BatteryStageInfo
+{
+    public string header = "";
+    public string scriptText = "";
+
+    /// <summary>
+    /// Compiled from scriptText and never serialized; Execute compiles it when missing.
+    /// </summary>
+    public BGC.Scripting.Script scriptObject;
+
+    public override BatteryStageType StageType
+    {
+        get
+        {
+            return BatteryStageType.Script;
+        }
+    }
+
+    public override string DisplayText
+    {
+        get
+        {
+            return "Script: " + header;
+        }
+    }
+
+    public override string DisplayName
+    {
+        get
+        {
+            return header;
+        }
+    }
+
+    public ScriptStageInfo(string header, string scriptText)
+    {
+        this.header = header;
+        this.scriptText = scriptText;
+    }
+
+    public ScriptStageInfo(JsonObject data)
+    {
+        this.header = data["Header"];
+        this.scriptText = data["Script"];
+    }
+
+    protected override void SerializeInto(JsonObject data)
+    {
+        data.Add("Header", header);
+        data.Add("Script", scriptText);
+    }
+
+    private void Compile()
+    {
+        scriptObject = ScriptParser.LexAndParseScript(scriptText, new FunctionSignature("Run", typeof(void), Array.Empty<VariableData>()));
+    }
+
+    public void Execute(GlobalRuntimeContext context)
+    {
+        if (scriptObject == null)
+        {
+            Compile();
+        }
+
+        scriptObject.ExecuteFunction("Run", scriptObject.PrepareScript(context));
+    }
+
+    /// <summary>
+    /// Declarations supply keys and dependencies need them; both are type-checked against
+    /// typeMapping the same way as in ConditionalSubBatteryStageInfo.
+    /// </summary>
+    public override void UpdateStateVarRectifier(InputRectificationContainer rectifier)
+    {
+        Compile();
+
+        foreach (KeyInfo declaration in scriptObject.GetDeclarations())
+        {
+            rectifier.unsatisfiedVariables.Remove(declaration.key);
+            CheckOrRecordType(declaration, rectifier);
+        }
+
+        foreach (KeyInfo dependency in scriptObject.GetDependencies())
+        {
+            if (!rectifier.unsatisfiedVariables.Contains(dependency.key))
+            {
+                rectifier.unsatisfiedVariables.Add(dependency.key);
+            }
+
+            CheckOrRecordType(dependency, rectifier);
+        }
+    }
+
+    private static void CheckOrRecordType(KeyInfo keyInfo, InputRectificationContainer rectifier)
+    {
+        if (rectifier.typeMapping.TryGetValue(keyInfo.key, out KeyInfo existing))
+        {
+            if (keyInfo.valueType != existing.valueType)
+            {
+                throw new KeyMismatchException(keyInfo.key, "Script", keyInfo.valueType, existing.valueType, "Variable " + keyInfo.key + " of type " + (keyInfo.valueType as MemberInfo).Name + " mismatched existing variable of type " + (existing.valueType as MemberInfo).Name);
+            }
+        }
+        else
+        {
+            rectifier.typeMapping.Add(keyInfo.key, keyInfo);
+        }
+    }
+}
+
+/// <summary>
+/// Asks one question on a rating scale between two labelled ends.
+/// </summary>
+public class SurveyStageInfo : BatteryStageInfo
+{
+    public string label = "";
+    public string title = "";
+    public string question = "";
+    public string lowerBound = "";
+    public string upperBound = "";
+    public string outputKey = "";
+
+    public override BatteryStageType StageType
+    {
+        get
+        {
+            return BatteryStageType.Survey;
+        }
+    }
+
+    public override string DisplayText
+    {
+        get
+        {
+            return "Survey: " + label;
+        }
+    }
+
+    public override string DisplayName
+    {
+        get
+        {
+            return label;
+        }
+    }
+
+    public SurveyStageInfo(string label, string title, string question, string lowerBound, string upperBound, string outputKey)
+    {
+        this.label = label;
+        this.title = title;
+        this.question = question;
+        this.lowerBound = lowerBound;
+        this.upperBound = upperBound;
+        this.outputKey = outputKey;
+    }
+
+    public SurveyStageInfo(JsonObject data)
+    {
+        this.label = data["Label"];
+        this.title = data["Title"];
+        this.question = data["Question"];
+        this.lowerBound = data["LowerBound"];
+        this.upperBound = data["UpperBound"];
+        this.outputKey = data["OutputKey"];
+    }
+
+    protected override void SerializeInto(JsonObject data)
+    {
+        data.Add("Label", label);
+        data.Add("Title", title);
+        data.Add("Question", question);
+        data.Add("LowerBound", lowerBound);
+        data.Add("UpperBound", upperBound);
+        data.Add("OutputKey", outputKey);
+    }
+
+    /// <summary>
+    /// The survey panel is not given outputKey or the context, so the answer never reaches a key
+    /// and this stage supplies nothing yet.
+    /// </summary>
+    public override void UpdateStateVarRectifier(InputRectificationContainer rectifier)
+    {
+    }
+}
+
+/// <summary>
+/// Shows plots of an assessment's stimuli. Not an AssessmentStageInfo, so the battery runner
+/// does not treat it as a task to run.
+/// </summary>
+public class VisualizationStageInfo : BatteryStageInfo
+{
+    public AssessmentInfo Assessment { get; }
+
+    public override BatteryStageType StageType
+    {
+        get
+        {
+            return BatteryStageType.Visualization;
+        }
+    }
+
+    public override string DisplayText
+    {
+        get
+        {
+            return "Visualization: " + Assessment?.Name;
+        }
+    }
+
+    public override string DisplayName
+    {
+        get
+        {
+            return Assessment?.Name;
+        }
+    }
+
+    public VisualizationStageInfo(AssessmentInfo assessment)
+    {
+        Assessment = assessment;
+    }
+
+    public VisualizationStageInfo(JsonObject data)
+    {
+        Assessment = new AssessmentInfo(data["Assessment"], false);
+    }
+
+    protected override void SerializeInto(JsonObject data)
+    {
+        data.Add("Assessment", Assessment.Serialize());
+    }
+
+    public override void UpdateStateVarRectifier(InputRectificationContainer rectifier)
+    {
+        if (Assessment != null)
+        {
+            AssessmentExtensions.ExtractVariables(Assessment, rectifier);
+        }
     }
 }

@@ -1,6 +1,6 @@
 using System;
-using RALNOFEN.UI.Dialogs;
-using RALNOFEN.UI.Panels;
+using BGC.UI.Dialogs;
+using BGC.UI.Panels;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -85,7 +85,7 @@ public class BreakPanelUI : ModePanel
         waitingForContinue = true;
     }
 
-    public void StartBreak(string breakText, int breakDuration, bool automaticallyEnd, bool allowSkip)
+    public void StartBreak(string breakText, int breakDuration, bool automaticallyEnd, bool allowSkip = true)
     {
         remainingSeconds = breakDuration;
         if (remainingSeconds < 2f)

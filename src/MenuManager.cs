@@ -9,8 +9,8 @@
  * the battery began. At start-up the settings panel is shown, and stored result logs are uploaded
  * if a connection exists and the server accepts this app version.
  */
-using RALNOFEN.Utility;
-using RALNOFEN.Web;
+using BGC.Utility;
+using BGC.Web;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,13 +18,13 @@ using System.Runtime.Versioning;
 using UI.Dialogs;
 using UnityEngine;
 using UnityEngine.UI;
-using RALNOFEN.UI.Dialogs;
-using RALNOFEN.UI.Panels;
-using RALNOFEN.MonoUtility;
+using BGC.UI.Dialogs;
+using BGC.UI.Panels;
+using BGC.MonoUtility;
 using Cognitive.MatrixReasoning;
 using Cognitive.DogsAndMonkeys;
 using Stimuli;
-using RALNOFEN.Scripting;
+using BGC.Scripting;
 using Stimuli.Elements;
 using Application = UnityEngine.Application;
 using Stimuli.Transforms;
@@ -76,7 +76,7 @@ public class MenuManager : MonoBehaviour
 
     [Header("Engine References")]
     [SerializeField] 
-    RALNOFEN.UI.Panels.ModePanelManager panelManager;                                // The AppPanelManager to manage the different panels.
+    BGC.UI.Panels.ModePanelManager panelManager;                                // The AppPanelManager to manage the different panels.
 
     [SerializeField] 
     TitleScreenUI titleScreenManager;                                           // The AppPanelManager to manage the TitlePanel.
@@ -241,7 +241,7 @@ public class MenuManager : MonoBehaviour
 
         currentBattery                                  = info;
         scriptContext                                   = new GlobalRuntimeContext();
-        scriptContext.batteryReport                     = new RALNOFEN.Reports.ReportElement(RALNOFEN.Users.PlayerData.UserName, info.Name, DateTime.Now);
+        scriptContext.batteryReport                     = new BGC.Reports.ReportElement(BGC.Users.PlayerData.UserName, info.Name, DateTime.Now);
 
         // Only an enumerator is stored here; no stage is produced until NextBatteryPhase calls
         // MoveNext. That lets each conditional stage's result be known before the generator
@@ -914,11 +914,11 @@ public class MenuManager : MonoBehaviour
         if(!PlayerPrefs.HasKey(reuploadFlag) || PlayerPrefs.GetInt(reuploadFlag) < reuploadVer)
         {
             uploadStage = "ReUploading";
-            await LogFilesTos3.ReUploadFiles(RALNOFEN.Users.PlayerData.GetMigrationData("PushLogs", "Organization", "Study"), reportUserName, reportRemainingFiles, "PART");
+            await LogFilesTos3.ReUploadFiles(BGC.Users.PlayerData.GetMigrationData("PushLogs", "Organization", "Study"), reportUserName, reportRemainingFiles, "PART");
             PlayerPrefs.SetInt(reuploadFlag, reuploadVer);
         }
         uploadStage = "Uploading";
-        await LogFilesTos3.MigrateFiles(RALNOFEN.Users.PlayerData.GetMigrationData("PushLogs", "Organization", "Study"), reportUserName, reportRemainingFiles, "PART");
+        await LogFilesTos3.MigrateFiles(BGC.Users.PlayerData.GetMigrationData("PushLogs", "Organization", "Study"), reportUserName, reportRemainingFiles, "PART");
         statusPanel.gameObject.SetActive(false);
     }
 

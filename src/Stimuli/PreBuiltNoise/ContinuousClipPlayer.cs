@@ -1,4 +1,4 @@
-using RALNOFEN.Audio;
+using BGC.Audio;
 using UnityEngine;
 
 namespace Stimuli.PreBuiltNoise
@@ -9,7 +9,7 @@ namespace Stimuli.PreBuiltNoise
     public class ContinuousClipPlayer : MonoBehaviour
     {
         [SerializeField]
-        RALNOFENClipPlayer clipPlayer;
+        BGCClipPlayer clipPlayer;
         double level;
         AudioChannel channel = AudioChannel.Both;
         private static ContinuousClipPlayer instance;

@@ -1,7 +1,7 @@
-using RALNOFEN.Audio;
-using RALNOFEN.IO;
-using RALNOFEN.Mathematics;
-using RALNOFEN.MonoBehaviours;
+using BGC.Audio;
+using BGC.IO;
+using BGC.Mathematics;
+using BGC.MonoBehaviours;
 using UnityEngine;
 using Crossplatform;
 using System;

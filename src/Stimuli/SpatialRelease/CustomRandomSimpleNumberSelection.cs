@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using RALNOFEN.Mathematics;
-using RALNOFEN.Localization;
+using BGC.Mathematics;
+using BGC.Localization;
 using UnityEngine;
-using RALNOFEN.Users;
+using BGC.Users;
 using System.Threading;
-using Logger = RALNOFEN.Debugging.Logger;
+using Logger = BGC.Debugging.Logger;
 
 namespace Stimuli.SpatialRelease
 {

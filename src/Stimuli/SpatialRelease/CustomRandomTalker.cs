@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using RALNOFEN.Mathematics;
-using RALNOFEN.Localization;
+using BGC.Mathematics;
+using BGC.Localization;
 using UnityEngine;
 
 namespace Stimuli.SpatialRelease

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using RALNOFEN.Localization;
+using BGC.Localization;
 
 namespace Stimuli.SpatialRelease
 {

@@ -1,4 +1,4 @@
-using RALNOFEN.Audio;
+using BGC.Audio;
 using Stimuli.Transforms;
 using UnityEngine;
 using System.Collections.Generic;

@@ -1,0 +1,31 @@
+// Part of the plain stand-in for the Unity engine: application paths and the quit request.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        private static string dataPath = Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UnityStandIn");
+
+        internal static bool quitRequested;
+
+        public static string persistentDataPath
+        {
+            get
+            {
+                Directory.CreateDirectory(dataPath);
+                return dataPath;
+            }
+        }
+
+        internal static void SetPersistentDataPath(string path)
+        {
+            dataPath = path;
+            PlayerPrefs.Unload();
+        }
+
+        public static void Quit() => quitRequested = true;
+    }
+}
