@@ -51,8 +51,23 @@ namespace BGC.Mathematics
 
 namespace BGC.Mathematics.Bessel
 {
+    using System.Collections.Generic;
+
     /// <summary>Cached Bessel coefficients by (order, argument), for sideband amplitudes.</summary>
     public class DoubleBesselCache
     {
+        private readonly Dictionary<(int, double), double> values = new Dictionary<(int, double), double>();
+
+        /// <summary>Modified Bessel function of the first kind, I_order(argument) (the sidebands of exp(β·sin θ)).</summary>
+        public double GetBesselI(int order, double argument)
+        {
+            if (!values.TryGetValue((order, argument), out double value))
+            {
+                value = MathNet.Numerics.SpecialFunctions.BesselI(order, argument);
+                values[(order, argument)] = value;
+            }
+
+            return value;
+        }
     }
 }

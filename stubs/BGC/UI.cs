@@ -34,16 +34,68 @@ namespace BGC.UI.Dialogs
             Neutral
         }
 
+        [SerializeField] private Text title = null;
+        [SerializeField] private Text body = null;
+        [SerializeField] private Button button1 = null;
+        [SerializeField] private Button button2 = null;
+        [SerializeField] private Button button3 = null;
+
         private static ModalDialog instance;
+        private Action<Response> callback;
 
-        public void Initialize() => instance = this;
+        /// <summary>Registers this dialog for the static Show methods, hooks its buttons and hides it.</summary>
+        public void Initialize()
+        {
+            instance = this;
+            button1.onClick.AddListener(() => Press(Response.Yes));
+            button2.onClick.AddListener(() => Press(Response.No));
+            button3.onClick.AddListener(() => Press(Response.Neutral));
+            gameObject.SetActive(false);
+        }
 
-        public static void ShowSimpleModal(Mode mode, string title, string body, Action<Response> callback = null) =>
-            throw new NotImplementedException("waits for: start");
+        public static void ShowSimpleModal(Mode mode, string title, string body, Action<Response> callback = null)
+        {
+            switch (mode)
+            {
+                case Mode.YesNo:
+                    ShowCustomSimpleModal(title, body, "Yes", "No", null, callback);
+                    break;
+                case Mode.Confirm:
+                case Mode.ConfirmCancel:
+                    ShowCustomSimpleModal(title, body, "Confirm", "Cancel", null, callback);
+                    break;
+                default:
+                    ShowCustomSimpleModal(title, body, "OK", null, null, callback);
+                    break;
+            }
+        }
 
         /// <summary>A null button label hides that button; the third button answers Neutral.</summary>
-        public static void ShowCustomSimpleModal(string title, string body, string button1, string button2, string button3, Action<Response> callback) =>
-            throw new NotImplementedException("waits for: start");
+        public static void ShowCustomSimpleModal(string title, string body, string button1, string button2, string button3, Action<Response> callback)
+        {
+            instance.title.text = title;
+            instance.body.text = body;
+            SetButton(instance.button1, button1);
+            SetButton(instance.button2, button2);
+            SetButton(instance.button3, button3);
+            instance.callback = callback;
+            instance.gameObject.SetActive(true);
+        }
+
+        private static void SetButton(Button button, string label)
+        {
+            button.gameObject.SetActive(label != null);
+            button.GetComponentInChildren<Text>(true).text = label ?? "";
+        }
+
+        /// <summary>Hides the dialog first, so that the callback may show the next one.</summary>
+        private void Press(Response response)
+        {
+            Action<Response> answer = callback;
+            callback = null;
+            gameObject.SetActive(false);
+            answer?.Invoke(response);
+        }
     }
 }
 
@@ -69,9 +121,37 @@ namespace BGC.UI.Panels
     /// <summary>Shows one ModePanel at a time: the old one loses focus and hides, the new one shows and gains focus.</summary>
     public class ModePanelManager : MonoBehaviour
     {
-        public void ImmediatePanelSet(ModePanel panel) => throw new NotImplementedException("waits for: start");
+        private ModePanel currentPanel;
 
-        public void SetPanelActive(ModePanel panel, ShowPanelMode mode) => throw new NotImplementedException("waits for: start");
+        /// <summary>Also hides every other panel among this object's children, whatever they showed before.</summary>
+        public void ImmediatePanelSet(ModePanel panel)
+        {
+            foreach (Transform child in transform)
+            {
+                ModePanel other = child.GetComponent<ModePanel>();
+                if (other != null && other != panel && other != currentPanel)
+                {
+                    other.gameObject.SetActive(false);
+                }
+            }
+            SetPanelActive(panel, ShowPanelMode.ShowNormal);
+        }
+
+        /// <summary>Not animated: every mode changes panels at once. Showing the current panel again refocuses it.</summary>
+        public void SetPanelActive(ModePanel panel, ShowPanelMode mode)
+        {
+            if (currentPanel != null)
+            {
+                currentPanel.FocusLost();
+                if (currentPanel != panel)
+                {
+                    currentPanel.gameObject.SetActive(false);
+                }
+            }
+            currentPanel = panel;
+            panel.gameObject.SetActive(true);
+            panel.FocusAcquired();
+        }
     }
 
     public class StatusPanel : MonoBehaviour
@@ -89,7 +169,14 @@ namespace BGC.Extensions
     public static class RectTransformExtensions
     {
         /// <summary>True when every corner of child lies inside viewport.</summary>
-        public static bool IsChildFullyVisible(this RectTransform viewport, RectTransform child) =>
-            throw new NotImplementedException("waits for: battery editor widgets");
+        public static bool IsChildFullyVisible(this RectTransform viewport, RectTransform child)
+        {
+            Vector3 v = viewport.position;
+            Vector3 c = child.position;
+            Rect vr = viewport.rect;
+            Rect cr = child.rect;
+            return c.x + cr.x >= v.x + vr.x && c.x + cr.x + cr.width <= v.x + vr.x + vr.width &&
+                c.y + cr.y >= v.y + vr.y && c.y + cr.y + cr.height <= v.y + vr.y + vr.height;
+        }
     }
 }

@@ -11,6 +11,9 @@ namespace UnityEngine
 
         internal static bool quitRequested;
 
+        /// <summary>The version of the program that runs the app.</summary>
+        public static string version { get; } = System.Reflection.Assembly.GetEntryAssembly()?.GetName().Version?.ToString(3) ?? "1.0.0";
+
         public static string persistentDataPath
         {
             get

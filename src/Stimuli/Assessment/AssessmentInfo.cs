@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using BGC.Scripting;
 using LightJson;
 using Stimuli.Algorithms;
@@ -17,8 +19,10 @@ namespace Stimuli
         public ITaskConfiguration TaskConfiguration { get; set; }
 
         [AppendSelection(typeof(StimulusCollection))]
-        public StimulusCollection StimulusCollection { get; set; }
+        public StimulusCollection StimulusCollection { get; set; } = new StimulusCollection();
 
+        /// <summary>The algorithms are offered here once they exist; until then it stays null.</summary>
+        [AppendSelection]
         public IAlgorithm Algorithm { get; set; }
 
         [AppendSelection(typeof(TestingFeatures))]
@@ -26,48 +30,169 @@ namespace Stimuli
 
         public TaskType TaskType => TaskConfiguration.GetTaskType();
 
+        /// <summary>Holds an empty stimulus collection; BuildPartialPropertyGroup fills in the rest.</summary>
         public AssessmentInfo() { }
 
         /// <summary>standard: a read-only assessment shipped with the app.</summary>
-        public AssessmentInfo(JsonObject data, bool standard) =>
-            throw new NotImplementedException("waits for: assessment framework");
+        public AssessmentInfo(JsonObject data, bool standard)
+        {
+            Name = data["Name"];
+            PropertyTree.ReadMembers(this, data);
+        }
 
         void IPropertyGroup.SetParent(IPropertyGroup parent) { }
 
-        public JsonObject Serialize() => throw new NotImplementedException("waits for: assessment framework");
+        public JsonObject Serialize()
+        {
+            JsonObject data = new JsonObject();
+            data["Name"] = Name;
+            PropertyTree.WriteMembers(this, data);
+            return data;
+        }
 
         public AssessmentInfo Clone() => new AssessmentInfo(Serialize(), false);
 
         /// <summary>Regulated if the collection's transforms set the level, or every stimulus does.</summary>
         public bool HasLevelRegulation() =>
-            StimulusCollection.TransformCollection.HasLevelRegulation() ||
+            StimulusCollection == null ||
+            (StimulusCollection.TransformCollection?.HasLevelRegulation() ?? false) ||
             (StimulusCollection.Stimuli.Count > 0 && StimulusCollection.Stimuli.All(x => x.HasLevelRegulation()));
 
-        public bool GetHasRequiredModules() => StimulusCollection.Stimuli.All(x => x.GetHasRequiredModules());
+        public bool GetHasRequiredModules() => StimulusCollection?.Stimuli.All(x => x.GetHasRequiredModules()) ?? true;
 
         /// <summary>The current values of the algorithm-controlled settings, for display while testing.</summary>
-        public string GetControlledParameterDisplay() => throw new NotImplementedException("waits for: algorithms");
+        public string GetControlledParameterDisplay() =>
+            string.Join("\n", GetControlledValues().Select(x => $"{x.path}: {x.value:0.###}"));
 
         /// <summary>The current values of the algorithm-controlled settings, for the trial log.</summary>
-        public JsonObject GetLoggedParameters() => throw new NotImplementedException("waits for: algorithms");
+        public JsonObject GetLoggedParameters()
+        {
+            JsonObject data = new JsonObject();
+            foreach ((string path, double value) in GetControlledValues())
+            {
+                data[path] = value;
+            }
+
+            return data;
+        }
+
+        private IEnumerable<(string path, double value)> GetControlledValues()
+        {
+            foreach ((IPropertyGroup group, string path) in PropertyTree.Walk(this, ""))
+            {
+                switch (group)
+                {
+                    case ControlledDoubleProperty controlled:
+                        yield return (path.TrimStart('.'), controlled.GetValue(true));
+                        break;
+                    case ControlledSimpleDoubleProperty controlled:
+                        yield return (path.TrimStart('.'), controlled.GetValue());
+                        break;
+                    case ControlledSimpleIntProperty controlled:
+                        yield return (path.TrimStart('.'), controlled.GetValue());
+                        break;
+                }
+            }
+        }
     }
 
     public static class PropertyGroupExtensions
     {
-        /// <summary>Binds script variables and algorithm templates before a run.</summary>
-        public static void InitializeParameters(this IPropertyGroup propertyGroup, GlobalRuntimeContext context) =>
-            throw new NotImplementedException("waits for: assessment framework");
+        /// <summary>
+        /// Before a run: every field bound to a variable key takes that variable's value from the
+        /// battery's context (fields whose variable is not set keep their own value).
+        /// </summary>
+        public static void InitializeParameters(this IPropertyGroup propertyGroup, GlobalRuntimeContext context)
+        {
+            MethodInfo getVariable = typeof(GlobalRuntimeContext).GetMethod(nameof(GlobalRuntimeContext.GetVariable));
+            foreach (IPropertyGroup group in PropertyTree.GetSubtree(propertyGroup))
+            {
+                PropertyTree.Layout layout = PropertyTree.GetLayout(group.GetType());
+                foreach ((PropertyInfo keyProperty, string fieldKey) in layout.InputKeys)
+                {
+                    string key = (string)keyProperty.GetValue(group);
+                    PropertyInfo field = layout.InputFields.FirstOrDefault(x => x.key == fieldKey).property;
+                    if (field != null && !string.IsNullOrWhiteSpace(key) && context.VariableExists(key))
+                    {
+                        field.SetValue(group, getVariable.MakeGenericMethod(field.PropertyType).Invoke(context, new object[] { key }));
+                    }
+                }
+            }
+        }
 
-        /// <summary>Fills a new group with its default children and field values.</summary>
-        public static void BuildPartialPropertyGroup(IPropertyGroup propertyGroup) =>
-            throw new NotImplementedException("waits for: assessment framework");
+        /// <summary>
+        /// Fills a new group with its default field values and, for every single selection, its first
+        /// choice, all the way down. Lists start empty.
+        /// </summary>
+        public static void BuildPartialPropertyGroup(IPropertyGroup propertyGroup) => PropertyTree.Build(propertyGroup);
     }
 
     public static class AssessmentExtensions
     {
-        /// <summary>Records the variables the assessment writes (output keys) and reads (script-bound fields).</summary>
-        public static void ExtractVariables(AssessmentInfo assessment, InputRectificationContainer rectifier) =>
-            throw new NotImplementedException("waits for: assessment framework");
+        /// <summary>
+        /// Records the variables the assessment writes (named output keys; blank ones are not written) and
+        /// reads (fields bound to a variable key). Walked like a battery stage, last effect first: the
+        /// outputs satisfy what later stages need, then the inputs become needs of earlier stages.
+        /// A bound field whose key is blank throws KeyEmptyException; a type clash KeyMismatchException.
+        /// </summary>
+        public static void ExtractVariables(AssessmentInfo assessment, InputRectificationContainer rectifier)
+        {
+            var nodes = PropertyTree.Walk(assessment, assessment.Name ?? "").ToList();
+
+            foreach ((IPropertyGroup group, string path) in nodes)
+            {
+                PropertyTree.Layout layout = PropertyTree.GetLayout(group.GetType());
+                foreach ((PropertyInfo keyProperty, string fieldKey) in layout.OutputKeys)
+                {
+                    string key = (string)keyProperty.GetValue(group);
+                    PropertyInfo field = layout.OutputFields.FirstOrDefault(x => x.key == fieldKey).property;
+                    if (field != null && !string.IsNullOrWhiteSpace(key))
+                    {
+                        rectifier.unsatisfiedVariables.Remove(key);
+                        CheckOrRecordType(key, field.PropertyType, path, rectifier);
+                    }
+                }
+            }
+
+            foreach ((IPropertyGroup group, string path) in nodes)
+            {
+                PropertyTree.Layout layout = PropertyTree.GetLayout(group.GetType());
+                foreach ((PropertyInfo keyProperty, string fieldKey) in layout.InputKeys)
+                {
+                    string key = (string)keyProperty.GetValue(group);
+                    PropertyInfo field = layout.InputFields.FirstOrDefault(x => x.key == fieldKey).property;
+                    if (field == null || key == null)
+                    {
+                        continue;
+                    }
+
+                    string fieldPath = $"{path}.{fieldKey}";
+                    if (string.IsNullOrWhiteSpace(key))
+                    {
+                        throw new KeyEmptyException(fieldPath);
+                    }
+
+                    if (!rectifier.unsatisfiedVariables.Contains(key))
+                    {
+                        rectifier.unsatisfiedVariables.Add(key);
+                    }
+                    CheckOrRecordType(key, field.PropertyType, fieldPath, rectifier);
+                }
+            }
+        }
+
+        private static void CheckOrRecordType(string key, Type valueType, string path, InputRectificationContainer rectifier)
+        {
+            if (!rectifier.typeMapping.TryGetValue(key, out KeyInfo existing))
+            {
+                rectifier.typeMapping.Add(key, new KeyInfo(key, valueType));
+            }
+            else if (existing.valueType != valueType)
+            {
+                throw new KeyMismatchException(key, path, valueType, existing.valueType,
+                    $"Variable {key} of type {valueType.Name} mismatched existing variable of type {existing.valueType.Name}");
+            }
+        }
     }
 
     /// <summary>Builds the editor widgets of property groups from their display attributes.</summary>

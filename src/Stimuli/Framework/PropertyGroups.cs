@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -31,6 +30,9 @@ namespace Stimuli
 
         public string ItemTitle { get; set; }
 
+        /// <summary>The group holding this one; display keys not declared here are looked up there.</summary>
+        internal IPropertyGroup Parent => parent;
+
         void IPropertyGroup.SetParent(IPropertyGroup parent) => this.parent = parent;
 
         public virtual void InitiatePhase(GenerationPhase phase) { }
@@ -44,28 +46,8 @@ namespace Stimuli
             }
         }
 
-        protected IEnumerable<StimulusPropertyGroup> GetSubtree()
-        {
-            yield return this;
-
-            foreach (PropertyInfo property in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
-            {
-                if (!property.IsDefined(typeof(AppendSelectionAttribute), true))
-                {
-                    continue;
-                }
-
-                object value = property.GetValue(this);
-                IEnumerable children = value as IEnumerable ?? new[] { value };
-                foreach (StimulusPropertyGroup child in children.OfType<StimulusPropertyGroup>())
-                {
-                    foreach (StimulusPropertyGroup group in child.GetSubtree())
-                    {
-                        yield return group;
-                    }
-                }
-            }
-        }
+        protected IEnumerable<StimulusPropertyGroup> GetSubtree() =>
+            PropertyTree.GetSubtree(this).OfType<StimulusPropertyGroup>();
     }
 
     [PropertyChoiceTitle("Random")]
@@ -125,6 +107,15 @@ namespace Stimuli
         public static List<ValueNamePair> GetRippleChoices() => Options(
             ((int)RippleDirection.Up, "Up"),
             ((int)RippleDirection.Down, "Down"));
+
+        /// <summary>The list named by an EnumDropdownDisplay: a static method of the declaring class (or its bases), else of this class.</summary>
+        public static List<ValueNamePair> GetOptions(Type declaringType, string optionsGetter)
+        {
+            MethodInfo getter =
+                declaringType.GetMethod(optionsGetter, BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy, null, Type.EmptyTypes, null) ??
+                typeof(StimulusPropertyGroupExtensions).GetMethod(optionsGetter, BindingFlags.Public | BindingFlags.Static, null, Type.EmptyTypes, null);
+            return getter?.Invoke(null, null) as List<ValueNamePair> ?? new List<ValueNamePair>();
+        }
 
         public static string ToDisplayName(this SwipeTargetDirection direction) => direction.ToString();
 

@@ -45,7 +45,7 @@ namespace Stimuli
         public List<StimulusBase> Stimuli { get; set; } = new List<StimulusBase>();
 
         [AppendSelection(typeof(TransformCollection))]
-        public TransformCollection TransformCollection { get; set; }
+        public TransformCollection TransformCollection { get; set; } = new TransformCollection();
 
         public void InitializeAllRandomizers(Func<Random> randomizerGetter) => InitializeRandomizers(randomizerGetter);
 

@@ -1,12 +1,14 @@
 // Working replacement of the maker's toolkit, called members only: the audio stream model, channels, carrier tones, calibration.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BGC.Mathematics;
 
 namespace BGC.Audio
 {
     /// <summary>
-    /// Lazy pull stream of float samples, channel-interleaved. Lengths are int.MaxValue for endless streams.
+    /// Lazy pull stream of float samples, channel-interleaved (counts are whole frames). Lengths are int.MaxValue for
+    /// endless streams. Reset rewinds the whole chain; generators replay the same samples after it.
     /// </summary>
     public interface IBGCStream
     {
@@ -17,42 +19,67 @@ namespace BGC.Audio
 
         /// <summary>Writes up to count interleaved samples; returns the number written, 0 at the end.</summary>
         int Read(float[] data, int offset, int count);
-        void Seek(int frame);
         void Reset();
         IEnumerable<double> GetChannelRMS();
     }
 
-    /// <summary>Base of the toolkit's streams whose rendering is still to be written.</summary>
+    /// <summary>Base of the toolkit's streams: 44100 Hz unless said otherwise, RMS measured unless known.</summary>
     public abstract class BGCStream : IBGCStream
     {
-        public virtual int Channels => throw new NotImplementedException("waits for: audio synthesis");
-        public virtual float SamplingRate => throw new NotImplementedException("waits for: audio synthesis");
-        public virtual int TotalSamples => throw new NotImplementedException("waits for: audio synthesis");
-        public virtual int ChannelSamples => throw new NotImplementedException("waits for: audio synthesis");
-        public virtual int Read(float[] data, int offset, int count) => throw new NotImplementedException("waits for: audio synthesis");
-        public virtual void Seek(int frame) => throw new NotImplementedException("waits for: audio synthesis");
-        public virtual void Reset() => throw new NotImplementedException("waits for: audio synthesis");
-        public virtual IEnumerable<double> GetChannelRMS() => throw new NotImplementedException("waits for: audio synthesis");
+        public abstract int Channels { get; }
+        public virtual float SamplingRate => 44100f;
+        public abstract int ChannelSamples { get; }
+        public int TotalSamples => ChannelSamples == int.MaxValue ? int.MaxValue : ChannelSamples * Channels;
+
+        public abstract int Read(float[] data, int offset, int count);
+        public abstract void Reset();
+
+        /// <summary>Measured over the whole stream, or over its first second when endless; leaves it reset.</summary>
+        public virtual IEnumerable<double> GetChannelRMS()
+        {
+            int channels = Channels;
+            double[] sums = new double[channels];
+            int limit = ChannelSamples == int.MaxValue ? (int)SamplingRate * channels : int.MaxValue;
+            float[] buffer = new float[4096 * channels];
+            long count = 0;
+            Reset();
+            int read;
+            while (count < limit && (read = Read(buffer, 0, (int)Math.Min(buffer.Length, limit - count))) > 0)
+            {
+                for (int i = 0; i < read; i++)
+                {
+                    sums[i % channels] += buffer[i] * (double)buffer[i];
+                }
+
+                count += read;
+            }
+
+            Reset();
+            long frames = count / channels;
+            return sums.Select(sum => frames == 0 ? 0.0 : Math.Sqrt(sum / frames)).ToArray();
+        }
     }
 
-    /// <summary>Whole clip held in memory (interleaved samples, 44100 Hz).</summary>
-    public class SimpleAudioClip : IBGCStream
+    /// <summary>Whole clip held in memory (interleaved samples).</summary>
+    public class SimpleAudioClip : BGCStream
     {
-        public float[] Samples { get; }
-        public int Channels { get; }
-        public float SamplingRate => 44100f;
-        public int TotalSamples => Samples.Length;
-        public int ChannelSamples => Samples.Length / Channels;
-
+        private readonly int channels;
+        private readonly float samplingRate;
         private int position;
 
-        public SimpleAudioClip(float[] samples, int channels)
+        public float[] Samples { get; }
+        public override int Channels => channels;
+        public override float SamplingRate => samplingRate;
+        public override int ChannelSamples => Samples.Length / channels;
+
+        public SimpleAudioClip(float[] samples, int channels, float samplingRate = 44100f)
         {
             Samples = samples;
-            Channels = channels;
+            this.channels = channels;
+            this.samplingRate = samplingRate;
         }
 
-        public int Read(float[] data, int offset, int count)
+        public override int Read(float[] data, int offset, int count)
         {
             int copied = Math.Min(count, Samples.Length - position);
             Array.Copy(Samples, position, data, offset, copied);
@@ -60,23 +87,7 @@ namespace BGC.Audio
             return copied;
         }
 
-        public void Seek(int frame) => position = Math.Clamp(frame * Channels, 0, Samples.Length);
-
-        public void Reset() => position = 0;
-
-        public IEnumerable<double> GetChannelRMS()
-        {
-            double[] sums = new double[Channels];
-            for (int i = 0; i < Samples.Length; i++)
-            {
-                sums[i % Channels] += Samples[i] * Samples[i];
-            }
-
-            for (int channel = 0; channel < Channels; channel++)
-            {
-                yield return ChannelSamples == 0 ? 0.0 : Math.Sqrt(sums[channel] / ChannelSamples);
-            }
-        }
+        public override void Reset() => position = 0;
     }
 
     /// <summary>Left and Right are 0 and 1 (random draws rely on it); MAX marks "not yet set".</summary>
@@ -148,6 +159,18 @@ namespace BGC.Audio
             Default,
             Custom
         }
+
+        /// <summary>
+        /// The level tie of the whole toolkit: a stream whose RMS is Normalization.StandardRMS plays at this many dB SPL
+        /// with the device at full volume. Default profile: 70 dB SPL (so 0 dBFS RMS is about 112 dB SPL, leaving 40 dB
+        /// of headroom above the reference for peaks); Custom is that of a device measured by the user.
+        /// </summary>
+        public const double DefaultReferenceLevel = 70.0;
+
+        public static double CustomReferenceLevel { get; set; } = DefaultReferenceLevel;
+
+        public static double GetReferenceLevel(Source source) =>
+            source == Source.Custom ? CustomReferenceLevel : DefaultReferenceLevel;
 
         public static double GetFrequency(Tone tone)
         {
