@@ -24,7 +24,9 @@ namespace Example
             Button algorithm = Button(t, "Algorithm");
             ModePanelManager tabs = Add<ModePanelManager>(t, "Tabs");
             AsssessmentStimuliSettingsPanel stimulusPanel = SettingsTab<AsssessmentStimuliSettingsPanel>(tabs.transform, "StimuliTab");
-            Wire(stimulusPanel, ("stimuliDropdown", Add<Dropdown>(stimulusPanel.transform, "Stimulus")));
+            Dropdown stimulusDropdown = Add<Dropdown>(stimulusPanel.transform, "Stimulus");
+            stimulusDropdown.transform.SetSiblingIndex(0);
+            Wire(stimulusPanel, ("stimuliDropdown", stimulusDropdown));
 
             Wire(t.GetComponent<AssessmentSettingsUI>(),
                 ("assessmentPanelManager", tabs),
@@ -41,10 +43,45 @@ namespace Example
                 ("visualizeButton", Button(t, "Visualize")),
                 ("exportButton", Button(t, "Export")),
                 ("cancelButton", Button(t, "Done")),
-                ("propertyGroup", Prefab<PropertyGroupContainer>("PropertyGroup")),
-                ("nestedPropertyGroup", Prefab<PropertyGroupContainer>("NestedPropertyGroup")),
-                ("flatPropertyGroup", Prefab<PropertyGroupContainer>("FlatPropertyGroup")),
-                ("nestedPropertyListItem", Prefab<PropertyListItemContainer>("PropertyListItem")));
+                ("propertyGroup", GroupPrefab("PropertyGroup", false)),
+                ("nestedPropertyGroup", GroupPrefab("NestedPropertyGroup", true)),
+                ("flatPropertyGroup", GroupPrefab("FlatPropertyGroup", false)),
+                ("nestedPropertyListItem", ListItemPrefab()));
+        }
+
+        /// <summary>Title, an optional choice dropdown (hidden until used), the widget area and hidden widget templates.</summary>
+        private static GameObject GroupPrefab(string name, bool choice)
+        {
+            GameObject prefab = PlayerLoop.NewPrefab(name);
+            Transform t = prefab.transform;
+            Text title = Add<Text>(t, "Title");
+            Dropdown dropdown = choice ? Add<Dropdown>(t, "Choice") : null;
+            dropdown?.gameObject.SetActive(false);
+            GameObject widgets = Child(t, "Widgets");
+            Transform templates = Child(t, "Templates").transform;
+            templates.gameObject.SetActive(false);
+            Wire(prefab.AddComponent<PropertyGroupContainer>(),
+                ("title", title),
+                ("choiceDropdown", dropdown),
+                ("widgetArea", widgets.transform),
+                ("labelTemplate", Add<Text>(templates, "Label")),
+                ("inputFieldTemplate", Add<InputField>(templates, "InputField")),
+                ("toggleTemplate", Add<Toggle>(templates, "Toggle")),
+                ("dropdownTemplate", Add<Dropdown>(templates, "Dropdown")),
+                ("buttonTemplate", Button(templates, "Button")));
+            return prefab;
+        }
+
+        /// <summary>A group with a Remove button after its title.</summary>
+        private static GameObject ListItemPrefab()
+        {
+            GameObject prefab = GroupPrefab("PropertyListItem", false);
+            Button remove = Button(prefab.transform, "Remove");
+            remove.transform.SetSiblingIndex(1);
+            Wire(prefab.AddComponent<PropertyListItemContainer>(),
+                ("group", prefab.GetComponent<PropertyGroupContainer>()),
+                ("removeButton", remove));
+            return prefab;
         }
 
         private static T SettingsTab<T>(Transform tabs, string name) where T : AsssessmentSettingsPanel

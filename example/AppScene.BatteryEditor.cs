@@ -35,7 +35,7 @@ namespace Example
                 ("batteryNameInputField", Add<InputField>(t, "BatteryName")),
                 ("batteryDescriptionInputField", Add<InputField>(t, "Description")),
                 ("batteryStageScrollArea", content),
-                ("infoPanelControl", Add<InfoPanelControl>(t, "StageInfo")),
+                ("infoPanelControl", InfoPanel(t)),
                 ("addSpecialPanelControl", BuildAddStagePanel(t)),
                 ("moveUpButton", Button(t, "Move Up")),
                 ("removeButton", Button(t, "Remove")),
@@ -47,6 +47,13 @@ namespace Example
                 ("runButton", Button(t, "Run")),
                 ("cancelButton", Button(t, "Cancel")),
                 ("taskTextButton", stageButton));
+        }
+
+        private static InfoPanelControl InfoPanel(Transform editor)
+        {
+            InfoPanelControl info = Add<InfoPanelControl>(editor, "StageInfo");
+            Wire(info, ("infoText", Add<Text>(info.transform, "Info")));
+            return info;
         }
 
         /// <summary>The control lives on the editor (awake from the start); its pop-up starts hidden.</summary>

@@ -288,7 +288,7 @@ public class BatteryCustomizationUI : ModePanel
         BatteryInfo batteryInfo;
         if (batteryName != "" && (batteryInfo = Serialization.BatterySerialization.GetBattery(batteryName)) != null)
         {
-            FillBatteryStages(batteryInfo.batteryStages);
+            FillBatteryStages(batteryInfo.Clone(batteryInfo.Name).batteryStages);
             batteryNameInputField.text = batteryInfo.Name;
             batteryDescriptionInputField.text = batteryInfo.Description;
         }

@@ -1,12 +1,17 @@
+using System.ComponentModel;
 using System.Linq;
 using BGC.UI.Panels;
 using Serialization;
 using Stimuli;
+using Stimuli.DichoticSentences;
+using Stimuli.PreBuiltNoise;
+using Stimuli.SpatialRelease;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Lists the saved batteries and shared assessments to run or edit.
+/// Lists the saved batteries and shared assessments to run or edit, and the speech and noise modules, offering to
+/// download the missing ones.
 /// </summary>
 public class ManagePanelUI : ModePanel
 {
@@ -33,11 +38,48 @@ public class ManagePanelUI : ModePanel
     [SerializeField]
     private Button newAssessmentButton;
 
+    [Header("Modules")]
+    [SerializeField]
+    private Text modulesText;
+    [SerializeField]
+    private Button downloadCRMButton;
+    [SerializeField]
+    private Button downloadDSIButton;
+    [SerializeField]
+    private Button downloadTENButton;
+
     [SerializeField]
     private Button backButton;
 
+    /// <summary>Per module, what its download is doing (null when none ran).</summary>
+    private string crmState, dsiState, tenState;
+
     private void Awake()
     {
+        SpatialReleaseLibrary.Initialize();
+        DichoticSentencesLibrary.Initialize();
+        PreBuiltNoiseLibrary.Initialize();
+        downloadCRMButton.onClick.AddListener(DownloadCRM);
+        downloadDSIButton.onClick.AddListener(() =>
+        {
+            dsiState = "downloading";
+            DichoticSentencesLibrary.DownloadDichoticSentences((_, e) =>
+            {
+                dsiState = Finished(e, DichoticSentencesLibrary.LoadDownloadedSentencesAsync);
+                ShowModules();
+            });
+            ShowModules();
+        });
+        downloadTENButton.onClick.AddListener(() =>
+        {
+            tenState = "downloading";
+            PreBuiltNoiseLibrary.DownloadTEN((_, e) =>
+            {
+                tenState = Finished(e, () => { }, PreBuiltNoiseLibrary.DeleteFailedStub);
+                ShowModules();
+            });
+            ShowModules();
+        });
         runBatteryButton.onClick.AddListener(() => menuManager.RunBattery(BatterySerialization.GetBattery(Selected(batteryDropdown))));
         editBatteryButton.onClick.AddListener(() => menuManager.PushBatteryToEditor(Selected(batteryDropdown)));
         newBatteryButton.onClick.AddListener(() => menuManager.PushBatteryToEditor(""));
@@ -57,6 +99,7 @@ public class ManagePanelUI : ModePanel
 
         Fill(assessmentDropdown, AssessmentSerialization.GetSharedAssessmentNames().ToList());
         editAssessmentButton.interactable = assessmentDropdown.options.Count > 0;
+        ShowModules();
     }
 
     public override void FocusLost()
@@ -70,6 +113,53 @@ public class ManagePanelUI : ModePanel
     }
 
     private static string Selected(Dropdown dropdown) => dropdown.options[dropdown.value].text;
+
+    private void ShowModules()
+    {
+        bool crm = SpatialReleaseLibrary.GetCRMAvailable();
+        bool dsi = DichoticSentencesLibrary.GetDichoticSentencesAvailable();
+        bool ten = PreBuiltNoiseLibrary.GetTENAvailable();
+        modulesText.text = $"CRM Corpus: {State(crm, crmState)}\nDichotic Sentences: {State(dsi, dsiState)}\nTEN Noise: {State(ten, tenState)}";
+        downloadCRMButton.interactable = !crm && !Downloading(crmState);
+        downloadDSIButton.interactable = !dsi && !Downloading(dsiState);
+        downloadTENButton.interactable = !ten && !Downloading(tenState);
+    }
+
+    private static string State(bool present, string download) => present ? "present" : download ?? "absent";
+
+    private static bool Downloading(string state) => state?.StartsWith("downloading") == true;
+
+    /// <summary>The talkers missing are downloaded at once; the state counts those done.</summary>
+    private void DownloadCRM()
+    {
+        Talker[] missing = Enumerable.Range(0, (int)Talker.MAX).Select(x => (Talker)x).Where(x => !SpatialReleaseLibrary.GetCRMTalkerAvailable(x)).ToArray();
+        int done = 0;
+        bool failed = false;
+        crmState = $"downloading (0 of {missing.Length} talkers)";
+        foreach (Talker talker in missing)
+        {
+            SpatialReleaseLibrary.DownloadCRMTalker(talker, (_, e) =>
+            {
+                failed |= Finished(e, () => SpatialReleaseLibrary.LoadDownloadedTalkerAsync(talker)) != null;
+                crmState = ++done < missing.Length ? $"downloading ({done} of {missing.Length} talkers)" : failed ? "download failed" : null;
+                ShowModules();
+            });
+        }
+        ShowModules();
+    }
+
+    /// <summary>Runs loaded after a good download, else failed; null or "download failed".</summary>
+    private static string Finished(AsyncCompletedEventArgs e, System.Action loaded, System.Action failed = null)
+    {
+        if (e.Error == null && !e.Cancelled)
+        {
+            loaded();
+            return null;
+        }
+        Debug.Log("Module download failed: " + e.Error?.Message);
+        failed?.Invoke();
+        return "download failed";
+    }
 
     private void NewAssessmentPressed()
     {

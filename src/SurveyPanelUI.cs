@@ -1,14 +1,62 @@
-using System;
+using System.Linq;
 using BGC.UI.Panels;
+using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Battery stage that asks one question on a rating scale between two labelled ends.
 /// </summary>
 public class SurveyPanelUI : ModePanel
 {
+    [SerializeField]
+    private MenuManager menuManager;
+    [SerializeField]
+    private Text titleText;
+    [SerializeField]
+    private Text questionText;
+    [SerializeField]
+    private Text lowerBoundText;
+    [SerializeField]
+    private Text upperBoundText;
+    /// <summary>The points of the scale from the lower end to the upper; at most one is chosen.</summary>
+    [SerializeField]
+    private Toggle[] scaleToggles;
+    [SerializeField]
+    private Button submitButton;
+
+    private void Awake()
+    {
+        foreach (Toggle toggle in scaleToggles)
+        {
+            toggle.onValueChanged.AddListener(on => ScaleChanged(toggle, on));
+        }
+        submitButton.onClick.AddListener(() => menuManager.PopWindowState());
+    }
+
     public void StartSurvey(string title, string question, string lowerBound, string upperBound)
     {
-        throw new NotImplementedException("waits for: battery run");
+        titleText.text = title;
+        questionText.text = question;
+        lowerBoundText.text = lowerBound;
+        upperBoundText.text = upperBound;
+
+        foreach (Toggle toggle in scaleToggles)
+        {
+            toggle.isOn = false;
+        }
+        submitButton.interactable = false;
+    }
+
+    private void ScaleChanged(Toggle changed, bool on)
+    {
+        if (on)
+        {
+            foreach (Toggle toggle in scaleToggles.Where(x => x != changed))
+            {
+                toggle.isOn = false;
+            }
+        }
+        submitButton.interactable = scaleToggles.Any(x => x.isOn);
     }
 
     public override void FocusAcquired()

@@ -1,13 +1,16 @@
-using System;
 using UnityEngine;
+using UnityEngine.UI;
+using static Theme.Tabs;
 
 /// <summary>
-/// Highlights a stage button of the battery editor while its stage is selected.
+/// Highlights a stage button of the battery editor while its stage is selected, in the tab colours.
 /// </summary>
 public class TaskViewButtonControl : MonoBehaviour
 {
     public void SetButtonState(bool selected)
     {
-        throw new NotImplementedException("waits for: battery editor");
+        TabButtonState state = selected ? TabButtonState.Selected : TabButtonState.Enabled;
+        GetComponent<Image>().color = GetButtonColor(state);
+        GetComponentInChildren<Text>().color = GetButtonTextColor(state);
     }
 }

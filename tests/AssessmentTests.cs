@@ -35,7 +35,7 @@ public class AssessmentTests
         Assert.Equal(250.0, task.InterStimulusInterval);
         Assert.Equal(TaskType._4I2A, assessment.TaskType);
         Assert.True(assessment.TestingFeatures.GetDisplayFeedback());
-        Assert.Null(assessment.Algorithm);
+        Assert.IsType<Stimuli.Algorithms.SimpleStaircaseAlgorithm>(assessment.Algorithm);
 
         MultiBurstStim stimulus = (MultiBurstStim)assessment.StimulusCollection.Stimuli[0];
         Assert.Equal("MultiBurst", stimulus.ItemTitle);

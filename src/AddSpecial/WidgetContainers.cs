@@ -1,7 +1,8 @@
 /*
- * Editor widget containers of the battery editor's add/edit panel. Each holds the value it edits
- * as plain state and lazily builds one cached widget for it, which GetSettingWidget returns on
- * every call so that callers can re-parent and reorder it.
+ * Editor widget containers of the battery editor's add/edit panel. Each builds its one widget when it is made
+ * (parked in WidgetPool until an editor puts it in its frame) and keeps its value in the widget's control.
+ * A labelled control is named for its label (e.g. "StageName"); rows that editors add many times are numbered
+ * ("Row7", holding "Label", "Key" and its button), and show that name.
  */
 using System;
 using System.Collections.Generic;
@@ -13,41 +14,58 @@ namespace AddSpecial
 {
     public abstract class WidgetContainer
     {
-        public GameObject GetSettingWidget()
+        private static int serial;
+
+        protected GameObject widget;
+
+        public GameObject GetSettingWidget() => widget;
+
+        public void Obliterate()
         {
-            throw new NotImplementedException("waits for: battery editor");
+            widget.transform.SetParent(WidgetPool.pool, false);
+            UnityEngine.Object.Destroy(widget);
         }
 
-        /// <summary>
-        /// Buttons exist from construction on, so callers can add listeners before any widget is built.
-        /// </summary>
-        protected static Button CreateButton(string buttonText)
+        protected static string Numbered(string name) => name + ++serial;
+    }
+
+    public abstract class FieldWidgetContainer : WidgetContainer
+    {
+        protected readonly InputField input;
+
+        protected FieldWidgetContainer(string label, string text)
         {
-            return new GameObject(buttonText).AddComponent<Button>();
+            input = WidgetFactory.CreateControl<InputField>(label);
+            input.text = text;
+            widget = input.gameObject;
         }
     }
 
-    public class StringWidgetContainer : WidgetContainer
+    public class StringWidgetContainer : FieldWidgetContainer
     {
-        private readonly string label;
-        public string Text { get; set; }
-
-        public StringWidgetContainer(string label, string text)
+        public string Text
         {
-            this.label = label;
-            Text = text;
+            get => input.text;
+            set => input.text = value;
+        }
+
+        public StringWidgetContainer(string label, string text) : base(label, text)
+        {
         }
     }
 
-    public class IntWidgetContainer : WidgetContainer
+    /// <summary>Text that is no number reads as 0, and is shown so when the edit ends.</summary>
+    public class IntWidgetContainer : FieldWidgetContainer
     {
-        private readonly string label;
-        public int Value { get; set; }
-
-        public IntWidgetContainer(string label, int value)
+        public int Value
         {
-            this.label = label;
-            Value = value;
+            get => int.TryParse(input.text, out int value) ? value : 0;
+            set => input.text = value.ToString();
+        }
+
+        public IntWidgetContainer(string label, int value) : base(label, value.ToString())
+        {
+            input.onEndEdit.AddListener(_ => Value = Value);
         }
     }
 
@@ -56,31 +74,39 @@ namespace AddSpecial
     /// </summary>
     public class LTWidgetContainer : WidgetContainer
     {
-        private readonly string label;
-        public bool Toggled { get; set; }
+        private readonly Toggle toggle;
+
+        public bool Toggled
+        {
+            get => toggle.isOn;
+            set => toggle.isOn = value;
+        }
 
         public LTWidgetContainer(string label, bool toggled)
         {
-            this.label = label;
-            Toggled = toggled;
+            toggle = WidgetFactory.CreateControl<Toggle>(label);
+            toggle.isOn = toggled;
+            widget = toggle.gameObject;
         }
     }
 
     public class DropdownContainer : WidgetContainer
     {
-        private readonly string label;
-        private readonly Action<int> onChange;
-        private List<string> options;
+        private readonly Dropdown dropdown;
 
-        public int CurrentIndex { get; private set; }
-        public string CurrentText => options[CurrentIndex];
+        public int CurrentIndex => dropdown.value;
+        public string CurrentText => dropdown.options[dropdown.value].text;
 
         public DropdownContainer(string label, IEnumerable<string> options, Action<int> onChange = null, string initialSelection = "")
         {
-            this.label = label;
-            this.onChange = onChange;
-            this.options = options.ToList();
+            dropdown = WidgetFactory.CreateControl<Dropdown>(label);
+            widget = dropdown.gameObject;
+            UpdateSelections(options);
             SetSelection(initialSelection, false);
+            if (onChange != null)
+            {
+                dropdown.onValueChanged.AddListener(x => onChange(x));
+            }
         }
 
         /// <summary>
@@ -88,8 +114,8 @@ namespace AddSpecial
         /// </summary>
         public void UpdateSelections(IEnumerable<string> options)
         {
-            this.options = options.ToList();
-            CurrentIndex = 0;
+            dropdown.ClearOptions();
+            dropdown.AddOptions(options.ToList());
         }
 
         /// <summary>
@@ -97,74 +123,69 @@ namespace AddSpecial
         /// </summary>
         public void SetSelection(string text, bool notify)
         {
-            CurrentIndex = Math.Max(options.IndexOf(text), 0);
+            int index = Math.Max(dropdown.options.FindIndex(x => x.text == text), 0);
             if (notify)
             {
-                onChange?.Invoke(CurrentIndex);
+                dropdown.value = index;
+            }
+            else
+            {
+                dropdown.SetValueWithoutNotify(index);
             }
         }
     }
 
-    public class ScriptInputWidgetContainer : WidgetContainer
+    public class ScriptInputWidgetContainer : StringWidgetContainer
     {
-        private readonly float height;
-        public string Text { get; set; }
-
-        public ScriptInputWidgetContainer(string script, float height)
+        public ScriptInputWidgetContainer(string script, float height) : base("Script", script)
         {
-            Text = script;
-            this.height = height;
         }
     }
 
     public class SpacerWidgetContainer : WidgetContainer
     {
-    }
-
-    public class HeaderWidgetContainer : WidgetContainer
-    {
-        private readonly string header;
-
-        public HeaderWidgetContainer(string header)
+        public SpacerWidgetContainer()
         {
-            this.header = header;
+            widget = WidgetFactory.CreateWidget("Spacer");
         }
     }
 
-    public class HeaderButtonWidgetContainer : WidgetContainer
+    /// <summary>A header text on the widget's root, and the buttons beside it.</summary>
+    public class HeaderWidgetContainer : WidgetContainer
     {
-        private readonly string header;
+        public HeaderWidgetContainer(string header)
+        {
+            widget = WidgetFactory.CreateWidget(WidgetFactory.ToName(header));
+            widget.AddComponent<Text>().text = header;
+        }
+    }
+
+    public class HeaderButtonWidgetContainer : HeaderWidgetContainer
+    {
         private readonly Button button;
 
-        public HeaderButtonWidgetContainer(string header, string buttonText)
+        public HeaderButtonWidgetContainer(string header, string buttonText) : base(header)
         {
-            this.header = header;
-            button = CreateButton(buttonText);
+            button = WidgetFactory.AddButton(widget, buttonText);
         }
 
         public Button GetButton() => button;
     }
 
-    public class HeaderButtonButtonWidgetContainer : WidgetContainer
+    public class HeaderButtonButtonWidgetContainer : HeaderWidgetContainer
     {
-        private readonly string header;
         private readonly Button button1;
         private readonly Button button2;
-        private readonly WidgetFactory.ButtonFormattingOptions format1;
-        private readonly WidgetFactory.ButtonFormattingOptions format2;
 
         public HeaderButtonButtonWidgetContainer(
             string header,
             string button1Text,
             string button2Text,
             WidgetFactory.ButtonFormattingOptions format1 = 0,
-            WidgetFactory.ButtonFormattingOptions format2 = 0)
+            WidgetFactory.ButtonFormattingOptions format2 = 0) : base(header)
         {
-            this.header = header;
-            button1 = CreateButton(button1Text);
-            button2 = CreateButton(button2Text);
-            this.format1 = format1;
-            this.format2 = format2;
+            button1 = WidgetFactory.AddButton(widget, button1Text, format1);
+            button2 = WidgetFactory.AddButton(widget, button2Text, format2);
         }
 
         public Button GetButton1() => button1;
@@ -176,26 +197,51 @@ namespace AddSpecial
     /// </summary>
     public class LKBWidgetContainer : WidgetContainer
     {
+        private readonly Text header;
+        private readonly InputField label;
+        private readonly InputField key;
         private readonly Button button;
+        private Type keyType;
 
-        public string Label { get; set; }
-        public string Key { get; set; }
-        public Type KeyType { get; set; }
+        public string Label
+        {
+            get => label.text;
+            set => label.text = value;
+        }
+
+        public string Key
+        {
+            get => key.text;
+            set => key.text = value;
+        }
+
+        /// <summary>Shown beside the row's name, e.g. "Row7 (List<PlotPoint>)".</summary>
+        public Type KeyType
+        {
+            get => keyType;
+            set
+            {
+                keyType = value;
+                header.text = $"{widget.name} ({TypeName(value)})";
+            }
+        }
 
         public LKBWidgetContainer(string label, string key, string buttonText, Type keyType = null)
         {
+            widget = WidgetFactory.CreateWidget(Numbered("Row"));
+            header = widget.AddComponent<Text>();
+            this.label = WidgetFactory.AddChild<InputField>(widget, "Label");
+            this.key = WidgetFactory.AddChild<InputField>(widget, "Key");
             Label = label;
             Key = key;
             KeyType = keyType ?? typeof(string);
-            button = CreateButton(buttonText);
+            button = WidgetFactory.AddButton(widget, buttonText);
         }
 
         public Button GetButton() => button;
 
-        public void Obliterate()
-        {
-            throw new NotImplementedException("waits for: battery editor");
-        }
+        private static string TypeName(Type type) => !type.IsGenericType ? type.Name :
+            $"{type.Name.Split('`')[0]}<{string.Join(", ", type.GetGenericArguments().Select(TypeName))}>";
     }
 
     /// <summary>
@@ -203,66 +249,50 @@ namespace AddSpecial
     /// </summary>
     public class LLLWidgetContainer : WidgetContainer
     {
-        private readonly string label1;
-        private readonly string label2;
-        private readonly string label3;
-
         public LLLWidgetContainer(string label1, string label2, string label3)
         {
-            this.label1 = label1;
-            this.label2 = label2;
-            this.label3 = label3;
+            widget = WidgetFactory.CreateWidget("Columns");
+            foreach (string label in new[] { label1, label2, label3 })
+            {
+                WidgetFactory.AddText(widget, "Column", label);
+            }
         }
     }
 
     public class InputWidgetHeaderContainer : WidgetContainer
     {
-        private readonly string label;
         private readonly Button button;
 
         public InputWidgetHeaderContainer(string label, string buttonText)
         {
-            this.label = label;
-            button = CreateButton(buttonText);
+            widget = WidgetFactory.CreateWidget(Numbered(WidgetFactory.ToName(label)));
+            widget.AddComponent<Text>().text = widget.name;
+            button = WidgetFactory.AddButton(widget, buttonText);
         }
 
         public Button GetButton() => button;
-
-        public void Obliterate()
-        {
-            throw new NotImplementedException("waits for: battery editor");
-        }
     }
 
     /// <summary>
-    /// A multi-line text field.
+    /// A multi-line text field, numbered ("Text8").
     /// </summary>
-    public class InputWidgetContainer : WidgetContainer
+    public class InputWidgetContainer : StringWidgetContainer
     {
-        private readonly float height;
-        public string Text { get; set; }
-
-        public InputWidgetContainer(string text, float height)
+        public InputWidgetContainer(string text, float height) : base(Numbered("Text"), text)
         {
-            Text = text;
-            this.height = height;
-        }
-
-        public void Obliterate()
-        {
-            throw new NotImplementedException("waits for: battery editor");
         }
     }
 
-    public class KeyWidgetContainer : WidgetContainer
+    public class KeyWidgetContainer : FieldWidgetContainer
     {
-        private readonly string label;
-        public string Key { get; set; }
-
-        public KeyWidgetContainer(string label, string key)
+        public string Key
         {
-            this.label = label;
-            Key = key;
+            get => input.text;
+            set => input.text = value;
+        }
+
+        public KeyWidgetContainer(string label, string key) : base(label, key)
+        {
         }
     }
 }

@@ -41,6 +41,12 @@ namespace BGC.Users
             File.WriteAllText(DataFile, data.ToString(true));
         }
 
+        /// <summary>A number kept with the current user's data (defaultValue if it holds none).</summary>
+        public static int GetInt(string key, int defaultValue = 0) => data[key].IsNull ? defaultValue : data[key];
+
+        /// <summary>Sets a number of the current user's data; Save persists it.</summary>
+        public static void SetInt(string key, int value) => data[key] = value;
+
         /// <summary>Per user name, an object holding the values of the given keys.</summary>
         public static JsonObject GetMigrationData(params string[] keys) =>
             throw new NotImplementedException("waits for: uploads");
@@ -49,23 +55,45 @@ namespace BGC.Users
 
 namespace BGC.Reports
 {
-    /// <summary>The report of one battery run, kept as one JSON file in its user's report folder.</summary>
+    /// <summary>
+    /// The report of one battery run: what its report stages showed, kept as one JSON file in its user's report
+    /// folder, named by the battery and the start of the run.
+    /// </summary>
     public class ReportElement
     {
         public static string ReportDirectory(string userName) => Users.PlayerData.UserDirectory(userName, "Reports");
 
         private readonly string userName;
-        private readonly string batteryName;
-        private readonly DateTime start;
+        private readonly JsonObject data = new JsonObject();
+        private readonly JsonArray reports = new JsonArray();
+        private readonly string fileName;
+        private bool changed;
 
         public ReportElement(string userName, string batteryName, DateTime start)
         {
             this.userName = userName;
-            this.batteryName = batteryName;
-            this.start = start;
+            data["Battery"] = batteryName;
+            data["User"] = userName;
+            data["Start"] = start.ToString("s");
+            data["Reports"] = reports;
+            fileName = FilePath.SanitizeForFilename($"{batteryName} {start:yyyy-MM-dd HH-mm-ss}", '_', "Report") + ".json";
         }
 
-        /// <summary>Writes the report if it changed since the last write.</summary>
-        public void SaveIfNecessary() => throw new NotImplementedException("waits for: battery run");
+        /// <summary>Adds what one report stage showed: its header and each label's value.</summary>
+        public void AddReport(string header, JsonObject values)
+        {
+            reports.Add(new JsonObject { ["Header"] = header, ["Values"] = values });
+            changed = true;
+        }
+
+        /// <summary>Writes the report if it changed since the last write; a run that reported nothing leaves no file.</summary>
+        public void SaveIfNecessary()
+        {
+            if (changed)
+            {
+                File.WriteAllText(Path.Combine(ReportDirectory(userName), fileName), data.ToString(true));
+                changed = false;
+            }
+        }
     }
 }

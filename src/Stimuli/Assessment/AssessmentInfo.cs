@@ -15,6 +15,7 @@ namespace Stimuli
     {
         public string Name { get; set; }
 
+        [PropertyGroupTitle("Task")]
         [AppendSelection(typeof(FourInterval), typeof(FourIntervalChoice), typeof(ThreeInterval), typeof(CRMGrid), typeof(DSITask))]
         public ITaskConfiguration TaskConfiguration { get; set; }
 
@@ -22,7 +23,7 @@ namespace Stimuli
         public StimulusCollection StimulusCollection { get; set; } = new StimulusCollection();
 
         /// <summary>The algorithms are offered here once they exist; until then it stays null.</summary>
-        [AppendSelection]
+        [AppendSelection(typeof(SimpleStaircaseAlgorithm), typeof(StagedStaircaseAlgorithm), typeof(AdaptiveScanAlgorithm), typeof(ConstantStimulusAlgorithm))]
         public IAlgorithm Algorithm { get; set; }
 
         [AppendSelection(typeof(TestingFeatures))]
@@ -194,45 +195,6 @@ namespace Stimuli
             }
         }
     }
-
-    /// <summary>Builds the editor widgets of property groups from their display attributes.</summary>
-    public static class StimulusView
-    {
-        private static Func<PropertyGroupContainer> propertyGroupFactory;
-        private static Func<PropertyGroupContainer> nestedPropertyGroupFactory;
-        private static Func<PropertyGroupContainer> flatPropertyGroupFactory;
-        private static Func<PropertyListItemContainer> propertyListItemFactory;
-
-        public static void InitializeStimulusView(
-            Func<PropertyGroupContainer> propertyGroupFactory,
-            Func<PropertyGroupContainer> nestedPropertyGroupFactory,
-            Func<PropertyGroupContainer> flatPropertyGroupFactory,
-            Func<PropertyListItemContainer> propertyListItemFactory)
-        {
-            StimulusView.propertyGroupFactory = propertyGroupFactory;
-            StimulusView.nestedPropertyGroupFactory = nestedPropertyGroupFactory;
-            StimulusView.flatPropertyGroupFactory = flatPropertyGroupFactory;
-            StimulusView.propertyListItemFactory = propertyListItemFactory;
-        }
-
-        public static void VisualizeTask(AssessmentInfo assessment, Transform container) =>
-            throw new NotImplementedException("waits for: assessment editor");
-
-        public static void VisualizeStimulus(StimulusCollection stimulusCollection, int index, Transform container) =>
-            throw new NotImplementedException("waits for: assessment editor");
-
-        public static void VisualizeTransforms(StimulusCollection stimulusCollection, Transform container) =>
-            throw new NotImplementedException("waits for: assessment editor");
-
-        public static void VisualizeAlgorithm(IAlgorithm algorithm, Transform container) =>
-            throw new NotImplementedException("waits for: assessment editor");
-    }
-
-    /// <summary>Editor prefab part holding one property group.</summary>
-    public class PropertyGroupContainer : MonoBehaviour { }
-
-    /// <summary>Editor prefab part holding one item of a property list.</summary>
-    public class PropertyListItemContainer : MonoBehaviour { }
 }
 
 namespace Stimuli.Elements { }

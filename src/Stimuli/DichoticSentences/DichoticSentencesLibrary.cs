@@ -14,7 +14,7 @@ using UnityEngine;
 namespace Stimuli.DichoticSentences {
     public static class DichoticSentencesLibrary {
         
-        private const string BASE_ADDRESS = "https://downloads.example/PART/Modules";
+        private static string BASE_ADDRESS => Environment.GetEnvironmentVariable("DSI_MODULE_ADDRESS") ?? "https://downloads.example/PART/Modules";
 
         private const int MONO_SILENT_SAMPLES = 1024;
         private const float WINDOW_DURATION = 0.02f;

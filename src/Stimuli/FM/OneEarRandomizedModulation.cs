@@ -53,7 +53,7 @@ namespace Stimuli.FM {
 
 
         private AudioChannel GetRandomValue() {
-            return (AudioChannel)Randomizer.Next(0, (int) AudioChannel.MAX);
+            return (AudioChannel)Randomizer.Next(0, (int) AudioChannel.Both);
         }
 
         public override void InitiatePhase(GenerationPhase phase) {

@@ -196,9 +196,12 @@ namespace Stimuli
             return group;
         }
 
+        /// <summary>A type whose constructor takes its parent (a controlled setting's parameter template) is given it.</summary>
         private static IPropertyGroup Create(Type type, IPropertyGroup parent)
         {
-            IPropertyGroup group = (IPropertyGroup)Activator.CreateInstance(type);
+            ConstructorInfo withParent = type.GetConstructors().FirstOrDefault(x =>
+                x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsInstanceOfType(parent));
+            IPropertyGroup group = (IPropertyGroup)(withParent?.Invoke(new object[] { parent }) ?? Activator.CreateInstance(type));
             group.SetParent(parent);
             if (group is StimulusPropertyGroup stimulusGroup)
             {

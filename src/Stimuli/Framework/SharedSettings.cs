@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BGC.Audio;
+using BGC.Audio.Synthesis;
+using BGC.Mathematics;
 using Stimuli.Synthesized;
 
 // Settings shared by several stimuli and tasks, modelled on their existing Fixed/Roving/Controlled siblings.
@@ -127,7 +130,14 @@ namespace Stimuli
         double ISofterEarLevel.GetLevel(double louderLevel) => GetValue();
     }
 
-    // Carrier compositions (click and gap stimuli). Only the scheme's own getter is used by the renderers.
+    // Carrier compositions (click and gap stimuli). The renderers use the scheme's own getter, and GetCarrierStream.
+
+    internal static class Carriers
+    {
+        /// <summary>The fundamental and its harmonics up to the count, unit amplitude, sine phase.</summary>
+        public static List<ComplexCarrierTone> Harmonics(double fundamental, int count) =>
+            Enumerable.Range(1, count).Select(n => new ComplexCarrierTone(n * fundamental)).ToList();
+    }
 
     [PropertyChoiceTitle("Fixed Tone")]
     [DoubleFieldDisplay("Value", "Carrier Frequency", 1000, 0, 20000, "Hz")]
@@ -138,9 +148,9 @@ namespace Stimuli
         public IWaveform Waveform { get; set; }
 
         CarrierScheme ICarrierComposition.CarrierScheme => CarrierScheme.Tone;
-        ComplexCarrierTone ICarrierComposition.GetCarrierTone(bool target) => throw new NotImplementedException("waits for: audio synthesis");
-        IEnumerable<ComplexCarrierTone> ICarrierComposition.GetCarrierTones(bool target) => throw new NotImplementedException("waits for: audio synthesis");
-        IBGCStream ICarrierComposition.GetCarrierStream(bool target) => throw new NotImplementedException("waits for: audio synthesis");
+        ComplexCarrierTone ICarrierComposition.GetCarrierTone(bool target) => new ComplexCarrierTone(GetValue(target));
+        IEnumerable<ComplexCarrierTone> ICarrierComposition.GetCarrierTones(bool target) => new[] { new ComplexCarrierTone(GetValue(target)) };
+        IBGCStream ICarrierComposition.GetCarrierStream(bool target) => Waveform.GetStream(new ComplexCarrierTone(GetValue(target)));
         IWaveform ICarrierComposition.GetWaveform() => Waveform;
     }
 
@@ -157,9 +167,9 @@ namespace Stimuli
         public IWaveform Waveform { get; set; }
 
         CarrierScheme ICarrierComposition.CarrierScheme => CarrierScheme.Tone;
-        ComplexCarrierTone ICarrierComposition.GetCarrierTone(bool target) => throw new NotImplementedException("waits for: audio synthesis");
-        IEnumerable<ComplexCarrierTone> ICarrierComposition.GetCarrierTones(bool target) => throw new NotImplementedException("waits for: audio synthesis");
-        IBGCStream ICarrierComposition.GetCarrierStream(bool target) => throw new NotImplementedException("waits for: audio synthesis");
+        ComplexCarrierTone ICarrierComposition.GetCarrierTone(bool target) => new ComplexCarrierTone(DoubleValue);
+        IEnumerable<ComplexCarrierTone> ICarrierComposition.GetCarrierTones(bool target) => new[] { new ComplexCarrierTone(DoubleValue) };
+        IBGCStream ICarrierComposition.GetCarrierStream(bool target) => Waveform.GetStream(new ComplexCarrierTone(DoubleValue));
         IWaveform ICarrierComposition.GetWaveform() => Waveform;
     }
 
@@ -168,9 +178,9 @@ namespace Stimuli
     public class NoiseCarrierComposition : StimulusPropertyGroup, ICarrierComposition
     {
         CarrierScheme ICarrierComposition.CarrierScheme => CarrierScheme.Stream;
-        ComplexCarrierTone ICarrierComposition.GetCarrierTone(bool target) => throw new NotImplementedException("waits for: audio synthesis");
-        IEnumerable<ComplexCarrierTone> ICarrierComposition.GetCarrierTones(bool target) => throw new NotImplementedException("waits for: audio synthesis");
-        IBGCStream ICarrierComposition.GetCarrierStream(bool target) => throw new NotImplementedException("waits for: audio synthesis");
+        ComplexCarrierTone ICarrierComposition.GetCarrierTone(bool target) => throw new NotSupportedException("A noise carrier has no tones.");
+        IEnumerable<ComplexCarrierTone> ICarrierComposition.GetCarrierTones(bool target) => throw new NotSupportedException("A noise carrier has no tones.");
+        IBGCStream ICarrierComposition.GetCarrierStream(bool target) => new ContinuousWhiteNoiseStream();
         IWaveform ICarrierComposition.GetWaveform() => null;
     }
 
@@ -187,9 +197,9 @@ namespace Stimuli
         public IWaveform Waveform { get; set; }
 
         CarrierScheme ICarrierComposition.CarrierScheme => CarrierScheme.ToneCollection;
-        ComplexCarrierTone ICarrierComposition.GetCarrierTone(bool target) => throw new NotImplementedException("waits for: audio synthesis");
-        IEnumerable<ComplexCarrierTone> ICarrierComposition.GetCarrierTones(bool target) => throw new NotImplementedException("waits for: audio synthesis");
-        IBGCStream ICarrierComposition.GetCarrierStream(bool target) => throw new NotImplementedException("waits for: audio synthesis");
+        ComplexCarrierTone ICarrierComposition.GetCarrierTone(bool target) => new ComplexCarrierTone(GetValue(target));
+        IEnumerable<ComplexCarrierTone> ICarrierComposition.GetCarrierTones(bool target) => Carriers.Harmonics(GetValue(target), HarmonicCount);
+        IBGCStream ICarrierComposition.GetCarrierStream(bool target) => Waveform.GetStream(Carriers.Harmonics(GetValue(target), HarmonicCount));
         IWaveform ICarrierComposition.GetWaveform() => Waveform;
     }
 
@@ -210,9 +220,9 @@ namespace Stimuli
         public IWaveform Waveform { get; set; }
 
         CarrierScheme ICarrierComposition.CarrierScheme => CarrierScheme.ToneCollection;
-        ComplexCarrierTone ICarrierComposition.GetCarrierTone(bool target) => throw new NotImplementedException("waits for: audio synthesis");
-        IEnumerable<ComplexCarrierTone> ICarrierComposition.GetCarrierTones(bool target) => throw new NotImplementedException("waits for: audio synthesis");
-        IBGCStream ICarrierComposition.GetCarrierStream(bool target) => throw new NotImplementedException("waits for: audio synthesis");
+        ComplexCarrierTone ICarrierComposition.GetCarrierTone(bool target) => new ComplexCarrierTone(DoubleValue);
+        IEnumerable<ComplexCarrierTone> ICarrierComposition.GetCarrierTones(bool target) => Carriers.Harmonics(DoubleValue, HarmonicCount);
+        IBGCStream ICarrierComposition.GetCarrierStream(bool target) => Waveform.GetStream(Carriers.Harmonics(DoubleValue, HarmonicCount));
         IWaveform ICarrierComposition.GetWaveform() => Waveform;
     }
 
@@ -223,7 +233,7 @@ namespace Stimuli
     [DoubleFieldDisplay("StandardValue", "Standard Carrier Frequency", 1000, 0, 20000, "Hz")]
     public class FixedSingleToneCarrierDistribution : SimpleDoubleValueStore, ICarrierDistribution
     {
-        IEnumerable<ComplexCarrierTone> ICarrierDistribution.GetCarrierTones(bool target) => throw new NotImplementedException("waits for: audio synthesis");
+        IEnumerable<ComplexCarrierTone> ICarrierDistribution.GetCarrierTones(bool target) => new[] { new ComplexCarrierTone(GetValue(target)) };
     }
 
     [PropertyChoiceTitle("Roving Tone")]
@@ -235,7 +245,7 @@ namespace Stimuli
     [DoubleFieldDisplay("RovingRadialFactor", "Carrier Frequency Roving Radial Factor", 2, 1, 100000, "")]
     public class RovingSingleToneCarrierDistribution : RandomizingDoubleProperty, ICarrierDistribution
     {
-        IEnumerable<ComplexCarrierTone> ICarrierDistribution.GetCarrierTones(bool target) => throw new NotImplementedException("waits for: audio synthesis");
+        IEnumerable<ComplexCarrierTone> ICarrierDistribution.GetCarrierTones(bool target) => new[] { new ComplexCarrierTone(DoubleValue) };
     }
 
     /// <summary>Tones at the frequencies of a spectral band or range.</summary>
@@ -248,7 +258,12 @@ namespace Stimuli
         [AppendSelection(typeof(IndependentPhaseComponent))]
         public IPhaseComponents PhaseComponents { get; set; }
 
-        IEnumerable<ComplexCarrierTone> ICarrierDistribution.GetCarrierTones(bool target) => throw new NotImplementedException("waits for: audio synthesis");
+        IEnumerable<ComplexCarrierTone> ICarrierDistribution.GetCarrierTones(bool target)
+        {
+            List<double> frequencies = SpectralComposition.GetFrequencies().ToList();
+            return frequencies.Zip(PhaseComponents.GetPhases(frequencies),
+                (frequency, phase) => new ComplexCarrierTone(frequency, Complex64.FromPolarCoordinates(1.0, phase))).ToList();
+        }
     }
 
     /// <summary>Many random-phase tones spread over a frequency range.</summary>
@@ -256,7 +271,7 @@ namespace Stimuli
     [DoubleFieldDisplay("LowerBound", "Frequency Lower Bound", 20, 0, 20000, "Hz")]
     [DoubleFieldDisplay("UpperBound", "Frequency Upper Bound", 20000, 0, 20000, "Hz")]
     [IntFieldDisplay("ComponentCount", "Component Count", 1000, 1, 100000, "components")]
-    public class NoiseCarrierDistribution : StimulusPropertyGroup, ICarrierDistribution
+    public class NoiseCarrierDistribution : RandomizingStimulusPropertyGroup, ICarrierDistribution
     {
         [DisplayInputField("LowerBound")]
         public double LowerBound { get; set; }
@@ -267,7 +282,16 @@ namespace Stimuli
         [DisplayInputField("ComponentCount")]
         public int ComponentCount { get; set; }
 
-        IEnumerable<ComplexCarrierTone> ICarrierDistribution.GetCarrierTones(bool target) => throw new NotImplementedException("waits for: audio synthesis");
+        IEnumerable<ComplexCarrierTone> ICarrierDistribution.GetCarrierTones(bool target)
+        {
+            // Log-spaced components, random phases, summing to about the power of one unit tone.
+            double ratio = ComponentCount > 1 ? Math.Pow(UpperBound / LowerBound, 1.0 / (ComponentCount - 1)) : 1.0;
+            double amplitude = 1.0 / Math.Sqrt(ComponentCount);
+            return Enumerable.Range(0, ComponentCount)
+                .Select(i => new ComplexCarrierTone(LowerBound * Math.Pow(ratio, i),
+                    Complex64.FromPolarCoordinates(amplitude, 2.0 * Math.PI * Randomizer.NextDouble())))
+                .ToList();
+        }
     }
 
     [PropertyChoiceTitle("Fixed Harmonic Complex")]
@@ -279,7 +303,7 @@ namespace Stimuli
         [DisplayInputField("HarmonicCount")]
         public int HarmonicCount { get; set; }
 
-        IEnumerable<ComplexCarrierTone> ICarrierDistribution.GetCarrierTones(bool target) => throw new NotImplementedException("waits for: audio synthesis");
+        IEnumerable<ComplexCarrierTone> ICarrierDistribution.GetCarrierTones(bool target) => Carriers.Harmonics(GetValue(target), HarmonicCount);
     }
 
     [PropertyChoiceTitle("Roving Harmonic Complex")]
@@ -295,6 +319,6 @@ namespace Stimuli
         [DisplayInputField("HarmonicCount")]
         public int HarmonicCount { get; set; }
 
-        IEnumerable<ComplexCarrierTone> ICarrierDistribution.GetCarrierTones(bool target) => throw new NotImplementedException("waits for: audio synthesis");
+        IEnumerable<ComplexCarrierTone> ICarrierDistribution.GetCarrierTones(bool target) => Carriers.Harmonics(DoubleValue, HarmonicCount);
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Threading.Tasks;
 using BGC.Audio.Visualization;
+using UnityEngine;
 
 public partial class StimulusCollectionRenderer
 {
@@ -10,6 +12,18 @@ public partial class StimulusCollectionRenderer
 /// <summary>Surfaces the exceptions that renderers building on worker threads queue up.</summary>
 public static class SoundExceptionMonitor
 {
+    /// <summary>Logs the renderer's queued exceptions once all its sounds are built.</summary>
     public static void QueueSoundForMonitoring(StimulusCollectionRenderer renderer) =>
-        throw new NotImplementedException("waits for: audio synthesis");
+        Task.Run(async () =>
+        {
+            while (!renderer.AllSoundsReady)
+            {
+                await Task.Delay(10);
+            }
+
+            while (renderer.cachedExceptions.TryDequeue(out Exception exception))
+            {
+                Debug.LogException(exception);
+            }
+        });
 }

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BGC.Audio;
+using BGC.Audio.Filters;
+using BGC.Mathematics;
 
 // Stimulus-specific settings that the given files name but do not hold, modelled on their siblings.
 namespace Stimuli.Synthesized
@@ -12,8 +15,15 @@ namespace Stimuli.Synthesized
         [AppendSelection(typeof(FixedDutyCycle), typeof(RovingDutyCycle), typeof(ControlledDutyCycle))]
         public IDutyCycle DutyCycle { get; set; }
 
-        IBGCStream IWaveform.GetStream(IEnumerable<ComplexCarrierTone> components) => throw new NotImplementedException("waits for: audio synthesis");
-        IBGCStream IWaveform.GetStream(ComplexCarrierTone component) => throw new NotImplementedException("waits for: audio synthesis");
+        IBGCStream IWaveform.GetStream(IEnumerable<ComplexCarrierTone> components) => PeriodicWave.Sum(components, Shape());
+        IBGCStream IWaveform.GetStream(ComplexCarrierTone component) => new PeriodicWave(component, Shape());
+
+        /// <summary>High for the duty cycle of each period, low for the rest, without DC.</summary>
+        private Func<double, double> Shape()
+        {
+            double duty = DutyCycle.GetDutyCycle();
+            return x => (x < duty ? 1.0 : -1.0) + 1.0 - 2.0 * duty;
+        }
     }
 
     /// <summary>Each tone rendered as a triangle wave whose rise takes the given duty cycle.</summary>
@@ -23,8 +33,51 @@ namespace Stimuli.Synthesized
         [AppendSelection(typeof(FixedDutyCycle), typeof(RovingDutyCycle), typeof(ControlledDutyCycle))]
         public IDutyCycle DutyCycle { get; set; }
 
-        IBGCStream IWaveform.GetStream(IEnumerable<ComplexCarrierTone> components) => throw new NotImplementedException("waits for: audio synthesis");
-        IBGCStream IWaveform.GetStream(ComplexCarrierTone component) => throw new NotImplementedException("waits for: audio synthesis");
+        IBGCStream IWaveform.GetStream(IEnumerable<ComplexCarrierTone> components) => PeriodicWave.Sum(components, Shape());
+        IBGCStream IWaveform.GetStream(ComplexCarrierTone component) => new PeriodicWave(component, Shape());
+
+        /// <summary>Rises from -1 to 1 over the duty cycle of each period, falls over the rest.</summary>
+        private Func<double, double> Shape()
+        {
+            double duty = DutyCycle.GetDutyCycle();
+            return x => x < duty ? 2.0 * x / duty - 1.0 : 1.0 - 2.0 * (x - duty) / (1.0 - duty);
+        }
+    }
+
+    /// <summary>Endless |A|·shape(f·t + arg A / 2π) for one tone; the shape spans one period over [0, 1).</summary>
+    internal sealed class PeriodicWave : BGCStream
+    {
+        private readonly ComplexCarrierTone tone;
+        private readonly Func<double, double> shape;
+        private long position;
+
+        public PeriodicWave(ComplexCarrierTone tone, Func<double, double> shape)
+        {
+            this.tone = tone;
+            this.shape = shape;
+        }
+
+        /// <summary>The sum of one wave per tone (endless silence for none).</summary>
+        public static IBGCStream Sum(IEnumerable<ComplexCarrierTone> tones, Func<double, double> shape) =>
+            new StreamAdder(tones.Select(x => new PeriodicWave(x, shape)).ToList());
+
+        public override int Channels => 1;
+        public override int ChannelSamples => int.MaxValue;
+
+        public override int Read(float[] data, int offset, int count)
+        {
+            double magnitude = tone.amplitude.Magnitude;
+            double start = tone.amplitude.Phase / (2.0 * Math.PI);
+            for (int i = 0; i < count; i++)
+            {
+                double cycle = tone.frequency * position++ / SamplingRate + start;
+                data[offset + i] = (float)(magnitude * shape(cycle - Math.Floor(cycle)));
+            }
+
+            return count;
+        }
+
+        public override void Reset() => position = 0;
     }
 }
 
@@ -61,18 +114,62 @@ namespace Stimuli.STM
         double ITemporalModulationRate.GetTemporalModulationRate(bool target) => GetValue(target);
     }
 
-    /// <summary>Sidebands of a spectrally rippled carrier tone, for dB (exponential) and linear depths.</summary>
+    /// <summary>Sidebands of a carrier tone whose amplitude is modulated at a rate, for dB (exponential) and linear depths.</summary>
     public static class ModulationExtensions
     {
+        private const int MaxOrder = 64;
+
+        /// <summary>
+        /// Envelope exp(a·cos θ), θ = 2π·rate·t + phase, a = depth·ln10/40 (dB peak to trough, as the ripple clips
+        /// take it): sideband n has weight I|n|(a) (cached by order) and phase n·phase. Orders stop once their weight
+        /// falls below 1e-4 of the carrier's.
+        /// </summary>
         public static IEnumerable<ComplexCarrierTone> ExpCarrierToneSideBands(this IExponentialModulator modulator,
             double modulationDepth, ComplexCarrierTone carrierTone, Dictionary<int, double> sideBandCache,
-            double modulationRate, double spectralPhase) =>
-            throw new NotImplementedException("waits for: audio synthesis");
+            double modulationRate, double spectralPhase)
+        {
+            double argument = modulationDepth * Math.Log(10.0) / 40.0;
+            double Weight(int order)
+            {
+                if (!sideBandCache.TryGetValue(order, out double weight))
+                {
+                    sideBandCache[order] = weight = modulator.BesselCache.GetBesselI(order, argument);
+                }
 
+                return weight;
+            }
+
+            List<ComplexCarrierTone> tones = new List<ComplexCarrierTone>();
+            AddSideBand(tones, carrierTone, 0, Weight(0), 0.0);
+            for (int n = 1; n <= MaxOrder && Weight(n) > 1e-4 * Weight(0); n++)
+            {
+                AddSideBand(tones, carrierTone, -n * modulationRate, Weight(n), -n * spectralPhase);
+                AddSideBand(tones, carrierTone, n * modulationRate, Weight(n), n * spectralPhase);
+            }
+
+            return tones;
+        }
+
+        /// <summary>Envelope 1 + depth·cos θ: the carrier and two sidebands of depth/2.</summary>
         public static IEnumerable<ComplexCarrierTone> LinCarrierToneSideBands(this IModulationEnvelope modulator,
             double modulationDepth, ComplexCarrierTone carrierTone, Dictionary<int, double> sideBandCache,
-            double modulationRate, double spectralPhase) =>
-            throw new NotImplementedException("waits for: audio synthesis");
+            double modulationRate, double spectralPhase)
+        {
+            List<ComplexCarrierTone> tones = new List<ComplexCarrierTone>();
+            AddSideBand(tones, carrierTone, -modulationRate, 0.5 * modulationDepth, -spectralPhase);
+            AddSideBand(tones, carrierTone, 0.0, 1.0, 0.0);
+            AddSideBand(tones, carrierTone, modulationRate, 0.5 * modulationDepth, spectralPhase);
+            return tones;
+        }
+
+        private static void AddSideBand(List<ComplexCarrierTone> tones, ComplexCarrierTone carrierTone, double offset, double weight, double phase)
+        {
+            if (carrierTone.frequency + offset > 0.0)
+            {
+                tones.Add(new ComplexCarrierTone(carrierTone.frequency + offset,
+                    carrierTone.amplitude * Complex64.FromPolarCoordinates(weight, phase)));
+            }
+        }
     }
 }
 

@@ -39,31 +39,6 @@ namespace Stimuli
         T ISimpleValueBehavior<T>.GetValue() => Value;
     }
 
-    // Controlled settings: the step fields (BaseValue, Min, Max, ...) declared on the subclasses belong
-    // to the step template the algorithm attaches; the current value comes from that algorithm.
-
-    [PropertyChoiceTitle("Controlled", "", ChoiceRenderingModifier.Controlled)]
-    public abstract class ControlledDoubleProperty : StimulusPropertyGroup, IControlled
-    {
-        [DisplayInputField("StandardValue")]
-        public double StandardValue { get; set; }
-
-        public double GetValue(bool target) =>
-            target ? throw new NotImplementedException("waits for: algorithms") : StandardValue;
-    }
-
-    [PropertyChoiceTitle("Controlled", "", ChoiceRenderingModifier.Controlled)]
-    public abstract class ControlledSimpleDoubleProperty : StimulusPropertyGroup, IControlled
-    {
-        public double GetValue() => throw new NotImplementedException("waits for: algorithms");
-    }
-
-    [PropertyChoiceTitle("Controlled", "", ChoiceRenderingModifier.Controlled)]
-    public abstract class ControlledSimpleIntProperty : StimulusPropertyGroup, IControlled
-    {
-        public int GetValue() => throw new NotImplementedException("waits for: algorithms");
-    }
-
     /// <summary>
     /// A value drawn again at the chosen generation phase: Instance draws on every read, Interval keeps
     /// one value per building thread, Trial and Task keep one stored value. Task always redraws.

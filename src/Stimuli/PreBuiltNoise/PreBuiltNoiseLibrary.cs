@@ -15,7 +15,7 @@ namespace Stimuli.PreBuiltNoise
     /// </summary>
     public static class PreBuiltNoiseLibrary
     {
-        const string FILE_ADDRESS = "http://files.example/PART/Modules/TEN+noise+HDA-200.wav";
+        static string FILE_ADDRESS => Environment.GetEnvironmentVariable("TEN_NOISE_ADDRESS") ?? "http://files.example/PART/Modules/TEN+noise+HDA-200.wav";
         const string MODULE_DIRECTORY = "Modules";
         const string TEN_MODULE_DIRECTORY = "PreBuiltNoise";
         const string TEN_FILE_NAME = "TEN noise HDA-200.wav";

@@ -15,7 +15,7 @@ namespace Stimuli.SpatialRelease
 {
     public static class SpatialReleaseLibrary
     {
-        private const string BASE_ADDRESS = "http://modules.example/PART/Modules";
+        private static string BASE_ADDRESS => Environment.GetEnvironmentVariable("CRM_MODULE_ADDRESS") ?? "http://modules.example/PART/Modules";
 
         private static string moduleDir = "";
         private static bool _initialized = false;

@@ -1,7 +1,7 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using BGC.Audio;
+using BGC.Audio.Filters;
 
 namespace Stimuli.Transforms
 {
@@ -42,7 +42,21 @@ namespace Stimuli.Transforms
 
         public override bool RegulatesLevel => true;
 
-        public override IBGCStream Apply(IBGCStream stream, bool target) =>
-            throw new NotImplementedException("waits for: audio synthesis");
+        /// <summary>Levels are dB SPL through the default calibration; a dichotic level sets each ear on its own.</summary>
+        public override IBGCStream Apply(IBGCStream stream, bool target)
+        {
+            if (!StimulusLevel.IsDichotic())
+            {
+                return new NormalizerFilter(stream, StimulusLevel.GetStimulusLevel(), Calibration.Source.Default);
+            }
+
+            (double leftLevel, double rightLevel) = StimulusLevel.GetStimulusLevels();
+            IBGCStream left = stream.SafeStereoUpChannel().Split(out IBGCStream right);
+            return new StreamMergeFilter(new IBGCStream[]
+            {
+                new NormalizerFilter(left, leftLevel, Calibration.Source.Default),
+                new NormalizerFilter(right, rightLevel, Calibration.Source.Default)
+            });
+        }
     }
 }

@@ -30,4 +30,9 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
     }
+
+    public class RawImage : Graphic
+    {
+        public Texture texture;
+    }
 }

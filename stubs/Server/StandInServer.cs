@@ -1,0 +1,187 @@
+// Stand-in for the app's web server: a small HTTP server on 127.0.0.1 (HttpListener). Under /Modules/ it serves the
+// module files that the app's libraries download, built on first request from placeholder clips it synthesizes: the CRM
+// corpus (Talker0.zip .. Talker7.zip, one clip per callsign, colour and number), the dichotic sentences (DSI.zip with
+// DSI_1.wav .. DSI_6.wav) and the TEN noise file. Each clip is a short chord whose tones tell which clip it is (see
+// WordFrequency and SentenceFrequency). Requests are routed by path prefix, one handler each.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+
+namespace Server
+{
+    public sealed class StandInServer : IDisposable
+    {
+        public const int DefaultPort = 8765;
+        public const int SamplingRate = 44100;
+        public const double ClipDuration = 0.25;
+        public const string TENFileName = "TEN+noise+HDA-200.wav";
+
+        private readonly HttpListener listener = new HttpListener();
+        private readonly Dictionary<string, Lazy<byte[]>> modules = new Dictionary<string, Lazy<byte[]>>();
+        private readonly List<(string prefix, Action<HttpListenerContext> handler)> routes = new List<(string, Action<HttpListenerContext>)>();
+
+        public string Address { get; }
+
+        /// <summary>Port 0 takes a free one.</summary>
+        public StandInServer(int port = DefaultPort)
+        {
+            for (int talker = 0; talker < 8; talker++)
+            {
+                int t = talker;
+                modules[$"Talker{t}.zip"] = new Lazy<byte[]>(() => Zip(
+                    from callsign in Enumerable.Range(0, 8)
+                    from colour in Enumerable.Range(0, 4)
+                    from number in Enumerable.Range(0, 8)
+                    select ($"{callsign:00}{colour:00}{number:00}.wav", Wave(Chord(ClipDuration,
+                        WordFrequency(0, t), WordFrequency(1, callsign), WordFrequency(2, colour), WordFrequency(3, number))))));
+            }
+            modules["DSI.zip"] = new Lazy<byte[]>(() => Zip(Enumerable.Range(1, 6).Select(i => ($"DSI_{i}.wav", Wave(Chord(2 * ClipDuration, SentenceFrequency(i)))))));
+            Random random = new Random(1);
+            modules[TENFileName] = new Lazy<byte[]>(() => Wave(Enumerable.Range(0, 2 * SamplingRate).Select(_ => (float)(0.2 * random.NextDouble() - 0.1)).ToArray()));
+            routes.Add(("/Modules/", ServeModule));
+
+            if (port == 0)
+            {
+                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            Address = $"http://127.0.0.1:{port}";
+            listener.Prefixes.Add(Address + "/");
+            listener.Start();
+            _ = Serve();
+        }
+
+        /// <summary>Word 0 talker, 1 callsign, 2 colour, 3 number; index as in the app's enums (0-based).</summary>
+        public static double WordFrequency(int word, int index) => 250.0 * (1 + 8 * word + index);
+
+        /// <summary>Sentence 1..6 of the dichotic sentences.</summary>
+        public static double SentenceFrequency(int sentence) => 500.0 * sentence;
+
+        /// <summary>The environment variables that point the app's module downloads at a server at this address.</summary>
+        public static (string name, string value)[] Settings(string address) => new[]
+        {
+            ("CRM_MODULE_ADDRESS", address + "/Modules"),
+            ("DSI_MODULE_ADDRESS", address + "/Modules"),
+            ("TEN_NOISE_ADDRESS", $"{address}/Modules/{TENFileName}")
+        };
+
+        public void Dispose() => listener.Close();
+
+        private async Task Serve()
+        {
+            while (true)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = await listener.GetContextAsync().ConfigureAwait(false);
+                }
+                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException)
+                {
+                    return;
+                }
+                _ = Task.Run(() => Handle(context));
+            }
+        }
+
+        private void Handle(HttpListenerContext context)
+        {
+            try
+            {
+                string path = context.Request.Url.AbsolutePath;
+                Action<HttpListenerContext> handler = routes.FirstOrDefault(r => path.StartsWith(r.prefix, StringComparison.Ordinal)).handler;
+                if (handler == null)
+                {
+                    context.Response.StatusCode = 404;
+                }
+                else
+                {
+                    handler(context);
+                }
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine(e);
+                context.Response.StatusCode = 500;
+            }
+            finally
+            {
+                context.Response.Close();
+            }
+        }
+
+        private void ServeModule(HttpListenerContext context)
+        {
+            string name = Uri.UnescapeDataString(context.Request.Url.AbsolutePath.Substring("/Modules/".Length));
+            if (!modules.TryGetValue(name, out Lazy<byte[]> module))
+            {
+                context.Response.StatusCode = 404;
+                return;
+            }
+            byte[] content = module.Value;
+            context.Response.ContentType = "application/octet-stream";
+            context.Response.ContentLength64 = content.Length;
+            context.Response.OutputStream.Write(content, 0, content.Length);
+        }
+
+        private static float[] Chord(double duration, params double[] frequencies)
+        {
+            float[] samples = new float[(int)(duration * SamplingRate)];
+            foreach (double frequency in frequencies)
+            {
+                for (int i = 0; i < samples.Length; i++)
+                {
+                    samples[i] += (float)(0.2 / frequencies.Length * Math.Sin(2 * Math.PI * frequency * i / SamplingRate));
+                }
+            }
+            return samples;
+        }
+
+        /// <summary>Mono 16-bit PCM.</summary>
+        private static byte[] Wave(float[] samples)
+        {
+            using MemoryStream stream = new MemoryStream();
+            using (BinaryWriter writer = new BinaryWriter(stream))
+            {
+                writer.Write("RIFF"u8);
+                writer.Write(36 + 2 * samples.Length);
+                writer.Write("WAVEfmt "u8);
+                writer.Write(16);
+                writer.Write((short)1);
+                writer.Write((short)1);
+                writer.Write(SamplingRate);
+                writer.Write(2 * SamplingRate);
+                writer.Write((short)2);
+                writer.Write((short)16);
+                writer.Write("data"u8);
+                writer.Write(2 * samples.Length);
+                foreach (float sample in samples)
+                {
+                    writer.Write((short)Math.Round(sample * short.MaxValue));
+                }
+            }
+            return stream.ToArray();
+        }
+
+        private static byte[] Zip(IEnumerable<(string name, byte[] content)> files)
+        {
+            using MemoryStream stream = new MemoryStream();
+            using (ZipArchive archive = new ZipArchive(stream, ZipArchiveMode.Create))
+            {
+                foreach ((string name, byte[] content) in files)
+                {
+                    using Stream entry = archive.CreateEntry(name, CompressionLevel.Fastest).Open();
+                    entry.Write(content, 0, content.Length);
+                }
+            }
+            return stream.ToArray();
+        }
+    }
+}

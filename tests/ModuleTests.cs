@@ -1,0 +1,266 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using BGC.Audio;
+using Example;
+using Server;
+using Stimuli;
+using Stimuli.DichoticSentences;
+using Stimuli.PreBuiltNoise;
+using Stimuli.SpatialRelease;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>One server for the class, so that its archives are built once.</summary>
+public sealed class ServerFixture : IDisposable
+{
+    public readonly StandInServer Server = new StandInServer(0);
+
+    public void Dispose() => Server.Dispose();
+}
+
+[Collection("engine")]
+public class ModuleTests : IDisposable, IClassFixture<ServerFixture>
+{
+    private readonly string folder = Path.Combine(Path.GetTempPath(), "module-tests-" + Guid.NewGuid().ToString("N"));
+    private readonly List<string> exceptions = new List<string>();
+    private readonly StandInServer server;
+
+    public ModuleTests(ServerFixture fixture)
+    {
+        server = fixture.Server;
+        PlayerLoop.Reset();
+        PlayerLoop.PersistentDataPath = folder;
+        PlayerLoop.LogReceived += Collect;
+        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", "http://127.0.0.1:9");
+        // The libraries take their folder once per process; each test has its own.
+        foreach (Type library in new[] { typeof(SpatialReleaseLibrary), typeof(DichoticSentencesLibrary), typeof(PreBuiltNoiseLibrary) })
+        {
+            library.GetField("_initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        }
+    }
+
+    public void Dispose()
+    {
+        PlayerLoop.LogReceived -= Collect;
+        foreach ((string name, string _) in StandInServer.Settings(""))
+        {
+            Environment.SetEnvironmentVariable(name, null);
+        }
+        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", null);
+        PlayerLoop.Reset();
+        Directory.Delete(folder, true);
+    }
+
+    private void Collect(LogLevel level, string message)
+    {
+        if (level == LogLevel.Exception)
+        {
+            exceptions.Add(message);
+        }
+    }
+
+    /// <summary>Nothing listens on the discard port.</summary>
+    private void PointAtServer(bool running)
+    {
+        foreach ((string name, string value) in StandInServer.Settings(running ? server.Address : "http://127.0.0.1:9"))
+        {
+            Environment.SetEnvironmentVariable(name, value);
+        }
+    }
+
+    private static void Click(AppScene scene, string label)
+    {
+        Interaction.Click((UnityEngine.Component)SceneConsole.Find<UnityEngine.EventSystems.IPointerClickHandler>(scene, label));
+        scene.RunFrames(1);
+    }
+
+    private static void RunUntil(AppScene scene, Func<bool> condition)
+    {
+        Stopwatch waited = Stopwatch.StartNew();
+        while (!condition() && waited.ElapsedMilliseconds < 30000)
+        {
+            Thread.Sleep(10);
+            scene.RunFrames(1);
+        }
+        Assert.True(condition());
+    }
+
+    [Fact]
+    public void ManageScreenDownloadsTheModulesAndSurvivesAFailedDownload()
+    {
+        PointAtServer(running: false);
+        AppScene scene = AppScene.Build();
+        scene.RunFrames(1);
+        Interaction.Type(SceneConsole.Find<InputField>(scene, "UserName"), "tester");
+        Click(scene, "Continue");
+        Click(scene, "Assessments");
+        Text modules = SceneConsole.Find<Text>(scene, "Modules");
+        Assert.Equal("CRM Corpus: absent\nDichotic Sentences: absent\nTEN Noise: absent", modules.text);
+
+        string[] buttons = { "Download CRM Corpus", "Download Dichotic Sentences", "Download TEN Noise" };
+        foreach (string button in buttons)
+        {
+            Click(scene, button);
+        }
+        RunUntil(scene, () => modules.text == "CRM Corpus: download failed\nDichotic Sentences: download failed\nTEN Noise: download failed");
+        Assert.False(SpatialReleaseLibrary.GetCRMAvailable() || DichoticSentencesLibrary.GetDichoticSentencesAvailable() || PreBuiltNoiseLibrary.GetTENAvailable());
+        Assert.IsType<ManagePanelUI>(scene.ActivePanel);
+
+        PointAtServer(running: true);
+        foreach (string button in buttons)
+        {
+            Click(scene, button);
+        }
+        Assert.Contains("CRM Corpus: downloading (", modules.text);
+        RunUntil(scene, () => modules.text == "CRM Corpus: present\nDichotic Sentences: present\nTEN Noise: present");
+        Assert.All(buttons, x => Assert.False(SceneConsole.Find<Button>(scene, x).interactable));
+        Assert.Equal(256, Directory.GetFiles(Path.Combine(folder, "Modules", "CRMCorpus", "Talker7")).Length);
+        Assert.Empty(exceptions);
+    }
+
+    /// <summary>Downloads through the library calls, all at once, off the main thread's context.</summary>
+    private void Download(params (Action<Action<object, AsyncCompletedEventArgs>> download, Action loaded)[] modules)
+    {
+        PointAtServer(running: true);
+        SpatialReleaseLibrary.Initialize();
+        DichoticSentencesLibrary.Initialize();
+        Task<AsyncCompletedEventArgs>[] downloads = modules.Select(module =>
+        {
+            TaskCompletionSource<AsyncCompletedEventArgs> done = new TaskCompletionSource<AsyncCompletedEventArgs>();
+            Task.Run(() => module.download((_, e) => done.SetResult(e))).Wait();
+            return done.Task;
+        }).ToArray();
+        Assert.True(Task.WaitAll(downloads, 30000));
+        Assert.All(downloads, x => Assert.Null(x.Result.Error));
+        Array.ForEach(modules, x => x.loaded());
+    }
+
+    private static T Group<T>(Action<T> set = null) where T : IPropertyGroup, new()
+    {
+        T group = new T();
+        PropertyGroupExtensions.BuildPartialPropertyGroup(group);
+        set?.Invoke(group);
+        return group;
+    }
+
+    private static StimulusCollectionRenderer Renderer(StimulusBase stimulus)
+    {
+        StimulusCollection collection = new StimulusCollection();
+        collection.Stimuli.Add(stimulus);
+        return new StimulusCollectionRenderer(collection, 1);
+    }
+
+    private static float[] Render(StimulusCollectionRenderer renderer)
+    {
+        renderer.BuildSet(new[] { true });
+        return renderer.GetClip(0).Cache().Samples;
+    }
+
+    /// <summary>The indices whose tone sounds in the rendered (stereo) samples, for the frequencies given.</summary>
+    private static int[] Heard(float[] samples, Func<int, double> frequency, int count, double threshold = 0.001)
+    {
+        return Enumerable.Range(0, count).Where(index =>
+        {
+            double re = 0, im = 0, w = 2 * Math.PI * frequency(index) / StandInServer.SamplingRate;
+            for (int i = 0; i < samples.Length / 2; i++)
+            {
+                re += samples[2 * i] * Math.Cos(w * i);
+                im += samples[2 * i] * Math.Sin(w * i);
+            }
+            return Math.Sqrt(re * re + im * im) * 4 / samples.Length > threshold;
+        }).ToArray();
+    }
+
+    private static int[] Words(float[] samples, int word, int count) => Heard(samples, x => StandInServer.WordFrequency(word, x), count);
+
+    [Fact]
+    public void CRMStimuliRenderTheChosenClipsAndTheirMaskers()
+    {
+        Download(Enumerable.Range(0, (int)Talker.MAX).Select(x => (Talker)x).Select(talker =>
+            ((Action<Action<object, AsyncCompletedEventArgs>>)(x => SpatialReleaseLibrary.DownloadCRMTalker(talker, x)),
+            (Action)(() => SpatialReleaseLibrary.LoadDownloadedTalkerAsync(talker)))).ToArray());
+
+        CRMSentenceStimulus sentence = Group<CRMSentenceStimulus>(x =>
+        {
+            x.TalkerSelection = Group<FixedTalker>(y => y.Talker = Talker._4);
+            x.CallsignSelection = Group<FixedCallsign>(y => y.Callsign = Callsign.Baron);
+            x.ColorSelection = Group<FixedColorSelection>(y => y.SelectionColor = SelectionColor.Red);
+            x.NumberSelection = Group<FixedNumberSelection>(y => y.SelectionNumber = SelectionNumber._8);
+        });
+        float[] single = Render(Renderer(sentence));
+        Assert.Equal(new[] { new[] { 4 }, new[] { 7 }, new[] { 1 }, new[] { 7 } }, Enumerable.Range(0, 4).Select(w => Words(single, w, 8)));
+
+        // Target: talker 2, Laker, White, Three or Five. Masker A: talker 6, the target's callsign, Green, the target
+        // set's other number. Masker B: a random third talker, Arrow, the target's colour, a random third number.
+        SpatialReleaseStimulus stimulus = Group<SpatialReleaseStimulus>(x =>
+        {
+            x.TargetProperties = Group<TargetCRMTrack>(y =>
+            {
+                y.TalkerSelection = Group<FixedTalker>(z => z.Talker = Talker._2);
+                y.CallsignSelection = Group<FixedCallsign>(z => z.Callsign = Callsign.Laker);
+                y.ColorSelection = Group<FixedColorSelection>(z => z.SelectionColor = SelectionColor.White);
+                y.NumberSelection = Group<CustomRandomNumberSelection>(z =>
+                {
+                    z.One = z.Two = z.Four = z.Six = z.Seven = z.Eight = false;
+                });
+            });
+            x.MaskingTrackA = Group<MaskingTrack>(y =>
+            {
+                y.TalkerSelection = Group<FixedMaskerTalker>(z => z.Talker = Talker._6);
+                y.CallsignSelection = Group<MatchTargetCallsign>();
+                y.ColorSelection = Group<FixedMaskerColor>(z => z.Color = SelectionColor.Green);
+                y.NumberSelection = Group<DrawFromTargetNumber>();
+            });
+            x.MaskingTrackB = Group<MaskingTrack>(y =>
+            {
+                y.TalkerSelection = Group<RandomMaskerTalker>();
+                y.CallsignSelection = Group<FixedMaskerCallsign>(z => z.Callsign = Callsign.Arrow);
+                y.ColorSelection = Group<MatchTargetColor>();
+                y.NumberSelection = Group<RandomMaskerNumber>();
+            });
+        });
+        StimulusCollectionRenderer renderer = Renderer(stimulus);
+        float[] mixed = Render(renderer);
+        SpatialReleaseRenderer spatialRelease = renderer.GetSRRenderer();
+        Assert.Contains(spatialRelease.GetTargetNumber(), new[] { SelectionNumber._3, SelectionNumber._5 });
+        Assert.True(spatialRelease.VerifyTarget(SelectionColor.White, spatialRelease.GetTargetNumber()));
+
+        int[] talkers = Words(mixed, 0, 8);
+        Assert.Equal(3, talkers.Length);
+        Assert.Contains(2, talkers);
+        Assert.Contains(6, talkers);
+        Assert.Equal(new[] { 2, 4 }, Words(mixed, 1, 8));
+        Assert.Equal(new[] { 2, 3 }, Words(mixed, 2, 4));
+        int[] numbers = Words(mixed, 3, 8);
+        Assert.Equal(3, numbers.Length);
+        Assert.Contains(2, numbers);
+        Assert.Contains(4, numbers);
+    }
+
+    [Fact]
+    public void DichoticSentencesPlayTwoSentencesANewPairEachTrial()
+    {
+        Download((DichoticSentencesLibrary.DownloadDichoticSentences, DichoticSentencesLibrary.LoadDownloadedSentencesAsync));
+        StimulusCollectionRenderer renderer = Renderer(Group<DichoticSentencesStimulus>());
+        int[] last = { -1, -1 };
+        for (int trial = 0; trial < 6; trial++)
+        {
+            float[] samples = Render(renderer);
+            int[] pair = renderer.GetDSIRenderer().GetTargets().ToArray();
+            Assert.NotEqual(pair[0], pair[1]);
+            Assert.NotEqual(last[0], pair[0]);
+            Assert.NotEqual(last[1], pair[1]);
+            Assert.Equal(pair.OrderBy(x => x), Heard(samples, x => StandInServer.SentenceFrequency(x + 1), 6));
+            last = pair;
+        }
+    }
+}
