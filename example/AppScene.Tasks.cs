@@ -1,61 +1,107 @@
 using System;
-using System.Collections.Generic;
-using System.Reflection;
-using BGC.UI.Dialogs;
-using BGC.UI.Panels;
+using BGC.Audio;
 using Cognitive.DogsAndMonkeys;
 using Cognitive.MatrixReasoning;
 using Stimuli;
-using UI.Dialogs;
+using Stimuli.PreBuiltNoise;
+using Stimuli.SpatialRelease;
 using UnityEngine;
-using UnityEngine.StandIn;
 using UnityEngine.UI;
 
 namespace Example
 {
     public partial class AppScene
     {
+        /// <summary>The player the task engines play their trials on (the background noise has its own).</summary>
+        public BGCClipPlayer ClipPlayer { get; private set; }
+
         /// <summary>The task engines and the games' panels.</summary>
         private void BuildTasks()
         {
+            ClipPlayer = Add<BGCClipPlayer>(panels.parent, "ClipPlayer");
+            ContinuousClipPlayer continuous = Add<ContinuousClipPlayer>(panels.parent, "ContinuousClipPlayer");
+            Wire(continuous, ("clipPlayer", continuous.gameObject.AddComponent<BGCClipPlayer>()));
+
             BuildQAAQ();
             BuildSpatialRelease();
             BuildDichoticSentences();
             Panel<QCCQTaskEngine>("QCCQTask", "qccqTaskEngine");
             Panel<SwipeTaskEngine>("REABXTask", "_REABXTaskEngine");
-            Panel<MatrixReasoningEngine>("MatrixReasoning", "matrixReasoningEngine");
-            Panel<DogsAndMonkeysEngine>("DogsAndMonkeys", "dogsAndMonkeysEngine");
+            BuildGame<MatrixReasoningEngine>("MatrixReasoning", "matrixReasoningEngine");
+            BuildGame<DogsAndMonkeysEngine>("DogsAndMonkeys", "dogsAndMonkeysEngine");
         }
 
-        /// <summary>Only what Start dereferences; the task engines' issue adds the rest.</summary>
+        /// <summary>Cue, two alternatives and cue, in a classic and a cartoon set.</summary>
         private void BuildQAAQ()
         {
             Transform t = Panel<QAAQTaskEngine>("QAAQTask", "qaaqTaskEngine");
-            Wire(t.GetComponent<QAAQTaskEngine>(),
-                ("alt1Button", TaskButton(t, "Alt1")),
-                ("alt2Button", TaskButton(t, "Alt2")),
-                ("alt1FunButton", TaskButton(t, "Alt1Fun")),
-                ("alt2FunButton", TaskButton(t, "Alt2Fun")),
+            QAAQTaskEngine engine = t.GetComponent<QAAQTaskEngine>();
+            Wire(engine,
+                ("clipPlayer", ClipPlayer),
+                ("funBackground", Add<Image>(t, "CartoonBackground")),
+                ("ParameterDisplay", Add<Text>(t, "Parameters")),
                 ("quitButton", Button(t, "Quit")));
+            foreach (string set in new[] { "", "Fun" })
+            {
+                GameObject container = Child(t, set == "" ? "Classic" : "Cartoon");
+                Wire(engine,
+                    (set == "" ? "classicTaskButtonContainer" : "funTaskButtonContainer", container),
+                    ($"preCue{set}Button", TaskButton(container.transform, "Cue1")),
+                    ($"alt1{set}Button", TaskButton(container.transform, "Alt1")),
+                    ($"alt2{set}Button", TaskButton(container.transform, "Alt2")),
+                    ($"postCue{set}Button", TaskButton(container.transform, "Cue2")));
+            }
         }
 
+        /// <summary>The CRM grid: a row of eight numbered buttons per colour.</summary>
         private void BuildSpatialRelease()
         {
             Transform t = Panel<SpatialReleaseEngine>("SRTask", "spatialReleaseTaskEngine");
             SpatialReleaseEngine engine = t.GetComponent<SpatialReleaseEngine>();
-            foreach (string color in new[] { "blueButtons", "redButtons", "whiteButtons", "greenButtons" })
+            foreach (SelectionColor color in new[] { SelectionColor.Blue, SelectionColor.Red, SelectionColor.White, SelectionColor.Green })
             {
-                object buttons = Activator.CreateInstance(FindField(engine.GetType(), color).FieldType);
-                Wire(buttons, ("buttons", new Button[0]));
-                Wire(engine, (color, buttons));
+                Button[] row = new Button[(int)SelectionNumber.MAX];
+                for (int i = 0; i < row.Length; i++)
+                {
+                    row[i] = Button(t, $"{color} {i + 1}");
+                }
+                string field = color.ToString().ToLowerInvariant() + "Buttons";
+                object buttons = Activator.CreateInstance(FindField(engine.GetType(), field).FieldType);
+                Wire(buttons, ("buttons", row));
+                Wire(engine, (field, buttons));
             }
-            Wire(engine, ("goButton", Button(t, "Go")), ("quitButton", Button(t, "Quit")));
+            Wire(engine,
+                ("clipPlayer", ClipPlayer),
+                ("parameterDisplay", Add<Text>(t, "Parameters")),
+                ("feedbackText", Add<Text>(t, "Feedback")),
+                ("goButton", Button(t, "Go")),
+                ("quitButton", Button(t, "Quit")));
         }
 
+        /// <summary>One button per sentence of the set.</summary>
         private void BuildDichoticSentences()
         {
             Transform t = Panel<DichoticSentencesTaskEngine>("DSITask", "dichoticSentencesEngine");
-            Wire(t.GetComponent<DichoticSentencesTaskEngine>(), ("taskButtons", new Button[0]), ("quitButton", Button(t, "Quit")));
+            Button[] sentences = new Button[6];
+            for (int i = 0; i < sentences.Length; i++)
+            {
+                sentences[i] = Button(t, $"Sentence {i + 1}");
+            }
+            Wire(t.GetComponent<DichoticSentencesTaskEngine>(),
+                ("clipPlayer", ClipPlayer),
+                ("ParameterDisplay", Add<Text>(t, "Parameters")),
+                ("feedbackText", Add<Text>(t, "Feedback")),
+                ("taskButtons", sentences),
+                ("quitButton", Button(t, "Quit")));
+        }
+
+        private void BuildGame<T>(string name, string menuField) where T : Cognitive.GamePanel
+        {
+            Transform t = Panel<T>(name, menuField);
+            Wire(t.GetComponent<T>(),
+                ("settingsText", Add<Text>(t, "Settings")),
+                ("doneButton", Button(t, "Done")),
+                ("quitButton", Button(t, "Quit")));
         }
     }
 }

@@ -39,7 +39,7 @@ namespace Example
                 case "type":
                     if (args.Length > 0 && Find<InputField>(scene, args[0]) is InputField field)
                     {
-                        Interaction.Type(field, value);
+                        Interaction.Type(field, value.Replace("\\n", "\n"));
                         return null;
                     }
                     return $"No visible field \"{rest}\".";
@@ -69,7 +69,7 @@ namespace Example
             {
                 return $"{dropdown.name} is disabled.";
             }
-            dropdown.value = index;
+            Interaction.Select(dropdown, index);
             return null;
         }
 

@@ -125,7 +125,8 @@ public class ManagePanelUI : ModePanel
         downloadTENButton.interactable = !ten && !Downloading(tenState);
     }
 
-    private static string State(bool present, string download) => present ? "present" : download ?? "absent";
+    /// <summary>The TEN noise file exists from the start of its download, so a download in progress shows first.</summary>
+    private static string State(bool present, string download) => Downloading(download) || !present ? download ?? "absent" : "present";
 
     private static bool Downloading(string state) => state?.StartsWith("downloading") == true;
 

@@ -6,7 +6,6 @@ using Example;
 using Serialization;
 using Stimuli;
 using Stimuli.GapDetection;
-using Stimuli.STM;
 using Stimuli.Transforms;
 using UnityEngine;
 using UnityEngine.StandIn;

@@ -77,10 +77,10 @@ public class ModuleTests : IDisposable, IClassFixture<ServerFixture>
         }
     }
 
-    private static void Click(AppScene scene, string label)
+    private static void Click(AppScene scene, string label, int frames = 1)
     {
         Interaction.Click((UnityEngine.Component)SceneConsole.Find<UnityEngine.EventSystems.IPointerClickHandler>(scene, label));
-        scene.RunFrames(1);
+        scene.RunFrames(frames);
     }
 
     private static void RunUntil(AppScene scene, Func<bool> condition)
@@ -118,9 +118,9 @@ public class ModuleTests : IDisposable, IClassFixture<ServerFixture>
         PointAtServer(running: true);
         foreach (string button in buttons)
         {
-            Click(scene, button);
+            Click(scene, button, frames: 0);
         }
-        Assert.Contains("CRM Corpus: downloading (", modules.text);
+        Assert.Equal("CRM Corpus: downloading (0 of 8 talkers)\nDichotic Sentences: downloading\nTEN Noise: downloading", modules.text);
         RunUntil(scene, () => modules.text == "CRM Corpus: present\nDichotic Sentences: present\nTEN Noise: present");
         Assert.All(buttons, x => Assert.False(SceneConsole.Find<Button>(scene, x).interactable));
         Assert.Equal(256, Directory.GetFiles(Path.Combine(folder, "Modules", "CRMCorpus", "Talker7")).Length);
@@ -185,27 +185,31 @@ public class ModuleTests : IDisposable, IClassFixture<ServerFixture>
     [Fact]
     public void CRMStimuliRenderTheChosenClipsAndTheirMaskers()
     {
-        Download(Enumerable.Range(0, (int)Talker.MAX).Select(x => (Talker)x).Select(talker =>
+        Download(new[] { Talker._2, Talker._5, Talker._6 }.Select(talker =>
             ((Action<Action<object, AsyncCompletedEventArgs>>)(x => SpatialReleaseLibrary.DownloadCRMTalker(talker, x)),
             (Action)(() => SpatialReleaseLibrary.LoadDownloadedTalkerAsync(talker)))).ToArray());
 
         CRMSentenceStimulus sentence = Group<CRMSentenceStimulus>(x =>
         {
-            x.TalkerSelection = Group<FixedTalker>(y => y.Talker = Talker._4);
+            x.TalkerSelection = Group<FixedTalker>(y => y.Talker = Talker._5);
             x.CallsignSelection = Group<FixedCallsign>(y => y.Callsign = Callsign.Baron);
             x.ColorSelection = Group<FixedColorSelection>(y => y.SelectionColor = SelectionColor.Red);
             x.NumberSelection = Group<FixedNumberSelection>(y => y.SelectionNumber = SelectionNumber._8);
         });
         float[] single = Render(Renderer(sentence));
-        Assert.Equal(new[] { new[] { 4 }, new[] { 7 }, new[] { 1 }, new[] { 7 } }, Enumerable.Range(0, 4).Select(w => Words(single, w, 8)));
+        Assert.Equal(new[] { new[] { 5 }, new[] { 7 }, new[] { 1 }, new[] { 7 } }, Enumerable.Range(0, 4).Select(w => Words(single, w, 8)));
 
-        // Target: talker 2, Laker, White, Three or Five. Masker A: talker 6, the target's callsign, Green, the target
-        // set's other number. Masker B: a random third talker, Arrow, the target's colour, a random third number.
+        // Target: talker 2 or 5, Laker, White, Three or Five. Masker A: talker 6, the target's callsign, Green, the
+        // target set's other number. Masker B: the target set's other talker, Arrow, the target's colour, a random
+        // third number.
         SpatialReleaseStimulus stimulus = Group<SpatialReleaseStimulus>(x =>
         {
             x.TargetProperties = Group<TargetCRMTrack>(y =>
             {
-                y.TalkerSelection = Group<FixedTalker>(z => z.Talker = Talker._2);
+                y.TalkerSelection = Group<CustomRandomTalker>(z =>
+                {
+                    z.Talker0 = z.Talker1 = z.Talker3 = z.Talker4 = z.Talker6 = z.Talker7 = false;
+                });
                 y.CallsignSelection = Group<FixedCallsign>(z => z.Callsign = Callsign.Laker);
                 y.ColorSelection = Group<FixedColorSelection>(z => z.SelectionColor = SelectionColor.White);
                 y.NumberSelection = Group<CustomRandomNumberSelection>(z =>
@@ -222,7 +226,7 @@ public class ModuleTests : IDisposable, IClassFixture<ServerFixture>
             });
             x.MaskingTrackB = Group<MaskingTrack>(y =>
             {
-                y.TalkerSelection = Group<RandomMaskerTalker>();
+                y.TalkerSelection = Group<DrawFromTargetTalker>();
                 y.CallsignSelection = Group<FixedMaskerCallsign>(z => z.Callsign = Callsign.Arrow);
                 y.ColorSelection = Group<MatchTargetColor>();
                 y.NumberSelection = Group<RandomMaskerNumber>();
@@ -234,10 +238,7 @@ public class ModuleTests : IDisposable, IClassFixture<ServerFixture>
         Assert.Contains(spatialRelease.GetTargetNumber(), new[] { SelectionNumber._3, SelectionNumber._5 });
         Assert.True(spatialRelease.VerifyTarget(SelectionColor.White, spatialRelease.GetTargetNumber()));
 
-        int[] talkers = Words(mixed, 0, 8);
-        Assert.Equal(3, talkers.Length);
-        Assert.Contains(2, talkers);
-        Assert.Contains(6, talkers);
+        Assert.Equal(new[] { 2, 5, 6 }, Words(mixed, 0, 8));
         Assert.Equal(new[] { 2, 4 }, Words(mixed, 1, 8));
         Assert.Equal(new[] { 2, 3 }, Words(mixed, 2, 4));
         int[] numbers = Words(mixed, 3, 8);
@@ -262,5 +263,44 @@ public class ModuleTests : IDisposable, IClassFixture<ServerFixture>
             Assert.Equal(pair.OrderBy(x => x), Heard(samples, x => StandInServer.SentenceFrequency(x + 1), 6));
             last = pair;
         }
+    }
+
+    [Fact]
+    public void VisualizationFromTheEditorPlotsAndSavesTheStimuli()
+    {
+        Download((DichoticSentencesLibrary.DownloadDichoticSentences, DichoticSentencesLibrary.LoadDownloadedSentencesAsync));
+        AppScene scene = AppScene.Build();
+        scene.RunFrames(1);
+        Interaction.Type(SceneConsole.Find<InputField>(scene, "UserName"), "tester");
+        Click(scene, "Continue");
+        Click(scene, "Assessments");
+        Interaction.Type(SceneConsole.Find<InputField>(scene, "NewAssessmentName"), "Pairs");
+        Click(scene, "New Assessment");
+        Assert.Null(SceneConsole.Execute(scene, "select Stimuli Dichotic Sentences"));
+        Click(scene, "Add Stimuli");
+        Click(scene, "Visualize");
+        Click(scene, "Continue");
+        Assert.IsType<VisualizationPanelUI>(scene.ActivePanel);
+
+        int frames = (int)(2 * StandInServer.ClipDuration * StandInServer.SamplingRate) + 2048;
+        foreach (string stimulus in new[] { "Standard", "Target" })
+        {
+            Assert.Equal($"{stimulus}: {frames / 44100.0:0.000} s, 2 channels", SceneConsole.Find<Text>(scene, stimulus).text);
+            foreach (string plot in new[] { "Waveform", "Envelope", "Spectrogram" })
+            {
+                Texture2D texture = (Texture2D)SceneConsole.Find<RawImage>(scene, $"{stimulus} {plot}").texture;
+                Color[] pixels = Enumerable.Range(0, texture.width * texture.height).Select(i => texture.GetPixel(i % texture.width, i / texture.width)).ToArray();
+                Assert.Contains(pixels, x => !x.Equals(Color.white) && !x.Equals(Color.black));
+            }
+        }
+
+        Assert.Null(SceneConsole.Execute(scene, "select Stimulus Target"));
+        Click(scene, "Save");
+        Assert.True(WaveEncoding.LoadFile(Path.Combine(folder, "Stimuli", "Pairs Target.wav"), out int channels, out float[] samples));
+        Assert.Equal(2, channels);
+        Assert.Equal(frames, samples.Length / 2);
+        Click(scene, "Done");
+        Assert.IsType<AssessmentSettingsUI>(scene.ActivePanel);
+        Assert.Empty(exceptions);
     }
 }

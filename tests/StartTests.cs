@@ -67,6 +67,7 @@ public class StartTests : IDisposable
         Assert.False(scene.Status.gameObject.activeSelf);
         Assert.False(scene.Modal.gameObject.activeSelf);
 
+        Interaction.Type(SceneConsole.Find<InputField>(scene, "UserName"), "");
         Click("Continue");
         Assert.Equal("Invalid Name", SceneConsole.Find<Text>(scene, "Title").text);
         Click("OK");

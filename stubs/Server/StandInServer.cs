@@ -30,6 +30,7 @@ namespace Server
         /// <summary>Port 0 takes a free one.</summary>
         public StandInServer(int port = DefaultPort)
         {
+            float[][][] words = Enumerable.Range(0, 4).Select(w => Enumerable.Range(0, 8).Select(i => Tone(WordFrequency(w, i), ClipDuration)).ToArray()).ToArray();
             for (int talker = 0; talker < 8; talker++)
             {
                 int t = talker;
@@ -37,10 +38,9 @@ namespace Server
                     from callsign in Enumerable.Range(0, 8)
                     from colour in Enumerable.Range(0, 4)
                     from number in Enumerable.Range(0, 8)
-                    select ($"{callsign:00}{colour:00}{number:00}.wav", Wave(Chord(ClipDuration,
-                        WordFrequency(0, t), WordFrequency(1, callsign), WordFrequency(2, colour), WordFrequency(3, number))))));
+                    select ($"{callsign:00}{colour:00}{number:00}.wav", Wave(words[0][t], words[1][callsign], words[2][colour], words[3][number]))));
             }
-            modules["DSI.zip"] = new Lazy<byte[]>(() => Zip(Enumerable.Range(1, 6).Select(i => ($"DSI_{i}.wav", Wave(Chord(2 * ClipDuration, SentenceFrequency(i)))))));
+            modules["DSI.zip"] = new Lazy<byte[]>(() => Zip(Enumerable.Range(1, 6).Select(i => ($"DSI_{i}.wav", Wave(Tone(SentenceFrequency(i), 2 * ClipDuration))))));
             Random random = new Random(1);
             modules[TENFileName] = new Lazy<byte[]>(() => Wave(Enumerable.Range(0, 2 * SamplingRate).Select(_ => (float)(0.2 * random.NextDouble() - 0.1)).ToArray()));
             routes.Add(("/Modules/", ServeModule));
@@ -131,22 +131,20 @@ namespace Server
             context.Response.OutputStream.Write(content, 0, content.Length);
         }
 
-        private static float[] Chord(double duration, params double[] frequencies)
+        private static float[] Tone(double frequency, double duration) =>
+            Enumerable.Range(0, (int)(duration * SamplingRate)).Select(i => (float)(0.05 * Math.Sin(2 * Math.PI * frequency * i / SamplingRate))).ToArray();
+
+        /// <summary>Mono 16-bit PCM of the sum of equally long parts.</summary>
+        private static byte[] Wave(params float[][] parts)
         {
-            float[] samples = new float[(int)(duration * SamplingRate)];
-            foreach (double frequency in frequencies)
+            short[] samples = new short[parts[0].Length];
+            foreach (float[] part in parts)
             {
                 for (int i = 0; i < samples.Length; i++)
                 {
-                    samples[i] += (float)(0.2 / frequencies.Length * Math.Sin(2 * Math.PI * frequency * i / SamplingRate));
+                    samples[i] += (short)Math.Round(part[i] * short.MaxValue);
                 }
             }
-            return samples;
-        }
-
-        /// <summary>Mono 16-bit PCM.</summary>
-        private static byte[] Wave(float[] samples)
-        {
             using MemoryStream stream = new MemoryStream();
             using (BinaryWriter writer = new BinaryWriter(stream))
             {
@@ -162,10 +160,7 @@ namespace Server
                 writer.Write((short)16);
                 writer.Write("data"u8);
                 writer.Write(2 * samples.Length);
-                foreach (float sample in samples)
-                {
-                    writer.Write((short)Math.Round(sample * short.MaxValue));
-                }
+                writer.Write(System.Runtime.InteropServices.MemoryMarshal.AsBytes(samples.AsSpan()));
             }
             return stream.ToArray();
         }

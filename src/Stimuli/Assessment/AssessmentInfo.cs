@@ -22,7 +22,7 @@ namespace Stimuli
         [AppendSelection(typeof(StimulusCollection))]
         public StimulusCollection StimulusCollection { get; set; } = new StimulusCollection();
 
-        /// <summary>The algorithms are offered here once they exist; until then it stays null.</summary>
+        /// <summary>The algorithm the assessment adapts with; a new assessment gets the first choice.</summary>
         [AppendSelection(typeof(SimpleStaircaseAlgorithm), typeof(StagedStaircaseAlgorithm), typeof(AdaptiveScanAlgorithm), typeof(ConstantStimulusAlgorithm))]
         public IAlgorithm Algorithm { get; set; }
 

@@ -1,13 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using BGC.Audio.Visualization;
 using UnityEngine;
-
-public partial class StimulusCollectionRenderer
-{
-    private PlotData GetSpectrogram(int minFreq, int maxFreq, bool logScale, int index) =>
-        throw new NotImplementedException("waits for: assessment visualization");
-}
 
 /// <summary>Surfaces the exceptions that renderers building on worker threads queue up.</summary>
 public static class SoundExceptionMonitor

@@ -55,6 +55,19 @@ namespace UnityEngine.StandIn
             }
         }
 
+        /// <summary>Picks an option of a dropdown (onValueChanged when it changes). Exceptions are logged.</summary>
+        public static void Select(Dropdown dropdown, int index)
+        {
+            try
+            {
+                dropdown.value = index;
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
+
         public static void MoveMouse(Vector3 position) => Input.mousePosition = position;
     }
 }
