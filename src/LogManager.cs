@@ -23,7 +23,6 @@ public static class LogManager
         string name = FilePath.SanitizeForFilename(
             $"{assessmentName} {SettingsMenu.SessionNumber}-{SettingsMenu.RunNumber} {DateTime.Now:yyyy-MM-dd HH-mm-ss}", '_', "Log");
         logFile = Path.Combine(PlayerData.UserDirectory(PlayerData.UserName, "Logs"), name + ".log");
-        File.WriteAllText(logFile, "");
         Write(new JsonObject
         {
             ["User"] = PlayerData.UserName,

@@ -75,7 +75,7 @@ public class ManagePanelUI : ModePanel
             tenState = "downloading";
             PreBuiltNoiseLibrary.DownloadTEN((_, e) =>
             {
-                tenState = Finished(e, () => { }, PreBuiltNoiseLibrary.DeleteFailedStub);
+                tenState = Finished(e, null, PreBuiltNoiseLibrary.DeleteFailedStub);
                 ShowModules();
             });
             ShowModules();
@@ -154,7 +154,7 @@ public class ManagePanelUI : ModePanel
     {
         if (e.Error == null && !e.Cancelled)
         {
-            loaded();
+            loaded?.Invoke();
             return null;
         }
         Debug.Log("Module download failed: " + e.Error?.Message);

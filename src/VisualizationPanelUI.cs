@@ -61,9 +61,11 @@ public class VisualizationPanelUI : ModePanel
         stimulusDropdown.ClearOptions();
         saveButton.interactable = false;
 
-        if (!assessment.GetHasRequiredModules())
+        string nothing = !(assessment.StimulusCollection?.Stimuli.Count > 0) ? "No stimuli in assessment"
+            : !assessment.GetHasRequiredModules() ? "Missing Module for assessment" : null;
+        if (nothing != null)
         {
-            statusText.text = $"Missing Module for assessment: {assessment.Name}";
+            statusText.text = $"{nothing}: {assessment.Name}";
             return;
         }
 

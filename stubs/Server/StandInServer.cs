@@ -1,8 +1,9 @@
 // Stand-in for the app's web server: a small HTTP server on 127.0.0.1 (HttpListener). Under /Modules/ it serves the
 // module files that the app's libraries download, built on first request from placeholder clips it synthesizes: the CRM
 // corpus (Talker0.zip .. Talker7.zip, one clip per callsign, colour and number), the dichotic sentences (DSI.zip with
-// DSI_1.wav .. DSI_6.wav) and the TEN noise file. Each clip is a short chord whose tones tell which clip it is (see
-// WordFrequency and SentenceFrequency). Requests are routed by path prefix, one handler each.
+// DSI_1.wav .. DSI_6.wav) and the TEN noise file (white noise). A CRM clip is a chord of one tone per word and a
+// sentence a single tone, so that a run can tell which clip played (WordFrequency, SentenceFrequency). Requests are
+// routed by path prefix (routes), one handler each.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,0 +1,356 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using BGC.Users;
+using Cognitive.DogsAndMonkeys;
+using Cognitive.MatrixReasoning;
+using Example;
+using LightJson;
+using Serialization;
+using Server;
+using Stimuli;
+using Stimuli.Algorithms;
+using Stimuli.Algorithms.SimpleStaircase;
+using Stimuli.DichoticSentences;
+using Stimuli.GapDetection;
+using Stimuli.PreBuiltNoise;
+using Stimuli.SpatialRelease;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+[Collection("engine")]
+public class TaskEngineTests : IDisposable
+{
+    private const string GapPath = "StimulusCollection.Stimuli[0].GapDuration";
+
+    private readonly string folder = Path.Combine(Path.GetTempPath(), "task-engine-tests-" + Guid.NewGuid().ToString("N"));
+    private readonly List<string> exceptions = new List<string>();
+    private readonly AppScene scene;
+
+    public TaskEngineTests()
+    {
+        PlayerLoop.Reset();
+        PlayerLoop.PersistentDataPath = folder;
+        PlayerLoop.LogReceived += Collect;
+        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", "http://127.0.0.1:9");
+        // The module libraries take their folder once per process; each test has its own.
+        foreach (Type library in new[] { typeof(SpatialReleaseLibrary), typeof(DichoticSentencesLibrary), typeof(PreBuiltNoiseLibrary) })
+        {
+            library.GetField("_initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        }
+        scene = AppScene.Build();
+        scene.RunFrames(1);
+    }
+
+    public void Dispose()
+    {
+        PlayerLoop.LogReceived -= Collect;
+        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", null);
+        foreach ((string name, string _) in StandInServer.Settings(""))
+        {
+            Environment.SetEnvironmentVariable(name, null);
+        }
+        PlayerLoop.Reset();
+        Directory.Delete(folder, true);
+    }
+
+    private void Collect(LogLevel level, string message)
+    {
+        if (level == LogLevel.Exception || level == LogLevel.Error)
+        {
+            exceptions.Add(message);
+        }
+    }
+
+    private T Find<T>(string name) where T : class => SceneConsole.Find<T>(scene, name);
+
+    private void Click(string label)
+    {
+        IPointerClickHandler target = Find<IPointerClickHandler>(label);
+        Assert.NotNull(target);
+        Interaction.Click((Component)target);
+        scene.RunFrames(1);
+    }
+
+    private void RunUntil(Func<bool> done, int maxFrames = 60 * 30)
+    {
+        for (int i = 0; !done(); i++)
+        {
+            Assert.True(i < maxFrames, "timed out");
+            scene.RunFrames(1);
+        }
+    }
+
+    private void OpenManage()
+    {
+        if (scene.ActivePanel is SettingsInnerPanel)
+        {
+            Interaction.Type(Find<InputField>("UserName"), "tester");
+            Click("Continue");
+        }
+        if (scene.ActivePanel is TitleScreenUI)
+        {
+            Click("Assessments");
+        }
+    }
+
+    /// <summary>Downloads the module from the stand-in server through the manage screen.</summary>
+    private void Download(StandInServer server, string module)
+    {
+        foreach ((string name, string value) in StandInServer.Settings(server.Address))
+        {
+            Environment.SetEnvironmentVariable(name, value);
+        }
+        OpenManage();
+        Click($"Download {module}");
+        Stopwatch waited = Stopwatch.StartNew();
+        while (!Find<Text>("Modules").text.Contains($"{module}: present") && waited.ElapsedMilliseconds < 30000)
+        {
+            Thread.Sleep(10);
+            scene.RunFrames(1);
+        }
+        Assert.Contains($"{module}: present", Find<Text>("Modules").text);
+        Click("Back");
+    }
+
+    /// <summary>Saves the battery and runs it from the manage screen, past the level regulation warning.</summary>
+    private void Run(params BatteryStageInfo[] stages)
+    {
+        BatteryInfo battery = new BatteryInfo("Tasks");
+        battery.batteryStages.AddRange(stages);
+        BatterySerialization.AddBattery(battery, overwrite: true);
+        OpenManage();
+        Dropdown batteries = Find<Dropdown>("Battery");
+        batteries.value = batteries.options.FindIndex(x => x.text == "Tasks");
+        Click("Run Battery");
+        if (Find<Text>("Header")?.text == "Level Regulation Warning")
+        {
+            Click("Continue");
+        }
+    }
+
+    private static T Group<T>(IPropertyGroup parent, T group, Action<T> set = null) where T : IPropertyGroup
+    {
+        group.SetParent(parent);
+        PropertyGroupExtensions.BuildPartialPropertyGroup(group);
+        set?.Invoke(group);
+        return group;
+    }
+
+    /// <summary>An assessment of the task with the stimulus (if any), ended by the default staircase after a few trials.</summary>
+    private static AssessmentInfo NewAssessment<T>(string name, T task, StimulusBase stimulus = null, int trials = 2)
+        where T : IPropertyGroup, ITaskConfiguration
+    {
+        AssessmentInfo assessment = new AssessmentInfo { Name = name };
+        PropertyGroupExtensions.BuildPartialPropertyGroup(assessment);
+        assessment.TaskConfiguration = Group(assessment, task);
+        if (stimulus != null)
+        {
+            assessment.StimulusCollection.Stimuli.Add(Group(assessment.StimulusCollection, stimulus));
+        }
+        ((SimpleStaircaseAlgorithm)assessment.Algorithm).TerminationRule = new TrialCountTermination { Value = trials };
+        return assessment;
+    }
+
+    private JsonObject[] ReadLog() => File.ReadAllLines(Directory.GetFiles(PlayerData.UserDirectory("tester", "Logs")).Single())
+        .Select(x => JsonReader.Parse(x).AsJsonObject).ToArray();
+
+    /// <summary>Length (in samples, interleaved) of the longest run of silence between sounds: the gap.</summary>
+    private static int Gap(List<float> samples)
+    {
+        int first = samples.FindIndex(x => x != 0), last = samples.FindLastIndex(x => x != 0);
+        int longest = 0, run = 0;
+        for (int i = first; i <= last; i++)
+        {
+            run = samples[i] == 0 ? run + 1 : 0;
+            longest = Math.Max(longest, run);
+        }
+        return longest;
+    }
+
+    /// <summary>The two sentences (0 to 5) loudest in the clip: each stand-in sentence is a tone of its own.</summary>
+    private static int[] Sentences((int channels, List<float> samples) clip) => Enumerable.Range(0, 6).OrderByDescending(sentence =>
+    {
+        double re = 0, im = 0, w = 2 * Math.PI * StandInServer.SentenceFrequency(sentence + 1) / StandInServer.SamplingRate;
+        for (int i = 0; i < clip.samples.Count; i++)
+        {
+            re += clip.samples[i] * Math.Cos(w * (i / clip.channels));
+            im += clip.samples[i] * Math.Sin(w * (i / clip.channels));
+        }
+        return re * re + im * im;
+    }).Take(2).OrderBy(x => x).ToArray();
+
+    [Fact]
+    public void FourIntervalGapTaskAdaptsLogsAndReportsItsThreshold()
+    {
+        GapDetectionStimulus stimulus = new GapDetectionStimulus();
+        AssessmentInfo assessment = NewAssessment("Gap", new FourInterval(), stimulus, trials: 3);
+        ControlledGapDuration gap = Group(stimulus, new ControlledGapDuration());
+        stimulus.GapDuration = gap;
+        SimpleStaircaseDoubleParameterTemplate template = Group(gap, new SimpleStaircaseDoubleParameterTemplate(gap));
+        gap.ParameterTemplate = template;
+        template.AlgorithmSlot = StaircaseParameter.StaircaseParameter;
+        template.ThresholdKey = "gapThreshold";
+        ((SimpleDoubleLinearSteps)template.StepTemplate).BaseValue = 10;
+
+        Run(new LocalAssessmentStageInfo(assessment),
+            new ReportStageInfo("Results", "", new[] { new ReportStageElement("Gap", typeof(string), "gapThreshold") }));
+        Assert.IsType<QAAQTaskEngine>(scene.ActivePanel);
+
+        bool[] answers = { true, true, false };
+        List<int> gaps = new List<int>();
+        foreach (bool correct in answers)
+        {
+            int played = scene.ClipPlayer.Played.Count;
+            RunUntil(() => scene.ClipPlayer.Played.Count == played + 4 && !scene.ClipPlayer.IsPlaying);
+            // Cue, alternative, alternative, cue: the standard gap (4 ms) in all but the target alternative.
+            int[] intervals = scene.ClipPlayer.Played.Skip(played).Select(x => Gap(x.samples) / x.channels).ToArray();
+            Assert.Equal((176, 176), (intervals[0], intervals[3]));
+            Assert.Equal(176, Math.Min(intervals[1], intervals[2]));
+            gaps.Add(intervals.Max());
+            string target = intervals[1] > intervals[2] ? "Alt1" : "Alt2";
+            string other = target == "Alt1" ? "Alt2" : "Alt1";
+            Click(correct ? target : other);
+            Color flash = Find<Image>(correct ? target : other).color;
+            Assert.True(correct ? flash.r < 0.5f : flash.g < 0.5f);
+            Click(correct ? other : target); // ignored: one answer a trial
+        }
+
+        // 2 down, 1 up from 10 ms in steps of 2 ms (44.1 samples a ms).
+        Assert.Equal(new[] { 441, 441, 352 }, gaps);
+        RunUntil(() => scene.ActivePanel is ReportPanelUI);
+        JsonObject[] lines = ReadLog();
+        Assert.Equal(5, lines.Length);
+        Assert.Equal(("tester", "Gap"), (lines[0]["User"].AsString, lines[0]["Assessment"].AsString));
+        // The warning was the battery's run 0.
+        Assert.Equal((SettingsMenu.SessionNumber, 1), ((int)lines[0]["Session"].AsNumber, (int)lines[0]["Run"].AsNumber));
+        Assert.Equal(answers, lines.Skip(1).Take(3).Select(x => x["Correct"].AsBoolean));
+        Assert.Equal(new[] { 10.0, 10, 8 }, lines.Skip(1).Take(3).Select(x => x["Parameters"].AsJsonObject[GapPath].AsNumber));
+        double threshold = lines[4]["Thresholds"].AsJsonObject[GapPath].AsNumber;
+        Assert.Equal($"Gap: {threshold}", Find<Text>("gapThreshold").text);
+        Click("Continue");
+        Assert.IsType<ManagePanelUI>(scene.ActivePanel);
+
+        // Quit asks first; confirmed, it ends the battery before its report.
+        Click("Run Battery");
+        Click("Continue");
+        Click("Quit");
+        Click("No");
+        Assert.IsType<QAAQTaskEngine>(scene.ActivePanel);
+        Click("Quit");
+        Click("Yes");
+        Assert.IsType<ManagePanelUI>(scene.ActivePanel);
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void FourIntervalChoiceAndThreeIntervalTasksShowTheirBreakAndTheBatteryGoesOn()
+    {
+        Run(new LocalAssessmentStageInfo(NewAssessment("Choice", new FourIntervalChoice())),
+            new LocalAssessmentStageInfo(NewAssessment("Three", new ThreeInterval())),
+            new InstructionsStageInfo("The end", "Done"));
+        foreach (string text in new[] { "Four Interval Choice Tasks\n\nNot Yet Fully Implemented: Choice", "Three Interval Tasks\n\nNot Yet Fully Implemented: Three" })
+        {
+            Assert.Equal(text, Find<Text>("BreakText").text);
+            scene.RunFrames(6 * 60 + 5);
+            Click("Continue");
+        }
+        Assert.Equal("The end", Find<Text>("Header").text);
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void GamePanelsShowTheirSettingsAndEndTheirStage()
+    {
+        Run(new MatrixReasoningStageInfo("Matrices", true, false, 2), new DogsAndMonkeysStageInfo("Pets", true), new InstructionsStageInfo("The end", "Done"));
+        Assert.IsType<MatrixReasoningEngine>(scene.ActivePanel);
+        Assert.Equal("Matrix Reasoning\nForm Number: 2\nTutorial: Shown\nEnding Score: Hidden", Find<Text>("Settings").text);
+        Click("Done");
+        Assert.IsType<DogsAndMonkeysEngine>(scene.ActivePanel);
+        Assert.Equal("Dogs and Monkeys\nEnding Score: Shown", Find<Text>("Settings").text);
+        Click("Done");
+        Assert.Equal("The end", Find<Text>("Header").text);
+        Click("Continue");
+
+        // Quit, once confirmed, aborts the battery.
+        Click("Run Battery");
+        Click("Quit");
+        Click("Yes");
+        Assert.IsType<ManagePanelUI>(scene.ActivePanel);
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void SpatialReleaseGridPlaysOnGoAndScoresTheColourAndNumber()
+    {
+        using StandInServer server = new StandInServer(0);
+        Download(server, "CRM Corpus");
+        SpatialReleaseStimulus stimulus = new SpatialReleaseStimulus();
+        AssessmentInfo assessment = NewAssessment("Grid", new CRMGrid(), stimulus);
+        ((CRMGrid)assessment.TaskConfiguration).AutoAdvance = false;
+        TargetCRMTrack target = (TargetCRMTrack)stimulus.TargetProperties;
+        target.ColorSelection = Group(target, new FixedColorSelection(), x => x.SelectionColor = SelectionColor.Red);
+        target.NumberSelection = Group(target, new FixedNumberSelection(), x => x.SelectionNumber = SelectionNumber._8);
+        stimulus.MaskingTrackA = Group(stimulus, new DisabledMaskingTrack());
+        stimulus.MaskingTrackB = Group(stimulus, new DisabledMaskingTrack());
+        Run(new LocalAssessmentStageInfo(assessment), new InstructionsStageInfo("The end", "Done"));
+        Assert.IsType<SpatialReleaseEngine>(scene.ActivePanel);
+
+        foreach (bool correct in new[] { true, false })
+        {
+            RunUntil(() => Find<Button>("Go").interactable);
+            int played = scene.ClipPlayer.Played.Count;
+            Click("Go");
+            RunUntil(() => scene.ClipPlayer.Played.Count == played + 1);
+            Assert.False(Find<Button>("Red 8").interactable);
+            RunUntil(() => !scene.ClipPlayer.IsPlaying);
+            Assert.NotEmpty(scene.ClipPlayer.Played[played].samples);
+            Click(correct ? "Red 8" : "Blue 3");
+            Assert.Equal(correct ? "Correct" : "Incorrect", Find<Text>("Feedback").text);
+        }
+
+        RunUntil(() => scene.ActivePanel is InstructionsPanelUI);
+        JsonObject[] lines = ReadLog();
+        Assert.Equal(new[] { ("Red", 8.0, "Red", 8.0, true), ("Red", 8, "Blue", 3, false) }, lines.Skip(1).Take(2).Select(x =>
+            (x["TargetColor"].AsString, x["TargetNumber"].AsNumber, x["Color"].AsString, x["Number"].AsNumber, x["Correct"].AsBoolean)));
+        Assert.Equal(4, lines.Length);
+        Assert.NotNull(lines[3]["Thresholds"].AsJsonObject);
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void DichoticSentencesPlayTwoSentencesAndScoreTwoAnswers()
+    {
+        using StandInServer server = new StandInServer(0);
+        Download(server, "Dichotic Sentences");
+        Run(new LocalAssessmentStageInfo(NewAssessment("Sentences", new DSITask(), new DichoticSentencesStimulus())),
+            new InstructionsStageInfo("The end", "Done"));
+        Assert.IsType<DichoticSentencesTaskEngine>(scene.ActivePanel);
+
+        List<int[]> played = new List<int[]>();
+        foreach (bool correct in new[] { true, false })
+        {
+            RunUntil(() => scene.ClipPlayer.Played.Count == played.Count + 1 && !scene.ClipPlayer.IsPlaying);
+            played.Add(Sentences(scene.ClipPlayer.Played[played.Count]));
+            int other = Enumerable.Range(0, 6).Except(played[^1]).First();
+            Click($"Sentence {played[^1][0] + 1}");
+            Assert.False(Find<Button>($"Sentence {played[^1][0] + 1}").interactable);
+            Click($"Sentence {(correct ? played[^1][1] : other) + 1}");
+            Assert.Equal(correct ? "Correct" : "Incorrect", Find<Text>("Feedback").text);
+        }
+
+        RunUntil(() => scene.ActivePanel is InstructionsPanelUI);
+        JsonObject[] lines = ReadLog();
+        Assert.Equal(4, lines.Length);
+        Assert.Equal(played, lines.Skip(1).Take(2).Select(x => x["Targets"].AsJsonArray.Select(y => (int)y.AsNumber).OrderBy(y => y).ToArray()));
+        Assert.Equal(new[] { true, false }, lines.Skip(1).Take(2).Select(x => x["Correct"].AsBoolean));
+        Assert.Empty(exceptions);
+    }
+}
