@@ -1,6 +1,8 @@
-// Working replacement of the maker's toolkit, called members only: the current user's data and battery reports.
+// Working replacement of the maker's toolkit, called members only: the users' data and battery reports.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BGC.IO;
 using LightJson;
 
@@ -47,10 +49,29 @@ namespace BGC.Users
         /// <summary>Sets a number of the current user's data; Save persists it.</summary>
         public static void SetInt(string key, int value) => data[key] = value;
 
-        /// <summary>Per user name, an object holding the values of the given keys.</summary>
-        public static JsonObject GetMigrationData(params string[] keys) =>
-            throw new NotImplementedException("waits for: uploads");
+        /// <summary>
+        /// A record per user folder, its values read from the user's saved data under the given keys; unset, the logs
+        /// are pushed and the organization and study are "Default".
+        /// </summary>
+        public static List<MigrationData> GetMigrationData(string pushLogsKey, string organizationKey, string studyKey)
+        {
+            List<MigrationData> users = new List<MigrationData>();
+            foreach (string folder in Directory.GetDirectories(DataManagement.PathForDataSubDirectory("Users")).Order(StringComparer.Ordinal))
+            {
+                string file = Path.Combine(folder, "PlayerData.json");
+                JsonObject stored = File.Exists(file) ? JsonReader.Parse(File.ReadAllText(file)).AsJsonObject : new JsonObject();
+                users.Add(new MigrationData(
+                    stored["UserName"].AsString ?? Path.GetFileName(folder),
+                    stored[pushLogsKey].IsNull || stored[pushLogsKey].AsBoolean,
+                    stored[organizationKey].AsString ?? "Default",
+                    stored[studyKey].AsString ?? "Default"));
+            }
+            return users;
+        }
     }
+
+    /// <summary>What the log uploads need of a user: whether their logs go to the server, and where they are filed.</summary>
+    public sealed record MigrationData(string UserName, bool PushLogs, string Organization, string Study);
 }
 
 namespace BGC.Reports

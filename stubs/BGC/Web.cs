@@ -1,8 +1,12 @@
 // Working replacement of the maker's toolkit, called members only: server version check and log uploads.
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using BGC.UI.Panels;
+using BGC.Users;
 using LightJson;
 
 namespace BGC.Web
@@ -13,7 +17,7 @@ namespace BGC.Web
     /// </summary>
     public static class AWSServer
     {
-        private static string Address =>
+        internal static string Address =>
             Environment.GetEnvironmentVariable("ASSESSMENT_SERVER") is string address && address != "" ? address.TrimEnd('/') : "http://127.0.0.1:8765";
 
         /// <summary>
@@ -43,12 +47,61 @@ namespace BGC.Web
         }
     }
 
+    /// <summary>
+    /// Sends the files in users' "Logs" folders to the server, one request each:
+    /// PUT {address}/upload/{app}/{organization}/{study}/{user}/{file}. A file the server took is listed in the user's
+    /// SentLogs.txt. Per user with files to send, reports the name and then the number of their files still to send.
+    /// A failed request ends the pass; what it did not send waits for the next.
+    /// </summary>
     public static class LogFilesTos3
     {
-        public static System.Threading.Tasks.Task ReUploadFiles(JsonObject migrationData, IProgress<string> userName, IProgress<int> remainingFiles, string appName) =>
-            throw new NotImplementedException("waits for: uploads");
+        private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
-        public static System.Threading.Tasks.Task MigrateFiles(JsonObject migrationData, IProgress<string> userName, IProgress<int> remainingFiles, string appName) =>
-            throw new NotImplementedException("waits for: uploads");
+        /// <summary>Sends every log file, sent before or not.</summary>
+        public static System.Threading.Tasks.Task ReUploadFiles(List<MigrationData> users, IProgress<string> userName, IProgress<int> remainingFiles, string appName) =>
+            Upload(users, userName, remainingFiles, appName, true);
+
+        /// <summary>Sends the log files not sent yet.</summary>
+        public static System.Threading.Tasks.Task MigrateFiles(List<MigrationData> users, IProgress<string> userName, IProgress<int> remainingFiles, string appName) =>
+            Upload(users, userName, remainingFiles, appName, false);
+
+        private static async System.Threading.Tasks.Task Upload(List<MigrationData> users, IProgress<string> userName, IProgress<int> remainingFiles, string appName, bool all)
+        {
+            foreach (MigrationData user in users.Where(u => u.PushLogs))
+            {
+                string sentList = Path.Combine(PlayerData.UserDirectory(user.UserName), "SentLogs.txt");
+                HashSet<string> sent = File.Exists(sentList) ? new HashSet<string>(File.ReadAllLines(sentList)) : new HashSet<string>();
+                string[] files = Directory.GetFiles(PlayerData.UserDirectory(user.UserName, "Logs"))
+                    .Where(f => all || !sent.Contains(Path.GetFileName(f))).Order(StringComparer.Ordinal).ToArray();
+                if (files.Length == 0)
+                {
+                    continue;
+                }
+                userName.Report(user.UserName);
+                remainingFiles.Report(files.Length);
+                for (int i = 0; i < files.Length; i++)
+                {
+                    // A frame for the reports to reach the panel before the next request.
+                    await System.Threading.Tasks.Task.Yield();
+                    string name = Path.GetFileName(files[i]);
+                    string address = AWSServer.Address + "/upload/" +
+                        string.Join("/", new[] { appName, user.Organization, user.Study, user.UserName, name }.Select(Uri.EscapeDataString));
+                    try
+                    {
+                        using HttpResponseMessage response = await client.PutAsync(address, new ByteArrayContent(File.ReadAllBytes(files[i])));
+                        response.EnsureSuccessStatusCode();
+                    }
+                    catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
+                    {
+                        return;
+                    }
+                    if (sent.Add(name))
+                    {
+                        File.AppendAllLines(sentList, new[] { name });
+                    }
+                    remainingFiles.Report(files.Length - i - 1);
+                }
+            }
+        }
     }
 }

@@ -3,7 +3,9 @@
 // corpus (Talker0.zip .. Talker7.zip, one clip per callsign, colour and number), the dichotic sentences (DSI.zip with
 // DSI_1.wav .. DSI_6.wav) and the TEN noise file (white noise). A CRM clip is a chord of one tone per word and a
 // sentence a single tone, so that a run can tell which clip played (WordFrequency, SentenceFrequency). Requests are
-// routed by path prefix (routes), one handler each.
+// routed by path prefix (routes), one handler each. GET /version?v=... answers the app's version check with
+// {"Accepted": AcceptsVersion}; PUT /upload/<path> stores the request body as UploadFolder/<path> (the app sends its log
+// files as /upload/<app>/<organization>/<study>/<user>/<file>).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,6 +30,10 @@ namespace Server
 
         public string Address { get; }
 
+        public bool AcceptsVersion { get; set; } = true;
+
+        public string UploadFolder { get; set; } = Path.Combine(Path.GetTempPath(), "stand-in-server-uploads");
+
         /// <summary>Port 0 takes a free one.</summary>
         public StandInServer(int port = DefaultPort)
         {
@@ -45,6 +51,8 @@ namespace Server
             Random random = new Random(1);
             modules[TENFileName] = new Lazy<byte[]>(() => Wave(Enumerable.Range(0, 2 * SamplingRate).Select(_ => (float)(0.2 * random.NextDouble() - 0.1)).ToArray()));
             routes.Add(("/Modules/", ServeModule));
+            routes.Add(("/version", AnswerVersion));
+            routes.Add(("/upload/", StoreUpload));
 
             if (port == 0)
             {
@@ -130,6 +138,31 @@ namespace Server
             context.Response.ContentType = "application/octet-stream";
             context.Response.ContentLength64 = content.Length;
             context.Response.OutputStream.Write(content, 0, content.Length);
+        }
+
+        private void AnswerVersion(HttpListenerContext context)
+        {
+            Console.WriteLine($"Version {context.Request.QueryString["v"]}: {(AcceptsVersion ? "accepted" : "refused")}");
+            byte[] content = System.Text.Encoding.UTF8.GetBytes($"{{\"Accepted\": {(AcceptsVersion ? "true" : "false")}}}");
+            context.Response.ContentType = "application/json";
+            context.Response.OutputStream.Write(content, 0, content.Length);
+        }
+
+        private void StoreUpload(HttpListenerContext context)
+        {
+            string[] parts = context.Request.Url.AbsolutePath.Substring("/upload/".Length).Split('/').Select(Uri.UnescapeDataString).ToArray();
+            if (parts.Any(p => p == "" || p == "." || p == ".." || p.IndexOfAny(Path.GetInvalidFileNameChars().Append('\\').ToArray()) >= 0))
+            {
+                context.Response.StatusCode = 400;
+                return;
+            }
+            string path = Path.Combine(parts.Prepend(UploadFolder).ToArray());
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (FileStream file = File.Create(path))
+            {
+                context.Request.InputStream.CopyTo(file);
+            }
+            Console.WriteLine($"Stored {path}");
         }
 
         private static float[] Tone(double frequency, double duration) =>
