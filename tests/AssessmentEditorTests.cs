@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -7,56 +6,26 @@ using Serialization;
 using Stimuli;
 using Stimuli.GapDetection;
 using Stimuli.Transforms;
-using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The assessment editor, driven as a user does: console commands on the example's scene.</summary>
-[Collection("engine")]
-public class AssessmentEditorTests : IDisposable
+public class AssessmentEditorTests : SceneTests
 {
-    private readonly string folder = Path.Combine(Path.GetTempPath(), "editor-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly List<string> exceptions = new List<string>();
-    private readonly AppScene scene;
-
-    public AssessmentEditorTests()
+    public AssessmentEditorTests() : base(errors: true)
     {
-        PlayerLoop.Reset();
-        PlayerLoop.PersistentDataPath = folder;
-        PlayerLoop.LogReceived += Collect;
-        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", "http://127.0.0.1:9");
-        scene = AppScene.Build();
-        scene.RunFrames(1);
     }
 
-    public void Dispose()
+    /// <summary>As the base's Do, then no exception (nor error) may have been logged.</summary>
+    private new void Do(params string[] commands)
     {
-        PlayerLoop.LogReceived -= Collect;
-        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", null);
-        PlayerLoop.Reset();
-        Directory.Delete(folder, true);
-    }
-
-    private void Collect(LogLevel level, string message)
-    {
-        if (level == LogLevel.Exception || level == LogLevel.Error)
-        {
-            exceptions.Add(message);
-        }
-    }
-
-    private void Do(params string[] commands)
-    {
-        foreach (string command in commands)
-        {
-            Assert.Null(SceneConsole.Execute(scene, command));
-            scene.RunFrames(1);
-        }
+        base.Do(commands);
         Assert.Empty(exceptions);
     }
 
-    private T Find<T>(string name) where T : class => Assert.IsAssignableFrom<T>(SceneConsole.Find<T>(scene, name));
+    /// <summary>As the base's Find, but the control must exist.</summary>
+    private new T Find<T>(string name) where T : class => Assert.IsAssignableFrom<T>(base.Find<T>(name));
 
     private string Text(string field) => Find<InputField>(field).text;
 

@@ -1,71 +1,33 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using BGC.Audio.Visualization;
-using Example;
 using Serialization;
 using UnityEngine;
-using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The battery editor driven as a console user drives it: commands on the visible controls.</summary>
-[Collection("engine")]
-public class BatteryEditorTests : IDisposable
+public class BatteryEditorTests : SceneTests
 {
-    private readonly string folder = Path.Combine(Path.GetTempPath(), "editor-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly List<string> exceptions = new List<string>();
-    private readonly AppScene scene;
-
-    public BatteryEditorTests()
+    /// <summary>The scene starts on the manage screen, with a battery saved before it was built.</summary>
+    public BatteryEditorTests() : base(build: false)
     {
-        PlayerLoop.Reset();
-        PlayerLoop.PersistentDataPath = folder;
-        PlayerLoop.LogReceived += Collect;
-        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", "http://127.0.0.1:9");
         BatteryInfo morning = new BatteryInfo("Morning", "Warm-up");
         morning.batteryStages.Add(new BreakStageInfo(5, "Rest", true, true));
         morning.batteryStages.Add(new InstructionsStageInfo("Welcome", "Listen."));
         BatterySerialization.AddBattery(morning);
-        scene = AppScene.Build();
-        scene.RunFrames(1);
+        Build();
         Do("type UserName tester", "click Continue", "click Assessments");
-    }
-
-    public void Dispose()
-    {
-        PlayerLoop.LogReceived -= Collect;
-        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", null);
-        PlayerLoop.Reset();
-        Directory.Delete(folder, true);
-    }
-
-    private void Collect(LogLevel level, string message)
-    {
-        if (level == LogLevel.Exception)
-        {
-            exceptions.Add(message);
-        }
-    }
-
-    private void Do(params string[] commands)
-    {
-        foreach (string command in commands)
-        {
-            Assert.Null(SceneConsole.Execute(scene, command));
-            scene.RunFrames(1);
-        }
     }
 
     private string[] StageLabels()
     {
-        Transform content = SceneConsole.Find<ScrollRect>(scene, "Stages").viewport.GetChild(0);
+        Transform content = Find<ScrollRect>("Stages").viewport.GetChild(0);
         return content.Cast<Transform>().Select(x => x.GetComponentInChildren<Text>().text).ToArray();
     }
 
-    private string ModalTitle() => scene.Modal.gameObject.activeSelf ? SceneConsole.Find<Text>(scene, "Title").text : null;
+    private string ModalTitle() => scene.Modal.gameObject.activeSelf ? Find<Text>("Title").text : null;
 
     private List<BatteryStageUIInfo> EditorStages() => (List<BatteryStageUIInfo>)typeof(BatteryCustomizationUI)
         .GetField("batteryStageInfoList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(scene.ActivePanel);
@@ -76,13 +38,13 @@ public class BatteryEditorTests : IDisposable
         Do("click Edit Battery");
         Assert.IsType<BatteryCustomizationUI>(scene.ActivePanel);
         Assert.Equal(new[] { "Break: 5 seconds", "Instructions: Welcome" }, StageLabels());
-        Assert.Equal("Morning", SceneConsole.Find<InputField>(scene, "BatteryName").text);
+        Assert.Equal("Morning", Find<InputField>("BatteryName").text);
 
         Do("click Cancel");
         Assert.Null(ModalTitle());
         Do("click New Battery");
         Assert.Empty(StageLabels());
-        Assert.Equal("", SceneConsole.Find<InputField>(scene, "BatteryName").text);
+        Assert.Equal("", Find<InputField>("BatteryName").text);
         Assert.Empty(exceptions);
     }
 
@@ -125,7 +87,7 @@ public class BatteryEditorTests : IDisposable
 
         Do("click Add Stage", "select StageType Conditional SubBattery", "type Script bool RunBattery() { return true }", "click Submit");
         Assert.Equal("Parsing Error", ModalTitle());
-        Assert.StartsWith("A parsing error occurred on Line 1, Column ", SceneConsole.Find<Text>(scene, "Body").text);
+        Assert.StartsWith("A parsing error occurred on Line 1, Column ", Find<Text>("Body").text);
         Do("click OK", "click AddStage/Cancel");
         Assert.Equal(kinds.Length, StageLabels().Length);
 
@@ -159,13 +121,13 @@ public class BatteryEditorTests : IDisposable
         Assert.Equal("Battery Saved", ModalTitle());
         Do("click OK", "click Cancel");
         Assert.IsType<ManagePanelUI>(scene.ActivePanel);
-        Assert.Contains("Evening", SceneConsole.Find<Dropdown>(scene, "Battery").options.Select(x => x.text));
+        Assert.Contains("Evening", Find<Dropdown>("Battery").options.Select(x => x.text));
         Assert.Equal(2, BatterySerialization.GetBattery("Evening").batteryStages.Count);
 
         BatterySerialization.GetBattery("Evening").Standard = true;
         Do("select Battery Evening", "click Edit Battery", "click Save");
         Assert.Equal("Invalid Name", ModalTitle());
-        Assert.Contains("locked default", SceneConsole.Find<Text>(scene, "Body").text);
+        Assert.Contains("locked default", Find<Text>("Body").text);
         Assert.Empty(exceptions);
     }
 

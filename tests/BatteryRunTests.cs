@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using BGC.Audio.Visualization;
 using BGC.Reports;
 using BGC.Scripting;
@@ -10,46 +9,13 @@ using Example;
 using Serialization;
 using Stimuli;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-[Collection("engine")]
-public class BatteryRunTests : IDisposable
+public class BatteryRunTests : SceneTests
 {
     private const string Double = "extern int age;\nglobal int twice;\nvoid Run() { twice = age * 2; }";
-
-    private readonly string folder = Path.Combine(Path.GetTempPath(), "battery-run-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly List<string> exceptions = new List<string>();
-    private readonly AppScene scene;
-
-    public BatteryRunTests()
-    {
-        PlayerLoop.Reset();
-        PlayerLoop.PersistentDataPath = folder;
-        PlayerLoop.LogReceived += Collect;
-        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", "http://127.0.0.1:9");
-        scene = AppScene.Build();
-        scene.RunFrames(1);
-    }
-
-    public void Dispose()
-    {
-        PlayerLoop.LogReceived -= Collect;
-        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", null);
-        Environment.SetEnvironmentVariable("DEVICE_VOLUME", null);
-        PlayerLoop.Reset();
-        Directory.Delete(folder, true);
-    }
-
-    private void Collect(LogLevel level, string message)
-    {
-        if (level == LogLevel.Exception)
-        {
-            exceptions.Add(message);
-        }
-    }
 
     private static void Save(string name, params BatteryStageInfo[] stages)
     {
@@ -57,18 +23,6 @@ public class BatteryRunTests : IDisposable
         battery.batteryStages.AddRange(stages);
         Assert.Equal(SaveDataResult.SavedNew, BatterySerialization.AddBattery(battery));
     }
-
-    private T Find<T>(string name) where T : class => SceneConsole.Find<T>(scene, name);
-
-    private void Click(string label)
-    {
-        IPointerClickHandler target = Find<IPointerClickHandler>(label);
-        Assert.NotNull(target);
-        Interaction.Click((Component)target);
-        scene.RunFrames(1);
-    }
-
-    private void Type(string field, string text) => Interaction.Type(Find<InputField>(field), text);
 
     private string Header => Find<Text>("Header").text;
 

@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using BGC.Audio;
@@ -15,7 +13,6 @@ using Stimuli.DichoticSentences;
 using Stimuli.PreBuiltNoise;
 using Stimuli.SpatialRelease;
 using UnityEngine;
-using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
@@ -27,63 +24,26 @@ public sealed class ServerFixture : IDisposable
     public void Dispose() => Server.Dispose();
 }
 
-[Collection("engine")]
-public class ModuleTests : IDisposable, IClassFixture<ServerFixture>
+public class ModuleTests : SceneTests, IClassFixture<ServerFixture>
 {
-    private readonly string folder = Path.Combine(Path.GetTempPath(), "module-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly List<string> exceptions = new List<string>();
     private readonly StandInServer server;
 
-    public ModuleTests(ServerFixture fixture)
+    /// <summary>Some tests need no scene; the others build it once they have pointed the app at the server.</summary>
+    public ModuleTests(ServerFixture fixture) : base(build: false)
     {
         server = fixture.Server;
-        PlayerLoop.Reset();
-        PlayerLoop.PersistentDataPath = folder;
-        PlayerLoop.LogReceived += Collect;
-        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", "http://127.0.0.1:9");
-        // The libraries take their folder once per process; each test has its own.
-        foreach (Type library in new[] { typeof(SpatialReleaseLibrary), typeof(DichoticSentencesLibrary), typeof(PreBuiltNoiseLibrary) })
-        {
-            library.GetField("_initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        }
     }
 
-    public void Dispose()
-    {
-        PlayerLoop.LogReceived -= Collect;
-        foreach ((string name, string _) in StandInServer.Settings(""))
-        {
-            Environment.SetEnvironmentVariable(name, null);
-        }
-        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", null);
-        PlayerLoop.Reset();
-        Directory.Delete(folder, true);
-    }
-
-    private void Collect(LogLevel level, string message)
-    {
-        if (level == LogLevel.Exception)
-        {
-            exceptions.Add(message);
-        }
-    }
-
-    /// <summary>Nothing listens on the discard port.</summary>
+    /// <summary>Points the module addresses at the class's server, or at none.</summary>
     private void PointAtServer(bool running)
     {
-        foreach ((string name, string value) in StandInServer.Settings(running ? server.Address : "http://127.0.0.1:9"))
+        foreach ((string name, string value) in StandInServer.Settings(running ? server.Address : NoServer))
         {
             Environment.SetEnvironmentVariable(name, value);
         }
     }
 
-    private static void Click(AppScene scene, string label, int frames = 1)
-    {
-        Interaction.Click((UnityEngine.Component)SceneConsole.Find<UnityEngine.EventSystems.IPointerClickHandler>(scene, label));
-        scene.RunFrames(frames);
-    }
-
-    private static void RunUntil(AppScene scene, Func<bool> condition)
+    private void RunUntil(Func<bool> condition)
     {
         Stopwatch waited = Stopwatch.StartNew();
         while (!condition() && waited.ElapsedMilliseconds < 30000)
@@ -98,31 +58,30 @@ public class ModuleTests : IDisposable, IClassFixture<ServerFixture>
     public void ManageScreenDownloadsTheModulesAndSurvivesAFailedDownload()
     {
         PointAtServer(running: false);
-        AppScene scene = AppScene.Build();
-        scene.RunFrames(1);
-        Interaction.Type(SceneConsole.Find<InputField>(scene, "UserName"), "tester");
-        Click(scene, "Continue");
-        Click(scene, "Assessments");
-        Text modules = SceneConsole.Find<Text>(scene, "Modules");
+        Build();
+        Type("UserName", "tester");
+        Click("Continue");
+        Click("Assessments");
+        Text modules = Find<Text>("Modules");
         Assert.Equal("CRM Corpus: absent\nDichotic Sentences: absent\nTEN Noise: absent", modules.text);
 
         string[] buttons = { "Download CRM Corpus", "Download Dichotic Sentences", "Download TEN Noise" };
         foreach (string button in buttons)
         {
-            Click(scene, button);
+            Click(button);
         }
-        RunUntil(scene, () => modules.text == "CRM Corpus: download failed\nDichotic Sentences: download failed\nTEN Noise: download failed");
+        RunUntil(() => modules.text == "CRM Corpus: download failed\nDichotic Sentences: download failed\nTEN Noise: download failed");
         Assert.False(SpatialReleaseLibrary.GetCRMAvailable() || DichoticSentencesLibrary.GetDichoticSentencesAvailable() || PreBuiltNoiseLibrary.GetTENAvailable());
         Assert.IsType<ManagePanelUI>(scene.ActivePanel);
 
         PointAtServer(running: true);
         foreach (string button in buttons)
         {
-            Click(scene, button, frames: 0);
+            Click(button, frames: 0);
         }
         Assert.Equal("CRM Corpus: downloading (0 of 8 talkers)\nDichotic Sentences: downloading\nTEN Noise: downloading", modules.text);
-        RunUntil(scene, () => modules.text == "CRM Corpus: present\nDichotic Sentences: present\nTEN Noise: present");
-        Assert.All(buttons, x => Assert.False(SceneConsole.Find<Button>(scene, x).interactable));
+        RunUntil(() => modules.text == "CRM Corpus: present\nDichotic Sentences: present\nTEN Noise: present");
+        Assert.All(buttons, x => Assert.False(Find<Button>(x).interactable));
         Assert.Equal(256, Directory.GetFiles(Path.Combine(folder, "Modules", "CRMCorpus", "Talker7")).Length);
         Assert.Empty(exceptions);
     }
@@ -269,37 +228,36 @@ public class ModuleTests : IDisposable, IClassFixture<ServerFixture>
     public void VisualizationFromTheEditorPlotsAndSavesTheStimuli()
     {
         Download((DichoticSentencesLibrary.DownloadDichoticSentences, DichoticSentencesLibrary.LoadDownloadedSentencesAsync));
-        AppScene scene = AppScene.Build();
-        scene.RunFrames(1);
-        Interaction.Type(SceneConsole.Find<InputField>(scene, "UserName"), "tester");
-        Click(scene, "Continue");
-        Click(scene, "Assessments");
-        Interaction.Type(SceneConsole.Find<InputField>(scene, "NewAssessmentName"), "Pairs");
-        Click(scene, "New Assessment");
+        Build();
+        Type("UserName", "tester");
+        Click("Continue");
+        Click("Assessments");
+        Type("NewAssessmentName", "Pairs");
+        Click("New Assessment");
         Assert.Null(SceneConsole.Execute(scene, "select Stimuli Dichotic Sentences"));
-        Click(scene, "Add Stimuli");
-        Click(scene, "Visualize");
-        Click(scene, "Continue");
+        Click("Add Stimuli");
+        Click("Visualize");
+        Click("Continue");
         Assert.IsType<VisualizationPanelUI>(scene.ActivePanel);
 
         int frames = (int)(2 * StandInServer.ClipDuration * StandInServer.SamplingRate) + 2048;
         foreach (string stimulus in new[] { "Standard", "Target" })
         {
-            Assert.Equal($"{stimulus}: {frames / 44100.0:0.000} s, 2 channels", SceneConsole.Find<Text>(scene, stimulus).text);
+            Assert.Equal($"{stimulus}: {frames / 44100.0:0.000} s, 2 channels", Find<Text>(stimulus).text);
             foreach (string plot in new[] { "Waveform", "Envelope", "Spectrogram" })
             {
-                Texture2D texture = (Texture2D)SceneConsole.Find<RawImage>(scene, $"{stimulus} {plot}").texture;
+                Texture2D texture = (Texture2D)Find<RawImage>($"{stimulus} {plot}").texture;
                 Color[] pixels = Enumerable.Range(0, texture.width * texture.height).Select(i => texture.GetPixel(i % texture.width, i / texture.width)).ToArray();
                 Assert.Contains(pixels, x => !x.Equals(Color.white) && !x.Equals(Color.black));
             }
         }
 
         Assert.Null(SceneConsole.Execute(scene, "select Stimulus Target"));
-        Click(scene, "Save");
+        Click("Save");
         Assert.True(WaveEncoding.LoadFile(Path.Combine(folder, "Stimuli", "Pairs Target.wav"), out int channels, out float[] samples));
         Assert.Equal(2, channels);
         Assert.Equal(frames, samples.Length / 2);
-        Click(scene, "Done");
+        Click("Done");
         Assert.IsType<AssessmentSettingsUI>(scene.ActivePanel);
         Assert.Empty(exceptions);
     }

@@ -1,59 +1,14 @@
-using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using BGC.Reports;
-using Example;
 using Serialization;
-using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-[Collection("engine")]
-public class StartTests : IDisposable
+public class StartTests : SceneTests
 {
-    private readonly string folder = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly List<string> exceptions = new List<string>();
-    private readonly AppScene scene;
-
-    public StartTests()
-    {
-        PlayerLoop.Reset();
-        PlayerLoop.PersistentDataPath = folder;
-        PlayerLoop.LogReceived += Collect;
-        // Nothing listens on the discard port: the start-up server check must answer "no connection".
-        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", "http://127.0.0.1:9");
-        scene = AppScene.Build();
-        scene.RunFrames(1);
-    }
-
-    public void Dispose()
-    {
-        PlayerLoop.LogReceived -= Collect;
-        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", null);
-        PlayerLoop.Reset();
-        Directory.Delete(folder, true);
-    }
-
-    private void Collect(LogLevel level, string message)
-    {
-        if (level == LogLevel.Exception)
-        {
-            exceptions.Add(message);
-        }
-    }
-
-    private void Click(string label)
-    {
-        IPointerClickHandler target = SceneConsole.Find<IPointerClickHandler>(scene, label);
-        Assert.NotNull(target);
-        Interaction.Click((Component)target);
-        scene.RunFrames(1);
-    }
-
     [Fact]
     public void StartsOnSettingsAndNavigatesTheMenus()
     {
@@ -67,14 +22,14 @@ public class StartTests : IDisposable
         Assert.False(scene.Status.gameObject.activeSelf);
         Assert.False(scene.Modal.gameObject.activeSelf);
 
-        Interaction.Type(SceneConsole.Find<InputField>(scene, "UserName"), "");
+        Type("UserName", "");
         Click("Continue");
-        Assert.Equal("Invalid Name", SceneConsole.Find<Text>(scene, "Title").text);
+        Assert.Equal("Invalid Name", Find<Text>("Title").text);
         Click("OK");
         Assert.False(scene.Modal.gameObject.activeSelf);
         Assert.IsType<SettingsInnerPanel>(scene.ActivePanel);
 
-        Interaction.Type(SceneConsole.Find<InputField>(scene, "UserName"), " tester ");
+        Type("UserName", " tester ");
         Click("Continue");
         Assert.IsType<TitleScreenUI>(scene.ActivePanel);
         Click("Assessments");
@@ -82,15 +37,15 @@ public class StartTests : IDisposable
         Click("Back");
         Assert.IsType<TitleScreenUI>(scene.ActivePanel);
         Click("Settings");
-        Assert.Equal("tester", SceneConsole.Find<InputField>(scene, "UserName").text);
+        Assert.Equal("tester", Find<InputField>("UserName").text);
         Click("Continue");
         Assert.IsType<TitleScreenUI>(scene.ActivePanel);
 
         File.WriteAllText(Path.Combine(ReportElement.ReportDirectory("tester"), "Morning.json"), "{\"Score\":3}");
         Click("Reports");
         Assert.IsType<ViewReportsPanelUI>(scene.ActivePanel);
-        Assert.Equal("Morning", SceneConsole.Find<Dropdown>(scene, "Report").options[0].text);
-        Assert.Equal("{\"Score\":3}", SceneConsole.Find<Text>(scene, "ReportText").text);
+        Assert.Equal("Morning", Find<Dropdown>("Report").options[0].text);
+        Assert.Equal("{\"Score\":3}", Find<Text>("ReportText").text);
         Click("Back");
         Assert.IsType<TitleScreenUI>(scene.ActivePanel);
         Assert.Empty(exceptions);
@@ -104,15 +59,15 @@ public class StartTests : IDisposable
         battery.batteryStages.Add(new BreakStageInfo(5, "Rest", true, true));
         BatterySerialization.AddBattery(battery);
 
-        Interaction.Type(SceneConsole.Find<InputField>(scene, "UserName"), "tester");
+        Type("UserName", "tester");
         Click("Continue");
         Click("Assessments");
-        Assert.Equal("Morning", SceneConsole.Find<Dropdown>(scene, "Battery").options[0].text);
+        Assert.Equal("Morning", Find<Dropdown>("Battery").options[0].text);
 
         Click("New Battery");
         Assert.IsType<BatteryCustomizationUI>(scene.ActivePanel);
         Click("Cancel");
-        Assert.Equal("Unsaved Changes", SceneConsole.Find<Text>(scene, "Title").text);
+        Assert.Equal("Unsaved Changes", Find<Text>("Title").text);
         Click("No");
         Assert.IsType<ManagePanelUI>(scene.ActivePanel);
         Click("New Assessment");

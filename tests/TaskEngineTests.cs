@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using BGC.Users;
 using Cognitive.DogsAndMonkeys;
 using Cognitive.MatrixReasoning;
-using Example;
 using LightJson;
 using Serialization;
 using Server;
@@ -17,66 +15,18 @@ using Stimuli.Algorithms;
 using Stimuli.Algorithms.SimpleStaircase;
 using Stimuli.DichoticSentences;
 using Stimuli.GapDetection;
-using Stimuli.PreBuiltNoise;
 using Stimuli.SpatialRelease;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-[Collection("engine")]
-public class TaskEngineTests : IDisposable
+public class TaskEngineTests : SceneTests
 {
     private const string GapPath = "StimulusCollection.Stimuli[0].GapDuration";
 
-    private readonly string folder = Path.Combine(Path.GetTempPath(), "task-engine-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly List<string> exceptions = new List<string>();
-    private readonly AppScene scene;
-
-    public TaskEngineTests()
+    public TaskEngineTests() : base(errors: true)
     {
-        PlayerLoop.Reset();
-        PlayerLoop.PersistentDataPath = folder;
-        PlayerLoop.LogReceived += Collect;
-        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", "http://127.0.0.1:9");
-        // The module libraries take their folder once per process; each test has its own.
-        foreach (Type library in new[] { typeof(SpatialReleaseLibrary), typeof(DichoticSentencesLibrary), typeof(PreBuiltNoiseLibrary) })
-        {
-            library.GetField("_initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        }
-        scene = AppScene.Build();
-        scene.RunFrames(1);
-    }
-
-    public void Dispose()
-    {
-        PlayerLoop.LogReceived -= Collect;
-        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", null);
-        foreach ((string name, string _) in StandInServer.Settings(""))
-        {
-            Environment.SetEnvironmentVariable(name, null);
-        }
-        PlayerLoop.Reset();
-        Directory.Delete(folder, true);
-    }
-
-    private void Collect(LogLevel level, string message)
-    {
-        if (level == LogLevel.Exception || level == LogLevel.Error)
-        {
-            exceptions.Add(message);
-        }
-    }
-
-    private T Find<T>(string name) where T : class => SceneConsole.Find<T>(scene, name);
-
-    private void Click(string label)
-    {
-        IPointerClickHandler target = Find<IPointerClickHandler>(label);
-        Assert.NotNull(target);
-        Interaction.Click((Component)target);
-        scene.RunFrames(1);
     }
 
     private void RunUntil(Func<bool> done, int maxFrames = 60 * 30)
@@ -92,7 +42,7 @@ public class TaskEngineTests : IDisposable
     {
         if (scene.ActivePanel is SettingsInnerPanel)
         {
-            Interaction.Type(Find<InputField>("UserName"), "tester");
+            Type("UserName", "tester");
             Click("Continue");
         }
         if (scene.ActivePanel is TitleScreenUI)

@@ -12,42 +12,27 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-[Collection("engine")]
-public class UploadTests : IDisposable
+public class UploadTests : SceneTests
 {
     private const string Checking = "Server | Checking the app version";
 
-    private readonly string folder = Path.Combine(Path.GetTempPath(), "upload-tests-" + Guid.NewGuid().ToString("N"));
-    private readonly List<string> exceptions = new List<string>();
     private readonly StandInServer server = new StandInServer(0);
 
-    public UploadTests()
+    /// <summary>The app's data is in the folder's "app", the server's uploads in its "server"; the scene is built by Start.</summary>
+    public UploadTests() : base(build: false)
     {
         server.UploadFolder = Path.Combine(folder, "server");
-        PlayerLoop.Reset();
         PlayerLoop.PersistentDataPath = Path.Combine(folder, "app");
-        PlayerLoop.LogReceived += Collect;
         Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", server.Address);
         WriteLog("alice", "a1.log");
         WriteLog("alice", "a2.log");
         WriteLog("bob", "b1.log");
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
-        PlayerLoop.LogReceived -= Collect;
-        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", null);
-        PlayerLoop.Reset();
         server.Dispose();
-        Directory.Delete(folder, true);
-    }
-
-    private void Collect(LogLevel level, string message)
-    {
-        if (level == LogLevel.Exception)
-        {
-            exceptions.Add(message);
-        }
+        base.Dispose();
     }
 
     private static void WriteLog(string user, string name) =>
@@ -128,7 +113,7 @@ public class UploadTests : IDisposable
     [Fact]
     public void WithoutServerTheStartGoesOnToTheSettings()
     {
-        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", "http://127.0.0.1:9");
+        Environment.SetEnvironmentVariable("ASSESSMENT_SERVER", NoServer);
         AppScene scene = Start().scene;
         Assert.IsType<SettingsInnerPanel>(scene.ActivePanel);
         Assert.False(scene.Modal.gameObject.activeSelf);

@@ -81,7 +81,9 @@ namespace BGC.Web
                 remainingFiles.Report(files.Length);
                 for (int i = 0; i < files.Length; i++)
                 {
-                    // A frame for the reports to reach the panel before the next request.
+                    // The reports run on the main loop's next pass, and so would a single yield: yield twice so the
+                    // panel shows them for a frame before a fast request can end the pass.
+                    await System.Threading.Tasks.Task.Yield();
                     await System.Threading.Tasks.Task.Yield();
                     string name = Path.GetFileName(files[i]);
                     string address = AWSServer.Address + "/upload/" +
