@@ -2,7 +2,6 @@ using System;
 using BGC.Audio;
 using Cognitive.DogsAndMonkeys;
 using Cognitive.MatrixReasoning;
-using Stimuli;
 using Stimuli.PreBuiltNoise;
 using Stimuli.SpatialRelease;
 using UnityEngine;
