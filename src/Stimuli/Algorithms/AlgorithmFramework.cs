@@ -145,23 +145,17 @@ namespace Stimuli.Algorithms
 
     // Step templates. Their fields are declared (keys and defaults) on the controlled setting they serve.
 
-    /// <summary>BaseValue + step * BaseStepSize, limited to [Min, Max].</summary>
-    [PropertyChoiceTitle("Linear")]
-    public class SimpleDoubleLinearSteps : StimulusPropertyGroup, ISimpleDoubleStepTemplate
+    /// <summary>A double step template whose values are limited to [Min, Max].</summary>
+    public abstract class BoundedDoubleSteps : StimulusPropertyGroup, ISimpleDoubleStepTemplate
     {
-        [DisplayInputField("BaseValue")]
-        public double BaseValue { get; set; }
-
         [DisplayInputField("Min")]
         public double Min { get; set; }
 
         [DisplayInputField("Max")]
         public double Max { get; set; }
 
-        [DisplayInputField("BaseStepSize")]
-        public double BaseStepSize { get; set; }
-
-        private double Unbounded(double stepValue) => BaseValue + stepValue * BaseStepSize;
+        /// <summary>The value at a (fractional) step before the limits apply.</summary>
+        protected abstract double Unbounded(double stepValue);
 
         void ISimpleDoubleStepTemplate.Initialize(GlobalRuntimeContext context) { }
 
@@ -176,12 +170,25 @@ namespace Stimuli.Algorithms
         double ISimpleDoubleStepTemplate.GetPartialValue(double stepValue) => Math.Clamp(Unbounded(stepValue), Min, Max);
     }
 
+    /// <summary>BaseValue + step * BaseStepSize, limited to [Min, Max].</summary>
+    [PropertyChoiceTitle("Linear")]
+    public class SimpleDoubleLinearSteps : BoundedDoubleSteps
+    {
+        [DisplayInputField("BaseValue")]
+        public double BaseValue { get; set; }
+
+        [DisplayInputField("BaseStepSize")]
+        public double BaseStepSize { get; set; }
+
+        protected override double Unbounded(double stepValue) => BaseValue + stepValue * BaseStepSize;
+    }
+
     /// <summary>
     /// ConvergenceValue + (BaseValue - ConvergenceValue) * BaseMajorFactor^(step / StepsToMajorFactor),
     /// limited to [Min, Max].
     /// </summary>
     [PropertyChoiceTitle("Exponential")]
-    public class SimpleDoubleExponentialSteps : StimulusPropertyGroup, ISimpleDoubleStepTemplate
+    public class SimpleDoubleExponentialSteps : BoundedDoubleSteps
     {
         [DisplayInputField("BaseValue")]
         public double BaseValue { get; set; }
@@ -189,32 +196,14 @@ namespace Stimuli.Algorithms
         [DisplayInputField("ConvergenceValue")]
         public double ConvergenceValue { get; set; }
 
-        [DisplayInputField("Min")]
-        public double Min { get; set; }
-
-        [DisplayInputField("Max")]
-        public double Max { get; set; }
-
         [DisplayInputField("BaseMajorFactor")]
         public double BaseMajorFactor { get; set; }
 
         [DisplayInputField("StepsToMajorFactor")]
         public double StepsToMajorFactor { get; set; }
 
-        private double Unbounded(double stepValue) =>
+        protected override double Unbounded(double stepValue) =>
             ConvergenceValue + (BaseValue - ConvergenceValue) * Math.Pow(BaseMajorFactor, stepValue / StepsToMajorFactor);
-
-        void ISimpleDoubleStepTemplate.Initialize(GlobalRuntimeContext context) { }
-
-        bool ISimpleDoubleStepTemplate.CouldStepTo(int stepNumber)
-        {
-            double value = Unbounded(stepNumber);
-            return value >= Min && value <= Max;
-        }
-
-        double ISimpleDoubleStepTemplate.GetValue(int stepNumber) => Math.Clamp(Unbounded(stepNumber), Min, Max);
-
-        double ISimpleDoubleStepTemplate.GetPartialValue(double stepValue) => Math.Clamp(Unbounded(stepValue), Min, Max);
     }
 
     /// <summary>BaseValue + step, limited to [Min, Max].</summary>
