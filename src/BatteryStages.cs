@@ -1300,11 +1300,18 @@ public class SurveyStageInfo : BatteryStageInfo
     }
 
     /// <summary>
-    /// The survey panel is not given outputKey or the context, so the answer never reaches a key
-    /// and this stage supplies nothing yet.
+    /// The chosen point is stored under outputKey as an int, so a non-blank key is supplied here.
     /// </summary>
     public override void UpdateStateVarRectifier(InputRectificationContainer rectifier)
     {
+        if (!string.IsNullOrWhiteSpace(outputKey))
+        {
+            rectifier.unsatisfiedVariables.Remove(outputKey);
+            if (!rectifier.typeMapping.ContainsKey(outputKey))
+            {
+                rectifier.typeMapping.Add(outputKey, new KeyInfo(outputKey, typeof(int)));
+            }
+        }
     }
 }
 

@@ -293,7 +293,15 @@ public class DichoticSentencesTaskEngine : ModePanel
 
         stim = assessment.StimulusCollection.ConstructSound(1);
         dichoticSentencesStim = stim.GetDSIRenderer();
-        algorithmHandler = assessment.Algorithm.GetHandler(scriptContext, 0.5);
+        try
+        {
+            algorithmHandler = assessment.Algorithm.GetHandler(scriptContext, 0.5);
+        }
+        catch (ScriptRuntimeException exception)
+        {
+            menuManager.ShowScriptRuntimeError(assessment.Name, exception);
+            return;
+        }
 
         trialNum = 0;
 

@@ -577,7 +577,9 @@ public class MenuManager : MonoBehaviour
                     surveyStageInfo.title,
                     surveyStageInfo.question,
                     surveyStageInfo.lowerBound,
-                    surveyStageInfo.upperBound
+                    surveyStageInfo.upperBound,
+                    surveyStageInfo.outputKey,
+                    scriptContext
                     );
                 SetWindowState(WindowState.Survey, ShowPanelMode.SubForward);
                 break;
@@ -606,6 +608,13 @@ public class MenuManager : MonoBehaviour
         // recurses, so a run of consecutive panel-less stages, such as scripts, is processed
         // within one call, with one level of recursion per stage.
         return !batteryStageHandled || NextBatteryPhase(); 
+    }
+
+    /// <summary>Ends the running assessment with a break, as a failing script stage does; the battery goes on after it.</summary>
+    public void ShowScriptRuntimeError(string stageName, ScriptRuntimeException exception)
+    {
+        breakPanelUI.StartBreak($"Script Runtime Error: Battery stage \"{stageName}\" failed with error: {exception.Message}.", 30, false);
+        SetWindowState(WindowState.Break, ShowPanelMode.SubForward);
     }
 
     void RunAssessment(AssessmentInfo assessment)

@@ -444,7 +444,15 @@ public class QAAQTaskEngine : ModePanel
         }
 
         stim                 = assessment.StimulusCollection.ConstructSound();
-        algorithmHandler     = assessment.Algorithm.GetHandler(scriptContext, 0.5);
+        try
+        {
+            algorithmHandler     = assessment.Algorithm.GetHandler(scriptContext, 0.5);
+        }
+        catch (ScriptRuntimeException exception)
+        {
+            menuManager.ShowScriptRuntimeError(assessment.Name, exception);
+            return;
+        }
         trialNum             = 0;
         taskStartTime        = Epoch.Time;
         assessmentName       = assessment.Name;

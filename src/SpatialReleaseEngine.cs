@@ -292,7 +292,15 @@ public class SpatialReleaseEngine : ModePanel
         stim = assessment.StimulusCollection.ConstructSound(1);
         spatialReleaeStim = stim.GetSRRenderer();
 
-        algorithmHandler = assessment.Algorithm.GetHandler(scriptContext, 0.03125);
+        try
+        {
+            algorithmHandler = assessment.Algorithm.GetHandler(scriptContext, 0.03125);
+        }
+        catch (ScriptRuntimeException exception)
+        {
+            menuManager.ShowScriptRuntimeError(assessment.Name, exception);
+            return;
+        }
 
         trialNum = 0;
         taskStartTime = Epoch.Time;

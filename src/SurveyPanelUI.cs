@@ -1,4 +1,5 @@
 using System.Linq;
+using BGC.Scripting;
 using BGC.UI.Panels;
 using UnityEngine;
 using UnityEngine.UI;
@@ -24,17 +25,23 @@ public class SurveyPanelUI : ModePanel
     [SerializeField]
     private Button submitButton;
 
+    private string outputKey;
+    private GlobalRuntimeContext context;
+
     private void Awake()
     {
         foreach (Toggle toggle in scaleToggles)
         {
             toggle.onValueChanged.AddListener(on => ScaleChanged(toggle, on));
         }
-        submitButton.onClick.AddListener(() => menuManager.PopWindowState());
+        submitButton.onClick.AddListener(SubmitPressed);
     }
 
-    public void StartSurvey(string title, string question, string lowerBound, string upperBound)
+    /// <summary>On Submit the chosen point, counted from 1 at the lower end, is stored under outputKey unless it is blank.</summary>
+    public void StartSurvey(string title, string question, string lowerBound, string upperBound, string outputKey, GlobalRuntimeContext context)
     {
+        this.outputKey = outputKey;
+        this.context = context;
         titleText.text = title;
         questionText.text = question;
         lowerBoundText.text = lowerBound;
@@ -57,6 +64,15 @@ public class SurveyPanelUI : ModePanel
             }
         }
         submitButton.interactable = scaleToggles.Any(x => x.isOn);
+    }
+
+    private void SubmitPressed()
+    {
+        if (!string.IsNullOrWhiteSpace(outputKey))
+        {
+            context.SetVariable(outputKey, System.Array.FindIndex(scaleToggles, x => x.isOn) + 1);
+        }
+        menuManager.PopWindowState();
     }
 
     public override void FocusAcquired()

@@ -212,32 +212,42 @@ public class BatteryRunTests : SceneTests
         Assert.Empty(exceptions);
     }
 
-    /// <summary>No stage can put points in the context from the menus, so the report panel is given them here.</summary>
     [Fact]
-    public void ReportPlotsListsOfPointsAndRecordsWhatItShows()
+    public void SurveyAnswerReachesItsKey()
     {
-        ReportPanelUI panel = scene.Root.GetComponentInChildren<ReportPanelUI>(true);
-        GlobalRuntimeContext context = new GlobalRuntimeContext { batteryReport = new ReportElement("tester", "Plots", DateTime.Now) };
-        context.SetVariable("curve", new List<PlotPoint> { new PlotPoint(0, 0), new PlotPoint(1, 2), new PlotPoint(2, 1) });
-        context.SetVariable("score", 3.5);
-        panel.ShowReport("Results", "", new List<ReportStageElement>
-        {
-            new ReportStageElement("Curve", typeof(string), "curve"),
-            new ReportStageElement("Score", typeof(string), "score"),
-            new ReportStageElement("Later", typeof(string), "later"),
-        }, context);
+        Save("Mood", new SurveyStageInfo("Mood", "Mood", "How do you feel?", "Bad", "Good", "mood"),
+            new ReportStageInfo("Results", "", new[] { new ReportStageElement("Mood", typeof(string), "mood") }));
+        OpenManage();
+        Run("Mood");
 
-        panel.gameObject.SetActive(true);
-        Assert.Equal(new[] { "Curve: plot of 3 points", "Score: 3.5", "Later: (not set)" },
-            new[] { "curve", "score", "later" }.Select(x => Find<Text>(x).text));
+        Assert.IsType<SurveyPanelUI>(scene.ActivePanel);
+        Click("3");
+        Click("Submit");
+        Assert.Equal("Mood: 3", Find<Text>("mood").text);
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void ScriptFillsAReportPlotAndTheReportRecordsWhatItShows()
+    {
+        Save("Plots", new ScriptStageInfo("Curve", "global List<PlotPoint> curve;\nglobal double score;\n" +
+                "void Run() { curve = new List<PlotPoint> { new PlotPoint(0, 0), new PlotPoint(1, 2), new PlotPoint(2, 1) }; score = 3.5; }"),
+            new ReportStageInfo("Results", "", new[]
+            {
+                new ReportStageElement("Curve", typeof(List<PlotPoint>), "curve"),
+                new ReportStageElement("Score", typeof(string), "score"),
+            }));
+        OpenManage();
+        Run("Plots");
+
+        Assert.Equal(new[] { "Curve: plot of 3 points", "Score: 3.5" }, new[] { "curve", "score" }.Select(x => Find<Text>(x).text));
         Texture2D plot = (Texture2D)Find<RawImage>("curve plot").texture;
         Assert.Equal(Color.black, plot.GetPixel(0, 0));
         Assert.Equal(Color.black, plot.GetPixel(plot.width / 2, plot.height - 1));
         Assert.Equal(Color.black, plot.GetPixel(plot.width - 1, plot.height / 2));
 
-        context.batteryReport.SaveIfNecessary();
-        string saved = File.ReadAllText(Directory.GetFiles(ReportElement.ReportDirectory("tester")).Single());
-        Assert.Contains("\"Score\": 3.5", saved);
-        Assert.Contains("\"Later\": null", saved);
+        Click("Continue");
+        Assert.Contains("\"Score\": 3.5", File.ReadAllText(Directory.GetFiles(ReportElement.ReportDirectory("tester")).Single()));
+        Assert.Empty(exceptions);
     }
 }

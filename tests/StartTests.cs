@@ -103,4 +103,29 @@ public class StartTests : SceneTests
         Assert.Equal(new[] { "Morning" }, BatterySerialization.GetBatteryNames());
         Directory.Delete(folder + "-other", true);
     }
+
+    /// <summary>The example started by a new user, whose HOME has no data folder yet, from another folder.</summary>
+    [Fact]
+    public void DataFolderIsMadeUnderTheUsersHome()
+    {
+        string home = Path.Combine(folder, "home"), work = Directory.CreateDirectory(Path.Combine(folder, "work")).FullName;
+        ProcessStartInfo start = new ProcessStartInfo("dotnet", $"\"{typeof(Example.AppScene).Assembly.Location}\"")
+        {
+            WorkingDirectory = work,
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+        };
+        start.Environment["HOME"] = home;
+        start.Environment.Remove("XDG_DATA_HOME");
+        start.Environment["ASSESSMENT_SERVER"] = NoServer;
+        using (Process process = Process.Start(start))
+        {
+            process.StandardInput.WriteLine("quit");
+            process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+        }
+
+        Assert.True(Directory.Exists(Path.Combine(home, ".local", "share", "UnityStandIn", "Batteries")));
+        Assert.Empty(Directory.GetFileSystemEntries(work));
+    }
 }

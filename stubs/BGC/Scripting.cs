@@ -21,7 +21,7 @@ namespace BGC.Scripting
     {
         // One line before the script, so the compiler's 0-based line number is the script's 1-based one.
         private const string Prefix =
-            "using System; using System.Collections.Generic; using System.Linq; using static System.Math; public class ScriptBody {\n";
+            "using System; using System.Collections.Generic; using System.Linq; using BGC.Audio.Visualization; using static System.Math; public class ScriptBody {\n";
         private static readonly Regex variableLine =
             new Regex(@"^[ \t]*(global|extern)\s+[^;=]*?([A-Za-z_]\w*)\s*[;=]", RegexOptions.Multiline);
         private static readonly Dictionary<string, Script> compiled = new Dictionary<string, Script>();
@@ -63,6 +63,7 @@ namespace BGC.Scripting
                 string runtime = Path.GetDirectoryName(typeof(object).Assembly.Location);
                 references = new[] { typeof(object).Assembly.Location, "System.Runtime.dll", "System.Linq.dll", "System.Collections.dll" }
                     .Select(file => (MetadataReference)MetadataReference.CreateFromFile(Path.Combine(runtime, file)))
+                    .Append(MetadataReference.CreateFromFile(typeof(Audio.Visualization.PlotPoint).Assembly.Location))
                     .ToArray();
             }
 

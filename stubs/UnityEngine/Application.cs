@@ -7,7 +7,7 @@ namespace UnityEngine
     public static class Application
     {
         private static string dataPath = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UnityStandIn");
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "UnityStandIn");
 
         internal static bool quitRequested;
 

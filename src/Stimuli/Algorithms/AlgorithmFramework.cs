@@ -241,9 +241,19 @@ namespace Stimuli.Algorithms
     {
         public const string FUNCTION = "GetStepValues";
 
+        public static Script Parse<T>(string text) => ScriptParser.LexAndParseScript(text, new FunctionSignature(FUNCTION, typeof(List<T>)));
+
+        /// <summary>The group's step script, parsed, or null for a group that is not a scripted step template.</summary>
+        public static Script Parse(IPropertyGroup group) => group switch
+        {
+            ScriptedDoubleSteps steps => Parse<double>(steps.Script),
+            ScriptedIntSteps steps => Parse<int>(steps.Script),
+            _ => null
+        };
+
         public static List<T> Run<T>(string text, GlobalRuntimeContext context)
         {
-            Script script = ScriptParser.LexAndParseScript(text, new FunctionSignature(FUNCTION, typeof(List<T>)));
+            Script script = Parse<T>(text);
             List<T> values = script.ExecuteFunction<List<T>>(FUNCTION, script.PrepareScript(context));
             return values.Count > 0 ? values : throw new ScriptRuntimeException($"{FUNCTION} returned no values");
         }

@@ -132,7 +132,8 @@ namespace Stimuli
     {
         /// <summary>
         /// Records the variables the assessment writes (named output keys; blank ones are not written) and
-        /// reads (fields bound to a variable key). Walked like a battery stage, last effect first: the
+        /// reads (fields bound to a variable key), with the global and extern variables of its step scripts,
+        /// which are parsed here (ScriptParsingException). Walked like a battery stage, last effect first: the
         /// outputs satisfy what later stages need, then the inputs become needs of earlier stages.
         /// A bound field whose key is blank throws KeyEmptyException; a type clash KeyMismatchException.
         /// </summary>
@@ -152,6 +153,12 @@ namespace Stimuli
                         rectifier.unsatisfiedVariables.Remove(key);
                         CheckOrRecordType(key, field.PropertyType, path, rectifier);
                     }
+                }
+
+                foreach (KeyInfo declaration in ScriptedSteps.Parse(group)?.GetDeclarations() ?? Enumerable.Empty<KeyInfo>())
+                {
+                    rectifier.unsatisfiedVariables.Remove(declaration.key);
+                    CheckOrRecordType(declaration.key, declaration.valueType, $"{path}.Script", rectifier);
                 }
             }
 
@@ -178,6 +185,15 @@ namespace Stimuli
                         rectifier.unsatisfiedVariables.Add(key);
                     }
                     CheckOrRecordType(key, field.PropertyType, fieldPath, rectifier);
+                }
+
+                foreach (KeyInfo dependency in ScriptedSteps.Parse(group)?.GetDependencies() ?? Enumerable.Empty<KeyInfo>())
+                {
+                    if (!rectifier.unsatisfiedVariables.Contains(dependency.key))
+                    {
+                        rectifier.unsatisfiedVariables.Add(dependency.key);
+                    }
+                    CheckOrRecordType(dependency.key, dependency.valueType, $"{path}.Script", rectifier);
                 }
             }
         }

@@ -7,7 +7,7 @@ namespace BGC.Audio.Filters
 {
     /// <summary>
     /// Sample sum; length of the longest input, mono inputs up-channelled when mixed with stereo.
-    /// Without inputs it is endless mono silence.
+    /// Without inputs it is empty mono.
     /// </summary>
     public class StreamAdder : BGCStream
     {
@@ -28,18 +28,13 @@ namespace BGC.Audio.Filters
 
         public override int Channels => streams.Count == 0 ? 1 : streams.Max(x => x.Channels);
         public override float SamplingRate => streams.Count == 0 ? 44100f : streams[0].SamplingRate;
-        public override int ChannelSamples => streams.Count == 0 ? int.MaxValue : streams.Max(x => x.ChannelSamples);
+        public override int ChannelSamples => streams.Count == 0 ? 0 : streams.Max(x => x.ChannelSamples);
 
         public override int Read(float[] data, int offset, int count)
         {
             int channels = Channels;
             int frames = count / channels;
             Array.Clear(data, offset, frames * channels);
-            if (streams.Count == 0)
-            {
-                return frames * channels;
-            }
-
             int maxFrames = 0;
             foreach (IBGCStream stream in streams)
             {
