@@ -356,7 +356,7 @@ public class AssessmentSettingsUI : ModePanel
     {
         if (localAssessmentInfo != null)
         {
-            localAssessmentInfo.UpdateAssessment(tempAssessment);
+            localAssessmentInfo.UpdateAssessment(tempAssessment.Clone());
             ModalDialog.ShowSimpleModal(ModalDialog.Mode.Alert, "Assessment Updated",
                 "Your local assessment has been successfully updated.");
             return;

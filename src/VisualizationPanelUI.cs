@@ -15,7 +15,7 @@ using UnityEngine.UI;
 /// </summary>
 public class VisualizationPanelUI : ModePanel
 {
-    private static readonly string[] stimulusNames = { "Standard", "Target" };
+    private static readonly string[] stimulusNames = { "Target", "Standard" };
     private static readonly PlotType[] plotTypes = { PlotType.Waveform, PlotType.Envelope, PlotType.Spectrogram };
 
     [SerializeField]
@@ -73,7 +73,7 @@ public class VisualizationPanelUI : ModePanel
         assessment.InitializeParameters(context);
         assessment.Algorithm?.GetHandler(context, 0.5);
         renderer = assessment.StimulusCollection.ConstructSound(stimulusNames.Length);
-        renderer.BuildSet(new[] { false, true });
+        renderer.BuildSet(new[] { true, false });
 
         for (int index = 0; index < stimulusNames.Length; index++)
         {

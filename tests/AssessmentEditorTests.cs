@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using BGC.Audio;
 using Example;
 using Serialization;
 using Stimuli;
@@ -118,6 +120,48 @@ public class AssessmentEditorTests : SceneTests
         AssessmentInfo local = ((LocalAssessmentStageInfo)BatterySerialization.GetBattery("Morning").batteryStages.Single()).Assessment;
         Assert.Equal(300.0, ((FourInterval)local.TaskConfiguration).FeedbackDuration);
         Assert.Equal(local.Serialize().ToString(), AssessmentSerialization.GetSharedAssessment("Gaps").Serialize().ToString());
+    }
+
+    /// <summary>Save hands the stage a copy: later edits stay in the editor, and Done asks about them.</summary>
+    [Fact]
+    public void LocalStageSaveKeepsACopy()
+    {
+        ToManage();
+        Do("click New Battery", "type BatteryName Morning", "click Add Stage", "type StageName Gaps", "click Submit");
+        Do("click Edit Stage", "type FeedbackDuration 777", "click Save", "click OK", "type FeedbackDuration 888", "click Done");
+        Assert.Equal("Unsaved Changes", ModalTitle);
+        Do("click Cancel", "click Save", "click OK");
+        AssessmentInfo local = ((LocalAssessmentStageInfo)BatterySerialization.GetBattery("Morning").batteryStages.Single()).Assessment;
+        Assert.Equal(777.0, ((FourInterval)local.TaskConfiguration).FeedbackDuration);
+    }
+
+    /// <summary>MultiBurst builds its target first: both clips are plotted, and each saved WAV is its own clip.</summary>
+    [Fact]
+    public void MultiBurstVisualizationShowsAndSavesTargetAndStandard()
+    {
+        ToManage();
+        Do("type NewAssessmentName Bursts", "click New Assessment", "select Stimuli MultiBurst", "click Add Stimuli", "click Visualize", "click Continue");
+        Assert.StartsWith("Target: 0.960 s", Find<Text>("Target").text);
+        Assert.StartsWith("Standard: 0.960 s", Find<Text>("Standard").text);
+        Do("click Save", "select Stimulus Standard", "click Save");
+
+        // The target tone (1 kHz, on the default grid 1001.19 Hz) in each of the ten 60 ms chords, 100 ms apart;
+        // the standard's maskers only now and then fall on that tone.
+        double[] Tone(string clip)
+        {
+            Assert.True(WaveEncoding.LoadFile(Path.Combine(folder, "Stimuli", $"Bursts {clip}.wav"), out int channels, out float[] samples));
+            return Enumerable.Range(0, 10).Select(chord =>
+            {
+                double re = 0, im = 0;
+                for (int i = chord * 4410; i < chord * 4410 + 2646; i++)
+                {
+                    re += samples[channels * i] * Math.Cos(2 * Math.PI * 1001.19 * i / 44100);
+                    im += samples[channels * i] * Math.Sin(2 * Math.PI * 1001.19 * i / 44100);
+                }
+                return Math.Sqrt(re * re + im * im);
+            }).ToArray();
+        }
+        Assert.True(Tone("Target").Min() > 5 * Tone("Standard").Min());
     }
 
     /// <summary>The battery editor opens a bare assessment for a shared stage whose file is missing: its parts are offered as "None".</summary>

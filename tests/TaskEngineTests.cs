@@ -137,6 +137,28 @@ public class TaskEngineTests : SceneTests
         return re * re + im * im;
     }).Take(2).OrderBy(x => x).ToArray();
 
+    /// <summary>A roving intertrial interval set in the editor's General tab is drawn each trial, within its bounds.</summary>
+    [Fact]
+    public void RovingIntertrialIntervalIsDrawnEachTrialWithinItsBounds()
+    {
+        OpenManage();
+        Do("type NewAssessmentName Iti", "click New Assessment", "select IntertrialInterval Roving", "select GenerationFrequency Trial",
+            "select Stimuli Gap In Noise Detection", "click Add Stimuli", "click Run", "click Continue");
+        List<float> intervals = new List<float>();
+        for (int played = 4; played <= 16; played += 4)
+        {
+            RunUntil(() => scene.ClipPlayer.Played.Count == played && !scene.ClipPlayer.IsPlaying);
+            Click("Alt1");
+            float answered = PlayerLoop.Clock;
+            RunUntil(() => scene.ClipPlayer.Played.Count > played);
+            // After the feedback (250 ms), the interval (250 to 750 ms), give or take a few frames.
+            intervals.Add(PlayerLoop.Clock - answered - 0.25f);
+        }
+        Assert.All(intervals, x => Assert.InRange(x, 0.25f - Example.AppScene.FrameTime, 0.75f + 3 * Example.AppScene.FrameTime));
+        Assert.True(intervals.Distinct().Count() > 1);
+        Assert.Empty(exceptions);
+    }
+
     [Fact]
     public void FourIntervalGapTaskAdaptsLogsAndReportsItsThreshold()
     {
@@ -301,6 +323,51 @@ public class TaskEngineTests : SceneTests
         Assert.Equal(4, lines.Length);
         Assert.Equal(played, lines.Skip(1).Take(2).Select(x => x["Targets"].AsJsonArray.Select(y => (int)y.AsNumber).OrderBy(y => y).ToArray()));
         Assert.Equal(new[] { true, false }, lines.Skip(1).Take(2).Select(x => x["Correct"].AsBoolean));
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void StepScriptsAreCheckedBeforeTheRunAndAFailingOneEndsOnlyItsAssessment()
+    {
+        GapDetectionStimulus stimulus = new GapDetectionStimulus();
+        AssessmentInfo assessment = NewAssessment("Steps", new FourInterval(), stimulus);
+        ControlledGapDuration gap = Group(stimulus, new ControlledGapDuration());
+        stimulus.GapDuration = gap;
+        SimpleStaircaseDoubleParameterTemplate template = Group(gap, new SimpleStaircaseDoubleParameterTemplate(gap));
+        gap.ParameterTemplate = template;
+        template.AlgorithmSlot = StaircaseParameter.StaircaseParameter;
+        ScriptedDoubleSteps steps = Group(template, new ScriptedDoubleSteps(), x => x.Script = "List<double> GetStepValues() => new List<double> { 8 }");
+        template.StepTemplate = steps;
+
+        Run(new LocalAssessmentStageInfo(assessment));
+        Assert.Contains("line 1 column 55", Find<Text>("Body").text);
+        Click("OK");
+
+        // The variable the step script reads is asked for first; with 0 the script gives no steps.
+        steps.Script = "extern double start;\nList<double> GetStepValues() => start > 0 ? new List<double> { start } : new List<double>();";
+        Run(new LocalAssessmentStageInfo(assessment), new InstructionsStageInfo("The end", "Done"));
+        Type("start", "0");
+        Click("Submit");
+        Assert.Equal("Script Runtime Error: Battery stage \"Steps\" failed with error: GetStepValues returned no values.", Find<Text>("BreakText").text);
+        Click("Skip Break");
+        Click("Confirm");
+        Assert.Equal("The end", Find<Text>("Header").text);
+        Assert.Empty(exceptions);
+    }
+
+    [Fact]
+    public void AssessmentWithNoStimuliRunsSilentTrialsToItsEnd()
+    {
+        Run(new LocalAssessmentStageInfo(NewAssessment("Silent", new FourInterval())), new InstructionsStageInfo("The end", "Done"));
+        for (int trial = 0; trial < 2; trial++)
+        {
+            int played = scene.ClipPlayer.Played.Count;
+            RunUntil(() => scene.ClipPlayer.Played.Count == played + 4 && !scene.ClipPlayer.IsPlaying);
+            Assert.All(scene.ClipPlayer.Played.Skip(played).SelectMany(x => x.samples), x => Assert.Equal(0, x));
+            Click("Alt1");
+        }
+        RunUntil(() => Find<Text>("Header")?.text == "The end");
+        Assert.Equal(4, ReadLog().Length);
         Assert.Empty(exceptions);
     }
 }

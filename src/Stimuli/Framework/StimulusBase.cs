@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using BGC.Audio;
 using BGC.Mathematics;
@@ -47,12 +48,20 @@ namespace Stimuli
         [AppendSelection(typeof(TransformCollection))]
         public TransformCollection TransformCollection { get; set; } = new TransformCollection();
 
-        public void InitializeAllRandomizers(Func<Random> randomizerGetter) => InitializeRandomizers(randomizerGetter);
+        /// <summary>The task settings of the assessment holding the collection: their roving choices draw with the stimuli.</summary>
+        private StimulusPropertyGroup TaskSettings => (Parent as AssessmentInfo)?.TaskConfiguration as StimulusPropertyGroup;
 
-        /// <summary>Passes the phase to every group of the tree.</summary>
+        public void InitializeAllRandomizers(Func<Random> randomizerGetter)
+        {
+            InitializeRandomizers(randomizerGetter);
+            TaskSettings?.InitializeRandomizers(randomizerGetter);
+        }
+
+        /// <summary>Passes the phase to every group of the tree and of the task settings.</summary>
         public override void InitiatePhase(GenerationPhase phase)
         {
-            foreach (StimulusPropertyGroup group in GetSubtree())
+            IEnumerable<IPropertyGroup> taskSettings = TaskSettings == null ? new IPropertyGroup[0] : PropertyTree.GetSubtree(TaskSettings);
+            foreach (StimulusPropertyGroup group in GetSubtree().Concat(taskSettings.OfType<StimulusPropertyGroup>()))
             {
                 if (group != this)
                 {
