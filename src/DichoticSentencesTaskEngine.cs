@@ -293,13 +293,9 @@ public class DichoticSentencesTaskEngine : ModePanel
 
         stim = assessment.StimulusCollection.ConstructSound(1);
         dichoticSentencesStim = stim.GetDSIRenderer();
-        try
+        algorithmHandler = menuManager.StartAlgorithm(assessment, scriptContext, 0.5);
+        if (algorithmHandler == null)
         {
-            algorithmHandler = assessment.Algorithm.GetHandler(scriptContext, 0.5);
-        }
-        catch (ScriptRuntimeException exception)
-        {
-            menuManager.ShowScriptRuntimeError(assessment.Name, exception);
             return;
         }
 

@@ -511,8 +511,7 @@ public class MenuManager : MonoBehaviour
                 }
                 catch(ScriptRuntimeException exception)
                 {
-                    breakPanelUI.StartBreak($"Script Runtime Error: Battery stage \"{condSubBatteryInfo.DisplayName}\" failed with error: {exception.Message}.", 30, false);
-                    SetWindowState(WindowState.Break, ShowPanelMode.SubForward);
+                    ShowScriptRuntimeError(condSubBatteryInfo.DisplayName, exception);
                     break;
                 }
 
@@ -564,8 +563,7 @@ public class MenuManager : MonoBehaviour
                 }
                 catch (ScriptRuntimeException exception)
                 {
-                    breakPanelUI.StartBreak($"Script Runtime Error: Battery stage \"{scriptStageInfo.DisplayName}\" failed with error: {exception.Message}.", 30, false);
-                    SetWindowState(WindowState.Break, ShowPanelMode.SubForward);
+                    ShowScriptRuntimeError(scriptStageInfo.DisplayName, exception);
                 }
                 break;
             case InstructionsStageInfo              instructionsStageInfo:
@@ -610,11 +608,28 @@ public class MenuManager : MonoBehaviour
         return !batteryStageHandled || NextBatteryPhase(); 
     }
 
-    /// <summary>Ends the running assessment with a break, as a failing script stage does; the battery goes on after it.</summary>
-    public void ShowScriptRuntimeError(string stageName, ScriptRuntimeException exception)
+    /// <summary>Shows the Script Runtime Error break for the stage; the battery goes on after it.</summary>
+    void ShowScriptRuntimeError(string stageName, ScriptRuntimeException exception)
     {
         breakPanelUI.StartBreak($"Script Runtime Error: Battery stage \"{stageName}\" failed with error: {exception.Message}.", 30, false);
         SetWindowState(WindowState.Break, ShowPanelMode.SubForward);
+    }
+
+    /// <summary>
+    /// Starts the assessment's algorithm. A step script that fails ends the assessment with the Script
+    /// Runtime Error break instead, and null is returned.
+    /// </summary>
+    public Stimuli.Algorithms.AlgorithmHandlerBase StartAlgorithm(AssessmentInfo assessment, GlobalRuntimeContext context, double guessRate)
+    {
+        try
+        {
+            return assessment.Algorithm.GetHandler(context, guessRate);
+        }
+        catch (ScriptRuntimeException exception)
+        {
+            ShowScriptRuntimeError(assessment.Name, exception);
+            return null;
+        }
     }
 
     void RunAssessment(AssessmentInfo assessment)

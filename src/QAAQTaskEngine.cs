@@ -444,13 +444,9 @@ public class QAAQTaskEngine : ModePanel
         }
 
         stim                 = assessment.StimulusCollection.ConstructSound();
-        try
+        algorithmHandler     = menuManager.StartAlgorithm(assessment, scriptContext, 0.5);
+        if (algorithmHandler == null)
         {
-            algorithmHandler     = assessment.Algorithm.GetHandler(scriptContext, 0.5);
-        }
-        catch (ScriptRuntimeException exception)
-        {
-            menuManager.ShowScriptRuntimeError(assessment.Name, exception);
             return;
         }
         trialNum             = 0;

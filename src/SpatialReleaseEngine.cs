@@ -292,13 +292,9 @@ public class SpatialReleaseEngine : ModePanel
         stim = assessment.StimulusCollection.ConstructSound(1);
         spatialReleaeStim = stim.GetSRRenderer();
 
-        try
+        algorithmHandler = menuManager.StartAlgorithm(assessment, scriptContext, 0.03125);
+        if (algorithmHandler == null)
         {
-            algorithmHandler = assessment.Algorithm.GetHandler(scriptContext, 0.03125);
-        }
-        catch (ScriptRuntimeException exception)
-        {
-            menuManager.ShowScriptRuntimeError(assessment.Name, exception);
             return;
         }
 
