@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -150,16 +149,8 @@ public class AssessmentEditorTests : SceneTests
         double[] Tone(string clip)
         {
             Assert.True(WaveEncoding.LoadFile(Path.Combine(folder, "Stimuli", $"Bursts {clip}.wav"), out int channels, out float[] samples));
-            return Enumerable.Range(0, 10).Select(chord =>
-            {
-                double re = 0, im = 0;
-                for (int i = chord * 4410; i < chord * 4410 + 2646; i++)
-                {
-                    re += samples[channels * i] * Math.Cos(2 * Math.PI * 1001.19 * i / 44100);
-                    im += samples[channels * i] * Math.Sin(2 * Math.PI * 1001.19 * i / 44100);
-                }
-                return Math.Sqrt(re * re + im * im);
-            }).ToArray();
+            float[] left = Enumerable.Range(0, samples.Length / channels).Select(i => samples[channels * i]).ToArray();
+            return Enumerable.Range(0, 10).Select(chord => Amplitude(left, chord * 4410, 2646, 1001.19)).ToArray();
         }
         Assert.True(Tone("Target").Min() > 5 * Tone("Standard").Min());
     }

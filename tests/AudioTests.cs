@@ -68,19 +68,6 @@ public class AudioTests
         return times;
     }
 
-    /// <summary>Amplitude of the frequency in the frames [start, start + count).</summary>
-    private static double Amplitude(float[] x, int start, int count, double frequency)
-    {
-        double re = 0.0, im = 0.0;
-        for (int i = start; i < start + count; i++)
-        {
-            re += x[i] * Math.Cos(2.0 * Math.PI * frequency * i / Fs);
-            im += x[i] * Math.Sin(2.0 * Math.PI * frequency * i / Fs);
-        }
-
-        return 2.0 * Math.Sqrt(re * re + im * im) / count;
-    }
-
     private static double Expected(double levelDB) =>
         Normalization.StandardRMS * Math.Pow(10.0, (levelDB - Calibration.DefaultReferenceLevel) / 20.0);
 
@@ -241,7 +228,7 @@ public class AudioTests
         }
 
         int[] ChordsWithTarget(float[] clip) => Enumerable.Range(0, 4)
-            .Where(i => Amplitude(Channel(clip, 0), i * (chord + gap), chord, 1000.0) > 0.5).ToArray();
+            .Where(i => SceneTests.Amplitude(Channel(clip, 0), i * (chord + gap), chord, 1000.0) > 0.5).ToArray();
         Assert.Equal(new[] { 0, 1, 2, 3 }, ChordsWithTarget(clips[0]));
         Assert.All(clips.Skip(1), x => Assert.True(ChordsWithTarget(x).Length < 4));
     }

@@ -127,16 +127,8 @@ public class ModuleTests : SceneTests, IClassFixture<ServerFixture>
     /// <summary>The indices whose tone sounds in the rendered (stereo) samples, for the frequencies given.</summary>
     private static int[] Heard(float[] samples, Func<int, double> frequency, int count, double threshold = 0.001)
     {
-        return Enumerable.Range(0, count).Where(index =>
-        {
-            double re = 0, im = 0, w = 2 * Math.PI * frequency(index) / StandInServer.SamplingRate;
-            for (int i = 0; i < samples.Length / 2; i++)
-            {
-                re += samples[2 * i] * Math.Cos(w * i);
-                im += samples[2 * i] * Math.Sin(w * i);
-            }
-            return Math.Sqrt(re * re + im * im) * 4 / samples.Length > threshold;
-        }).ToArray();
+        float[] left = Enumerable.Range(0, samples.Length / 2).Select(i => samples[2 * i]).ToArray();
+        return Enumerable.Range(0, count).Where(index => Amplitude(left, 0, left.Length, frequency(index)) > threshold).ToArray();
     }
 
     private static int[] Words(float[] samples, int word, int count) => Heard(samples, x => StandInServer.WordFrequency(word, x), count);

@@ -75,6 +75,19 @@ public abstract class SceneTests : IDisposable
         scene.RunFrames(1);
     }
 
+    /// <summary>Amplitude of the frequency in the frames [start, start + count) of a 44.1 kHz channel.</summary>
+    internal static double Amplitude(float[] x, int start, int count, double frequency)
+    {
+        double re = 0.0, im = 0.0;
+        for (int i = start; i < start + count; i++)
+        {
+            re += x[i] * Math.Cos(2.0 * Math.PI * frequency * i / 44100.0);
+            im += x[i] * Math.Sin(2.0 * Math.PI * frequency * i / 44100.0);
+        }
+
+        return 2.0 * Math.Sqrt(re * re + im * im) / count;
+    }
+
     protected T Find<T>(string name) where T : class => SceneConsole.Find<T>(scene, name);
 
     protected void Click(string label, int frames = 1)

@@ -126,16 +126,13 @@ public class TaskEngineTests : SceneTests
     }
 
     /// <summary>The two sentences (0 to 5) loudest in the clip: each stand-in sentence is a tone of its own.</summary>
-    private static int[] Sentences((int channels, List<float> samples) clip) => Enumerable.Range(0, 6).OrderByDescending(sentence =>
+    private static int[] Sentences((int channels, List<float> samples) clip)
     {
-        double re = 0, im = 0, w = 2 * Math.PI * StandInServer.SentenceFrequency(sentence + 1) / StandInServer.SamplingRate;
-        for (int i = 0; i < clip.samples.Count; i++)
-        {
-            re += clip.samples[i] * Math.Cos(w * (i / clip.channels));
-            im += clip.samples[i] * Math.Sin(w * (i / clip.channels));
-        }
-        return re * re + im * im;
-    }).Take(2).OrderBy(x => x).ToArray();
+        float[] both = Enumerable.Range(0, clip.samples.Count / clip.channels)
+            .Select(frame => Enumerable.Range(0, clip.channels).Sum(channel => clip.samples[frame * clip.channels + channel])).ToArray();
+        return Enumerable.Range(0, 6).OrderByDescending(sentence => Amplitude(both, 0, both.Length, StandInServer.SentenceFrequency(sentence + 1)))
+            .Take(2).OrderBy(x => x).ToArray();
+    }
 
     /// <summary>A roving intertrial interval set in the editor's General tab is drawn each trial, within its bounds.</summary>
     [Fact]
