@@ -99,7 +99,7 @@ public class AddSurveyMode : AddSpecialModeBase
         surveyInfo.question = question.Text;
         surveyInfo.lowerBound = lowerBound.Text;
         surveyInfo.upperBound = upperBound.Text;
-        surveyInfo.outputKey = keyInput.Key;
+        surveyInfo.outputKey = keyInput.Key.Trim();
     }
 
     /// <inheritdoc/>

@@ -180,6 +180,7 @@ public class BatteryCustomizationUI : ModePanel
             batteryStageIDInfoMap.Remove(activeStageID);
 
             activeStageID = -1;
+            lastSelectedStageInfo = null;
             UpdateSelection();
         }
     }

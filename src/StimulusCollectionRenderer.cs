@@ -253,6 +253,7 @@ public partial class StimulusCollectionRenderer
                 plotData.plot.SetPixel(i,j, Color.white);
             }
         }
+        plotData.plot.Apply();
 
         return plotData;
     }

@@ -104,6 +104,17 @@ public class AudioTests
         Assert.Equal(882, length, 1.0);
         Assert.Equal(22051 / 2 + 2205 - 441, start, 1.0);
         Assert.True(Silence(Channel(clips[1], 0)).length < 4);
+
+        // An offset reaching past the end keeps the gap, and the stimulus its duration, inside the stimulus.
+        float[] late = Channel(Trial<GapDetectionStimulus>(s =>
+        {
+            ((FixedGapDuration)s.GapDuration).Value = 20.0;
+            ((FixedGapPosition)s.GapPosition).Value = 300.0;
+        }, true)[0], 0);
+        Assert.Equal(22051, late.Length);
+        (start, length) = Silence(late);
+        Assert.Equal(882, length, 1.0);
+        Assert.Equal(22051 - 882, start, 1.0);
     }
 
     [Fact]
@@ -231,6 +242,12 @@ public class AudioTests
             .Where(i => SceneTests.Amplitude(Channel(clip, 0), i * (chord + gap), chord, 1000.0) > 0.5).ToArray();
         Assert.Equal(new[] { 0, 1, 2, 3 }, ChordsWithTarget(clips[0]));
         Assert.All(clips.Skip(1), x => Assert.True(ChordsWithTarget(x).Length < 4));
+
+        // A masker tone cohering over the next chords leaves a target tone that sits there in place.
+        int[,] mask = new int[3, 4];
+        mask[1, 2] = MultiBurstRenderer.TONE_RENDER_TARGET;
+        MultiBurstRenderer.MarkTone(mask, 0, 2, 3, DecoherencePattern.Rectangular, 0, 0, MultiBurstRenderer.TONE_RENDER_MASKER);
+        Assert.Equal(new[] { 2, 1, 2 }, new[] { mask[0, 2], mask[1, 2], mask[2, 2] });
     }
 
     [Fact]

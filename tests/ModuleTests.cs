@@ -72,6 +72,7 @@ public class ModuleTests : SceneTests, IClassFixture<ServerFixture>
         }
         RunUntil(() => modules.text == "CRM Corpus: download failed\nDichotic Sentences: download failed\nTEN Noise: download failed");
         Assert.False(SpatialReleaseLibrary.GetCRMAvailable() || DichoticSentencesLibrary.GetDichoticSentencesAvailable() || PreBuiltNoiseLibrary.GetTENAvailable());
+        ContinuousClipPlayer.Play(50.0);
         Assert.IsType<ManagePanelUI>(scene.ActivePanel);
 
         PointAtServer(running: true);
@@ -196,6 +197,25 @@ public class ModuleTests : SceneTests, IClassFixture<ServerFixture>
         Assert.Equal(3, numbers.Length);
         Assert.Contains(2, numbers);
         Assert.Contains(4, numbers);
+
+        // One choice left in each custom random set, with Exclude Previous on: every trial keeps it.
+        renderer = Renderer(Group<SpatialReleaseStimulus>(x =>
+        {
+            x.TargetProperties = Group<TargetCRMTrack>(y =>
+            {
+                y.TalkerSelection = Group<CustomRandomTalker>(z => z.Talker0 = z.Talker1 = z.Talker2 = z.Talker3 = z.Talker4 = z.Talker6 = z.Talker7 = false);
+                y.CallsignSelection = Group<CustomRandomCallsign>(z => z.Charlie = z.Ringo = z.Laker = z.Hopper = z.Arrow = z.Eagle = z.Baron = false);
+                y.ColorSelection = Group<CustomRandomColorSelection>(z => z.Blue = z.Red = z.White = false);
+                y.NumberSelection = Group<CustomRandomNumberSelection>(z => z.One = z.Two = z.Three = z.Four = z.Five = z.Six = z.Seven = false);
+            });
+            x.MaskingTrackA = Group<DisabledMaskingTrack>();
+            x.MaskingTrackB = Group<DisabledMaskingTrack>();
+        }));
+        for (int trial = 0; trial < 2; trial++)
+        {
+            float[] samples = Render(renderer);
+            Assert.Equal(new[] { new[] { 5 }, new[] { 5 }, new[] { 3 }, new[] { 7 } }, Enumerable.Range(0, 4).Select(w => Words(samples, w, 8)));
+        }
     }
 
     [Fact]

@@ -190,6 +190,6 @@ namespace Stimuli
     {
         double IStimulusLevel.GetStimulusLevel() { return DoubleValue; }
         bool IStimulusLevel.IsDichotic() { return false; }
-        (double, double) IStimulusLevel.GetStimulusLevels() { return (double.NaN, double.NaN); }
+        (double, double) IStimulusLevel.GetStimulusLevels() { double v = DoubleValue; return (v, v); }
     }
 }

@@ -62,7 +62,7 @@ namespace Theme
 
                 default:
                     Debug.LogError($"Unexpected TabButtonState: {state}");
-                    return EnabledButtonColor;
+                    return EnabledTextColor;
             }
         }
     }

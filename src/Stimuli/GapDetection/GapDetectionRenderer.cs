@@ -21,7 +21,7 @@ namespace Stimuli.GapDetection
 			{
 				var gapMidPoint = (int)(Stimulus.GapPosition.GetOffset(target) * Stimulus.SamplingRate) + (int)(numberOfSamples / 2);
 
-				var gapPreviousSamplesCount = gapMidPoint - (int)(gapDurationInSamples / 2);
+				var gapPreviousSamplesCount = System.Math.Max(0, System.Math.Min(numberOfSamples - gapDurationInSamples, gapMidPoint - (int)(gapDurationInSamples / 2)));
 
 				var envelopeStream = new EnvelopeConcatenator(new IBGCEnvelopeStream[]
 				{

@@ -373,7 +373,8 @@ namespace Stimuli.MultiBurst
                             toneMask[chord, f] = TONE_BLOCKED;
                     }
 
-                    toneMask[chord, tone] = renderMarker;
+                    if (renderMarker != TONE_RENDER_MASKER || toneMask[chord, tone] == TONE_FREE || toneMask[chord, tone] == TONE_BLOCKED)
+                        toneMask[chord, tone] = renderMarker;
                 }
             }
         }

@@ -48,10 +48,10 @@ namespace Stimuli.MultiBurst
 			switch (ToneDistribution)
 			{
 				case ToneDistribution.Linear:
-					frequency = LowerBound + (index * (UpperBound - LowerBound)) / (DiscreteToneCount - 1);
+					frequency = LowerBound + (index * (UpperBound - LowerBound)) / Math.Max(1, DiscreteToneCount - 1);
 					break;
 				case ToneDistribution.Exponential:
-					frequency = LowerBound * Math.Pow(UpperBound / LowerBound, (double)index / (DiscreteToneCount - 1));
+					frequency = LowerBound * Math.Pow(UpperBound / LowerBound, (double)index / Math.Max(1, DiscreteToneCount - 1));
 					break;
 				default:
 					Debug.LogError(string.Format("Unexpected ToneDistribution: {0}", ToneDistribution));

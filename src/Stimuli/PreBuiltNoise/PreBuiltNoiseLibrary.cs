@@ -84,6 +84,8 @@ namespace Stimuli.PreBuiltNoise
         public static void FillBuffer(float[] buffer)
         {
             CheckLoadRawSamples();
+            if (rawNoiseSamples == null)
+                return;
             var offset = 2 * CustomRandom.Next(0, (rawNoiseSamples.Length - buffer.Length) / 2);
             Array.Copy(rawNoiseSamples, offset, buffer, 0, buffer.Length);
         }
@@ -91,6 +93,8 @@ namespace Stimuli.PreBuiltNoise
         public static CrossFadingRefClip GetContinuousRefClip(double leftFactor, double rightFactor)
         {
             CheckLoadRawSamples();
+            if (rawNoiseSamples == null)
+                return null;
             return new CrossFadingRefClip(rawNoiseSamples, leftFactor, rightFactor);
         }
     }

@@ -67,7 +67,7 @@ namespace Stimuli.SpatialRelease
         private Callsign GetRandomValue()
         {
             List<Callsign> validCallsigns = GetCallsigns();
-            if (ExcludePrevious)
+            if (ExcludePrevious && validCallsigns.Count > 1)
                 validCallsigns.Remove(_callsign);
             return validCallsigns.GetRandomElement(Randomizer);
         }

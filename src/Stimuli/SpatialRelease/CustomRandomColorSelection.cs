@@ -67,7 +67,7 @@ namespace Stimuli.SpatialRelease
         private SelectionColor GetRandomValue()
         {
             List<SelectionColor> validColors = GetSelectionColors();
-            if (ExcludePrevious)
+            if (ExcludePrevious && validColors.Count > 1)
                 validColors.Remove(_color);
             return validColors.GetRandomElement(Randomizer);
         }

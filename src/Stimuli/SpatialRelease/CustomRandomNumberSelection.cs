@@ -99,7 +99,7 @@ namespace Stimuli.SpatialRelease
         private SelectionNumber GetRandomValue()
         {
             List<SelectionNumber> validNumbers = GetSelectionNumbers();
-            if (ExcludePrevious)
+            if (ExcludePrevious && validNumbers.Count > 1)
                 validNumbers.Remove(_number);
             return validNumbers.GetRandomElement(Randomizer);
         }

@@ -87,7 +87,7 @@ namespace Stimuli.SpatialRelease
         private Talker GetRandomValue()
         {
             var talkers = GetTalkers();
-            if (ExcludePrevious)
+            if (ExcludePrevious && talkers.Count > 1)
                 talkers.Remove(_talker);
 
             return talkers.GetRandomElement(Randomizer);

@@ -25,7 +25,7 @@ namespace Stimuli.Synthesized
   /// identically.
   /// </summary>
   [PropertyChoiceTitle("Frequency Domain (Continuous)"), PropertyChoiceInfo("Progressive, overlapping Frequency Domain frames are calculated.  The duration is unlimited and should be controlled with a truncator.  The Frame Sample Order specifies the number of samples in each frame, as a power of two.  Thus a Frame Sample Order of 11 is 2^11, or 2048 samples per frame.  The Frame Overlap Factor determines how much each successive frame is advanced from the prior.  A factor of 8 means the 2nd frame is 1/8th the number of Frame Samples advanced from the 1st.  Overlap helps eliminate frame edge artifacts.")]
-  [IntFieldDisplay("FrameOrder", "Frame Sample Order (2^N)", 11, 2, 64), IntFieldDisplay("OverlapFactor", "Frame Overlap Factor", 8, 1, 64)]
+  [IntFieldDisplay("FrameOrder", "Frame Sample Order (2^N)", 11, 2, 30), IntFieldDisplay("OverlapFactor", "Frame Overlap Factor", 8, 1, 64)]
   public class FrequencyDomainContinuous : StimulusPropertyGroup, ICompositionalTechnique
   {
     /// <summary>
