@@ -140,6 +140,7 @@ namespace Stimuli
         public static void ExtractVariables(AssessmentInfo assessment, InputRectificationContainer rectifier)
         {
             var nodes = PropertyTree.Walk(assessment, assessment.Name ?? "").ToList();
+            var stepScripts = new Dictionary<IPropertyGroup, Script>();
 
             foreach ((IPropertyGroup group, string path) in nodes)
             {
@@ -155,7 +156,8 @@ namespace Stimuli
                     }
                 }
 
-                foreach (KeyInfo declaration in ScriptedSteps.Parse(group)?.GetDeclarations() ?? Enumerable.Empty<KeyInfo>())
+                stepScripts[group] = ScriptedSteps.Parse(group);
+                foreach (KeyInfo declaration in stepScripts[group]?.GetDeclarations() ?? Enumerable.Empty<KeyInfo>())
                 {
                     rectifier.unsatisfiedVariables.Remove(declaration.key);
                     CheckOrRecordType(declaration.key, declaration.valueType, $"{path}.Script", rectifier);
@@ -187,7 +189,7 @@ namespace Stimuli
                     CheckOrRecordType(key, field.PropertyType, fieldPath, rectifier);
                 }
 
-                foreach (KeyInfo dependency in ScriptedSteps.Parse(group)?.GetDependencies() ?? Enumerable.Empty<KeyInfo>())
+                foreach (KeyInfo dependency in stepScripts[group]?.GetDependencies() ?? Enumerable.Empty<KeyInfo>())
                 {
                     if (!rectifier.unsatisfiedVariables.Contains(dependency.key))
                     {
