@@ -79,10 +79,9 @@ public abstract class BatteryStageInfo
     /// </summary>
     public JsonObject Serialize()
     {
-        JsonObject type = new JsonObject();
-        type.Add("Type", SerializationManager.ToSerializationString(this.StageType));
+        JsonObject data = new JsonObject();
+        data.Add("Type", SerializationManager.ToSerializationString(this.StageType));
 
-        JsonObject data = type;
         SerializeInto(data);
 
         return data;
@@ -664,10 +663,9 @@ public abstract class InstructionsUIElement {
     /// Writes "Type" first and then the element's own fields, which is the shape Parse reads.
     /// </summary>
     public JsonObject Serialize() {
-        JsonObject type = new JsonObject();
-        type.Add("Type", SerializationManager.ToSerializationString(this.ElementType));
+        JsonObject data = new JsonObject();
+        data.Add("Type", SerializationManager.ToSerializationString(this.ElementType));
 
-        JsonObject data = type;
         SerializeInto(data);
 
         return data;
