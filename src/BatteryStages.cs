@@ -139,16 +139,16 @@ public class BreakStageInfo : BatteryStageInfo
     {
         get
         {
-            string val = "Break:";
+            string text = "Break:";
             if(breakDuration/60 > 0)
             {
-                val += $" {breakDuration / 60} minutes";
+                text += $" {breakDuration / 60} minutes";
             }
             if(breakDuration%60 > 0)
             {
-                val += $" {breakDuration % 60} seconds";
+                text += $" {breakDuration % 60} seconds";
             }
-            return val;
+            return text;
         }
     }
 
@@ -159,16 +159,16 @@ public class BreakStageInfo : BatteryStageInfo
     public override string DisplayName {
         get
         {
-            string val = "";
+            string text = "";
             if (breakDuration / 60 > 0)
             {
-                val += $" {breakDuration / 60} minutes";
+                text += $" {breakDuration / 60} minutes";
             }
             if (breakDuration % 60 > 0)
             {
-                val += $" {breakDuration % 60} seconds";
+                text += $" {breakDuration % 60} seconds";
             }
-            return val;
+            return text;
         }
     }
 
