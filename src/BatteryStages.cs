@@ -15,7 +15,6 @@ using UnityEngine;
 using BGC.Scripting;
 using Stimuli;
 using BGC.Progression;
-using System.Reflection;
 using Serialization;
 
 public abstract class BatteryStageInfo
@@ -326,7 +325,7 @@ public class ConditionalSubBatteryStageInfo : BatteryStageInfo {
             if(rectifier.typeMapping.ContainsKey(declaration.key)) {
                 //check that the types match
                 if(declaration.valueType != rectifier.typeMapping[declaration.key].valueType) {
-                    throw new KeyMismatchException(declaration.key, "Script", declaration.valueType, rectifier.typeMapping[declaration.key].valueType, "Variable " + declaration.key + " of type " + (declaration.valueType as MemberInfo).Name + " mismatched existing variable of type " + (rectifier.typeMapping[declaration.key].valueType as MemberInfo).Name);
+                    throw new KeyMismatchException(declaration.key, "Script", declaration.valueType, rectifier.typeMapping[declaration.key].valueType, "Variable " + declaration.key + " of type " + declaration.valueType.Name + " mismatched existing variable of type " + rectifier.typeMapping[declaration.key].valueType.Name);
                 }
             }
             else {
@@ -348,7 +347,7 @@ public class ConditionalSubBatteryStageInfo : BatteryStageInfo {
             if(rectifier.typeMapping.ContainsKey(dependency.key)) {
                 //check that the types match
                 if(dependency.valueType != rectifier.typeMapping[dependency.key].valueType) {
-                    throw new KeyMismatchException(dependency.key, "Script", dependency.valueType, rectifier.typeMapping[dependency.key].valueType, "Variable " + dependency.key + " of type " + (dependency.valueType as MemberInfo).Name + " mismatched existing variable of type " + (rectifier.typeMapping[dependency.key].valueType as MemberInfo).Name);
+                    throw new KeyMismatchException(dependency.key, "Script", dependency.valueType, rectifier.typeMapping[dependency.key].valueType, "Variable " + dependency.key + " of type " + dependency.valueType.Name + " mismatched existing variable of type " + rectifier.typeMapping[dependency.key].valueType.Name);
                 }
             }
             else {
@@ -1221,7 +1220,7 @@ public class ScriptStageInfo : BatteryStageInfo
         {
             if (keyInfo.valueType != existing.valueType)
             {
-                throw new KeyMismatchException(keyInfo.key, "Script", keyInfo.valueType, existing.valueType, "Variable " + keyInfo.key + " of type " + (keyInfo.valueType as MemberInfo).Name + " mismatched existing variable of type " + (existing.valueType as MemberInfo).Name);
+                throw new KeyMismatchException(keyInfo.key, "Script", keyInfo.valueType, existing.valueType, "Variable " + keyInfo.key + " of type " + keyInfo.valueType.Name + " mismatched existing variable of type " + existing.valueType.Name);
             }
         }
         else
