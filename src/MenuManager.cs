@@ -585,12 +585,12 @@ public class MenuManager : MonoBehaviour
                 SetWindowState(WindowState.Visualization, ShowPanelMode.SubForward);
                 visualizationPanelUI.ShowVisualization(visualizationStageInfo.Assessment, scriptContext);
                 break;
-            case MatrixReasoningStageInfo assessmentInfoElement:                            //From MatrixReasoningStageInfo Deserialization, we find what form to run
-                matrixReasoningEngine.PrepareMRAssessment(assessmentInfoElement.showTutorial, assessmentInfoElement.showScore, assessmentInfoElement.formNumber);
+            case MatrixReasoningStageInfo matrixReasoningStageInfo:                         //From MatrixReasoningStageInfo Deserialization, we find what form to run
+                matrixReasoningEngine.PrepareMRAssessment(matrixReasoningStageInfo.showTutorial, matrixReasoningStageInfo.showScore, matrixReasoningStageInfo.formNumber);
                 SetWindowState(WindowState.MatrixReasoning, ShowPanelMode.SubForward);
                 break;
-            case DogsAndMonkeysStageInfo assessmentInfoElement:                             // From DogsAndMonkeys Deserialization, we find whether to show the score
-                dogsAndMonkeysEngine.PrepareAssessment(assessmentInfoElement.showScore);
+            case DogsAndMonkeysStageInfo dogsAndMonkeysStageInfo:                           // From DogsAndMonkeys Deserialization, we find whether to show the score
+                dogsAndMonkeysEngine.PrepareAssessment(dogsAndMonkeysStageInfo.showScore);
                 SetWindowState(WindowState.DogsAndMonkeys, ShowPanelMode.SubForward);
                 break;
             // An unknown stage type is logged and passed over, so the battery continues with the
