@@ -40,8 +40,8 @@ public class BatteryInfo
     public BatteryInfo(JsonObject jsonBattery, bool standard) {
         Name = jsonBattery["Name"].AsString.Trim();
         Description = jsonBattery["Description"];
-        foreach(JsonObject j in jsonBattery["Stages"].AsJsonArray) {
-            batteryStages.Add(BatteryStageInfo.Parse(j));
+        foreach(JsonObject jsonStage in jsonBattery["Stages"].AsJsonArray) {
+            batteryStages.Add(BatteryStageInfo.Parse(jsonStage));
         }
         Standard = standard;
     }
@@ -52,8 +52,8 @@ public class BatteryInfo
 
     public JsonObject Serialize() {
         JsonArray jsonStages = new JsonArray();
-        foreach(BatteryStageInfo b in batteryStages) {
-            jsonStages.Add(b.Serialize());
+        foreach(BatteryStageInfo stage in batteryStages) {
+            jsonStages.Add(stage.Serialize());
         }
 
         JsonObject retVal = new JsonObject();
