@@ -64,13 +64,13 @@ public partial class StimulusCollectionRenderer
 
     public Stimuli.DichoticSentences.DichoticSentencesRenderer GetDSIRenderer()
     {
-        var dichoticSentencesStimulus = soundBases.OfType<Stimuli.DichoticSentences.DichoticSentencesRenderer>().FirstOrDefault();
-        if (dichoticSentencesStimulus == null)
+        var dichoticSentencesRenderer = soundBases.OfType<Stimuli.DichoticSentences.DichoticSentencesRenderer>().FirstOrDefault();
+        if (dichoticSentencesRenderer == null)
         {
             throw new Exception("DichoticSentencesRenderer not found!");
         }
 
-        return dichoticSentencesStimulus;
+        return dichoticSentencesRenderer;
     }
 
     public virtual IEnumerable<IBGCStream> GetClips()
@@ -299,30 +299,30 @@ public partial class StimulusCollectionRenderer
         }
         
         // waveform
-        int ind1 = 1;
+        int channel = 1;
         int mid = samples.Length / 2;
         int x1Int = 0;
-        int y1Int = 400 + (int) Math.Floor(scaleFactor * samples[ind1]);
+        int y1Int = 400 + (int) Math.Floor(scaleFactor * samples[channel]);
         for (int i = 1; i < mid; i++)
         {
             int x0Int = x1Int;
             x1Int = (int) Math.Floor(i * 800 / (stimuli[index].SamplingRate * duration));
 
             int y0Int = y1Int;
-            y1Int = 400 + (int) Math.Floor(scaleFactor * samples[2 * i + ind1]);
+            y1Int = 400 + (int) Math.Floor(scaleFactor * samples[2 * i + channel]);
             
             PlotUtility.DrawLine(x0Int,y0Int,x1Int, y1Int, plot, Color.red);
         }
-        ind1 = 0;
+        channel = 0;
         x1Int = 0;
-        y1Int = 400 + (int) Math.Floor(scaleFactor * samples[ind1]);
+        y1Int = 400 + (int) Math.Floor(scaleFactor * samples[channel]);
         for (int i = 1; i < mid; i++)
         {
             int x0Int = x1Int;
             x1Int = (int) Math.Floor(i * 800 / (stimuli[index].SamplingRate * duration));
             
             int y0Int = y1Int;
-            y1Int = 400 + (int) Math.Floor(scaleFactor * samples[2 * i + ind1]);
+            y1Int = 400 + (int) Math.Floor(scaleFactor * samples[2 * i + channel]);
             
             PlotUtility.DrawLine(x0Int,y0Int,x1Int, y1Int, plot, Color.blue);
         }
@@ -346,13 +346,13 @@ public partial class StimulusCollectionRenderer
         }
 
         var plot = new Texture2D(800, 800);
-        var envelopeStream = stimuli[index]
+        var leftEnvelopeStream = stimuli[index]
                               .StreamCache()
                               .Split(out var rightChannel)
                               .ToAnalyticStream()
                               .ToEnvelopeStream();
-        var envelopeStream2 = rightChannel.ToAnalyticStream().ToEnvelopeStream();
-        float[] samples = new StreamMergeFilter(new IBGCStream[] { envelopeStream, envelopeStream2 }).Cache().Samples;
+        var rightEnvelopeStream = rightChannel.ToAnalyticStream().ToEnvelopeStream();
+        float[] samples = new StreamMergeFilter(new IBGCStream[] { leftEnvelopeStream, rightEnvelopeStream }).Cache().Samples;
         float duration = (float) stimuli[index].Duration();
         float maxAmp = 0;
         for (int i = 0; i < samples.Length; i++)
@@ -386,17 +386,17 @@ public partial class StimulusCollectionRenderer
         }
         
         // waveform
-        int ind1 = 1;
+        int channel = 1;
         int mid = samples.Length / 2;
         int x1Int = 0;
-        int y1Int = (int) Math.Floor(scaleFactor * samples[ind1]);
+        int y1Int = (int) Math.Floor(scaleFactor * samples[channel]);
         for (int i = 1; i < mid; i++)
         {
             int x0Int = x1Int;
             x1Int = (int) Math.Floor(i * 800 / (stimuli[index].SamplingRate * duration));
 
             int y0Int = y1Int;
-            y1Int = (int) Math.Floor(scaleFactor * samples[2 * i + ind1]);
+            y1Int = (int) Math.Floor(scaleFactor * samples[2 * i + channel]);
             
             PlotUtility.DrawLine(x0Int,topLine-y0Int,x1Int, topLine-y1Int, plot, Color.red);
             PlotUtility.DrawLine(x0Int,topLine+y0Int,x1Int, topLine+y1Int, plot, Color.red);
@@ -407,16 +407,16 @@ public partial class StimulusCollectionRenderer
         {
             plot.SetPixel(j,bottomLine, Color.black);
         }
-        ind1 = 0;
+        channel = 0;
         x1Int = 0;
-        y1Int = (int) Math.Floor(scaleFactor * samples[ind1]);
+        y1Int = (int) Math.Floor(scaleFactor * samples[channel]);
         for (int i = 1; i < mid; i++)
         {
             int x0Int = x1Int;
             x1Int = (int) Math.Floor(i * 800 / (stimuli[index].SamplingRate * duration));
             
             int y0Int = y1Int;
-            y1Int = (int) Math.Floor(scaleFactor * samples[2 * i + ind1]);
+            y1Int = (int) Math.Floor(scaleFactor * samples[2 * i + channel]);
             
             PlotUtility.DrawLine(x0Int,bottomLine-y0Int,x1Int, bottomLine-y1Int, plot, Color.blue);
             PlotUtility.DrawLine(x0Int,bottomLine+y0Int,x1Int, bottomLine+y1Int, plot, Color.blue);
