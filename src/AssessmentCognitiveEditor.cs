@@ -62,8 +62,7 @@ public class AddSurveyMode : AddSpecialModeBase
     /// <inheritdoc/>
     public override BatteryStageUIInfo GetNewBatteryStageUIInfo()
     {
-        SurveyStageInfo info = new SurveyStageInfo(stageLabel.Text, windowTitle.Text, question.Text, lowerBound.Text, upperBound.Text, keyInput.Key.Trim());
-        return new BatteryStageUIInfo(info);
+        return new BatteryStageUIInfo(new SurveyStageInfo(stageLabel.Text, windowTitle.Text, question.Text, lowerBound.Text, upperBound.Text, keyInput.Key.Trim()));
     }
     
     /// <inheritdoc/>
@@ -185,8 +184,7 @@ public class AddUCMRTMode : AddSpecialModeBase
     /// <inheritdoc/>
     public override BatteryStageUIInfo GetNewBatteryStageUIInfo()
     {
-        MatrixReasoningStageInfo info = new MatrixReasoningStageInfo(assessmentLabel.Text, showTutorial.Toggled, showEndingScore.Toggled, formNumber.Value);
-        return new BatteryStageUIInfo(info);
+        return new BatteryStageUIInfo(new MatrixReasoningStageInfo(assessmentLabel.Text, showTutorial.Toggled, showEndingScore.Toggled, formNumber.Value));
     }
     
     /// <inheritdoc/>

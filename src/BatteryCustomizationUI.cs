@@ -295,8 +295,7 @@ public class BatteryCustomizationUI : ModePanel
         }
         else
         {
-            List<BatteryStageInfo> batteryStageList = new List<BatteryStageInfo>();
-            FillBatteryStages(batteryStageList);
+            FillBatteryStages(new List<BatteryStageInfo>());
             batteryNameInputField.text = "";
             batteryDescriptionInputField.text = "";
         }
@@ -418,8 +417,7 @@ public class BatteryCustomizationUI : ModePanel
 
     private void EditButtonClicked()
     {
-        BatteryStageType editType = lastSelectedStageInfo.StageType;
-        switch (editType)
+        switch (lastSelectedStageInfo.StageType)
         {
             case BatteryStageType.LocalAssessment:
                 menuManager.PushLocalAssessmentToEditor(lastSelectedStageInfo.StageInfo as LocalAssessmentStageInfo);
