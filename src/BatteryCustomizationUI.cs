@@ -423,16 +423,16 @@ public class BatteryCustomizationUI : ModePanel
                 menuManager.PushLocalAssessmentToEditor(lastSelectedStageInfo.StageInfo as LocalAssessmentStageInfo);
                 break;
             case BatteryStageType.SharedAssessment:
-                SharedAssessmentStageInfo nextInfo = lastSelectedStageInfo.StageInfo as SharedAssessmentStageInfo;
-                if (nextInfo.Assessment == null)
+                SharedAssessmentStageInfo sharedInfo = lastSelectedStageInfo.StageInfo as SharedAssessmentStageInfo;
+                if (sharedInfo.Assessment == null)
                 {
                     AssessmentInfo load = new AssessmentInfo();
-                    load.Name = nextInfo.assessmentName;
+                    load.Name = sharedInfo.assessmentName;
                     menuManager.PushSharedAssessmentToEditor(load);
                 }
                 else
                 {
-                    menuManager.PushSharedAssessmentToEditor(nextInfo.Assessment);
+                    menuManager.PushSharedAssessmentToEditor(sharedInfo.Assessment);
                 }
                 break;
             case BatteryStageType.SubBattery:
