@@ -135,11 +135,11 @@ public class AddExpInputMode : AddSpecialModeBase {
         inputInfo.body = windowInstructions.Text;
 
         for (int i = 0; i < inputs.Count; i++) {
-            AddSpecial.LKBWidgetContainer cnt = inputs[i];
+            AddSpecial.LKBWidgetContainer container = inputs[i];
             if (i < inputInfo.inputElements.Count) {
-                inputInfo.inputElements[i] = new InputStageElement(cnt.Label, cnt.KeyType, cnt.Key);
+                inputInfo.inputElements[i] = new InputStageElement(container.Label, container.KeyType, container.Key);
             } else {
-                inputInfo.inputElements.Add(new InputStageElement(cnt.Label, cnt.KeyType, cnt.Key));
+                inputInfo.inputElements.Add(new InputStageElement(container.Label, container.KeyType, container.Key));
             }
         }
         if (inputInfo.inputElements.Count > inputs.Count) {
