@@ -81,8 +81,8 @@ public class DichoticSentencesTaskEngine : ModePanel
 
         for (int ind = 0; ind < taskButtons.Length; ind++)
         {
-            int tempI = ind;
-            taskButtons[ind].onClick.AddListener(() => ResponseClicked(tempI));
+            int buttonIndex = ind;
+            taskButtons[ind].onClick.AddListener(() => ResponseClicked(buttonIndex));
         }
     }
 

@@ -478,9 +478,9 @@ public class QAAQTaskEngine : ModePanel
         newTaskState = TaskState.ITI;
         
         //Development features
-        var tf = assessment.TestingFeatures;
-        showParams = tf.GetDisplayParameters();
-        showFeedback = tf.GetDisplayFeedback();
+        var testingFeatures = assessment.TestingFeatures;
+        showParams = testingFeatures.GetDisplayParameters();
+        showFeedback = testingFeatures.GetDisplayFeedback();
         ParameterDisplay.gameObject.SetActive(showParams);
         if (showParams)
         {

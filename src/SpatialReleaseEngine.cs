@@ -67,19 +67,19 @@ public class SpatialReleaseEngine : ModePanel
         goButton.onClick.AddListener(GoButtonPressed);
         for (int index = 0; index < blueButtons.buttons.Length; ++index)
         {
-            int j = index;  // we need a copy of index in the lambda capture.
+            int buttonIndex = index;  // we need a copy of index in the lambda capture.
 
             blueButtons.buttons[index].onClick.AddListener(
-                () => SRButtonPressed(SelectionColor.Blue, (SelectionNumber)j));
+                () => SRButtonPressed(SelectionColor.Blue, (SelectionNumber)buttonIndex));
 
             redButtons.buttons[index].onClick.AddListener(
-                () => SRButtonPressed(SelectionColor.Red, (SelectionNumber)j));
+                () => SRButtonPressed(SelectionColor.Red, (SelectionNumber)buttonIndex));
 
             whiteButtons.buttons[index].onClick.AddListener(
-                () => SRButtonPressed(SelectionColor.White, (SelectionNumber)j));
+                () => SRButtonPressed(SelectionColor.White, (SelectionNumber)buttonIndex));
 
             greenButtons.buttons[index].onClick.AddListener(
-                () => SRButtonPressed(SelectionColor.Green, (SelectionNumber)j));
+                () => SRButtonPressed(SelectionColor.Green, (SelectionNumber)buttonIndex));
         }
     }
     #endregion
