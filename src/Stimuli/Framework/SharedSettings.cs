@@ -6,7 +6,7 @@ using BGC.Audio.Synthesis;
 using BGC.Mathematics;
 using Stimuli.Synthesized;
 
-// Settings shared by several stimuli and tasks, modelled on their existing Fixed/Roving/Controlled siblings.
+// Settings shared by several stimuli and tasks.
 namespace Stimuli
 {
     [DoubleFieldDisplay("Value", "Stimulus Duration", 500, 0, 60000, "ms")]

@@ -5,7 +5,7 @@ using BGC.Audio;
 using BGC.Audio.Filters;
 using BGC.Mathematics;
 
-// Stimulus-specific settings that the given files name but do not hold, modelled on their siblings.
+// Stimulus-specific settings.
 namespace Stimuli.Synthesized
 {
     /// <summary>Each tone rendered as a square wave of the given duty cycle.</summary>
