@@ -96,7 +96,7 @@ namespace Stimuli.Algorithms.ConstantStimulus
         /// </summary>
         double IDoubleParameterTemplate.GetValue(int stepNumber) => StepTemplate.GetValue(stepNumber);
 
-        double IDoubleParameterTemplate.GetPartialValue(double thresholdValue) => StepTemplate.GetPartialValue(thresholdValue);
+        double IDoubleParameterTemplate.GetPartialValue(double stepValue) => StepTemplate.GetPartialValue(stepValue);
 
         double IDoubleParameterTemplate.GetThresholdEstimate() => Threshold;
         /// <summary>
