@@ -76,7 +76,7 @@ namespace Stimuli
     }
 
     [PropertyChoiceTitle("Random")]
-    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 2, "GenFreq0123")]
+    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq0123")]
     public class RandomLeadingEar : RandomizingStimulusPropertyGroup, ILeadingEar
     {
         [DisplayInputField("GenerationFrequency")]
@@ -128,7 +128,7 @@ namespace Stimuli
     }
 
     [PropertyChoiceTitle("Random")]
-    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 2, "GenFreq123")]
+    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq123")]
     public class ReducedRandomLeadingEar : RandomizingStimulusPropertyGroup, ILeadingEar
     {
         [DisplayInputField("GenerationFrequency")]
@@ -180,7 +180,7 @@ namespace Stimuli
     }
 
 
-    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 1, "GenFreq123")]
+    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Interval, "GenFreq123")]
     [DoubleFieldDisplay("LowerBound", "Presentation Level Lower Bound", 47, -100, 100, "dB")]
     [DoubleFieldDisplay("UpperBound", "Presentation Level Upper Bound", 53, -100, 100, "dB")]
     [DoubleFieldDisplay("CentralValue", "Presentation Level Central Value", 50, -100, 100, "dB")]

@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Stimuli
 {
     [PropertyChoiceTitle("Fixed")]
-    [EnumDropdownDisplay("TargetDirection", "Target Direction", 0, "TargetDirectionChoices")]
+    [EnumDropdownDisplay("TargetDirection", "Target Direction", (int)SwipeTargetDirection.Right, "TargetDirectionChoices")]
     public class FixedSwipeDirection : StimulusPropertyGroup, ISwipeTargetDirection
     {
         [DisplayInputField("TargetDirection")]
@@ -33,8 +33,8 @@ namespace Stimuli
     }
 
     [PropertyChoiceTitle("Random")]
-    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 3, "GenFreqBlock123")]
-    [EnumDropdownDisplay("Orientation", "Orientation", 1, "OrientationChoices")]
+    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Task, "GenFreqBlock123")]
+    [EnumDropdownDisplay("Orientation", "Orientation", (int)SwipeOrientation.UpDown, "OrientationChoices")]
     public class RandomSwipeDirection : RandomizingStimulusPropertyGroup, ISwipeTargetDirection
     {
         [DisplayInputField("GenerationFrequency")]
