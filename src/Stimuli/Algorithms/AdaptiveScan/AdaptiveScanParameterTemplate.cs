@@ -17,7 +17,7 @@ namespace Stimuli.Algorithms.AdaptiveScan
     [EnumDropdownDisplay(
         key: "AlgorithmSlot",
         formalName: "Algorithm Slot",
-        defaultValue: 0,
+        defaultValue: (int)AdaptiveScanParameter.Unassigned,
         optionsGetter: "GetAlgorithmChoiceList")]
     [StringFieldDisplay(
         key: "Threshold",
@@ -103,7 +103,7 @@ namespace Stimuli.Algorithms.AdaptiveScan
     [EnumDropdownDisplay(
         key: "AlgorithmSlot",
         formalName: "Algorithm Slot",
-        defaultValue: 0,
+        defaultValue: (int)AdaptiveScanParameter.Unassigned,
         optionsGetter: "GetAlgorithmChoiceList")]
     [StringFieldDisplay(
         key: "Threshold",

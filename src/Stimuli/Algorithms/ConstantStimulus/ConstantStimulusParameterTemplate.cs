@@ -43,7 +43,7 @@ namespace Stimuli.Algorithms.ConstantStimulus
     [EnumDropdownDisplay(
         key: "AlgorithmSlot",
         formalName: "Algorithm Slot",
-        defaultValue: 0,
+        defaultValue: (int)ConstantStimulusParameter.Unassigned,
         optionsGetter: "GetAlgorithmChoiceList")]
     [StringFieldDisplay(
         key: "Threshold",
@@ -119,7 +119,7 @@ namespace Stimuli.Algorithms.ConstantStimulus
     [EnumDropdownDisplay(
         key: "AlgorithmSlot",
         formalName: "Algorithm Slot",
-        defaultValue: 0,
+        defaultValue: (int)ConstantStimulusParameter.Unassigned,
         optionsGetter: "GetAlgorithmChoiceList")]
     [StringFieldDisplay(
         key: "Threshold",

@@ -21,7 +21,7 @@ using UnityEngine;
 
 namespace Stimuli.Algorithms.SimpleStaircase
 {
-    [EnumDropdownDisplay(nameof(AlgorithmSlot), "Algorithm Slot", 0, "GetAlgorithmChoiceList")]
+    [EnumDropdownDisplay(nameof(AlgorithmSlot), "Algorithm Slot", (int)StaircaseParameter.Unassigned, "GetAlgorithmChoiceList")]
     [StringFieldDisplay(nameof(Threshold), "Output Threshold")]
     public class SimpleStaircaseDoubleParameterTemplate : ControlledParameterTemplate, IDoubleParameterTemplate
     {

@@ -61,7 +61,7 @@ namespace Stimuli.Algorithms.StagedStaircase
         protected override int _Stage3Reversals { get { return Stage3Reversals; } }
     }
 
-    [EnumDropdownDisplay(nameof(AlgorithmSlot), "Algorithm Slot", 0, "GetAlgorithmChoiceList")]
+    [EnumDropdownDisplay(nameof(AlgorithmSlot), "Algorithm Slot", (int)StaircaseParameter.Unassigned, "GetAlgorithmChoiceList")]
     [StringFieldDisplay(nameof(Threshold), "Output Threshold")]
     public class StagedStaircaseDoubleParameterTemplate : ControlledParameterTemplate, IDoubleParameterTemplate
     {
@@ -152,7 +152,7 @@ namespace Stimuli.Algorithms.StagedStaircase
         }
     }
 
-    [EnumDropdownDisplay(nameof(AlgorithmSlot), "Algorithm Slot", 0, "GetAlgorithmChoiceList")]
+    [EnumDropdownDisplay(nameof(AlgorithmSlot), "Algorithm Slot", (int)StaircaseParameter.Unassigned, "GetAlgorithmChoiceList")]
     [StringFieldDisplay(nameof(Threshold), "Output Threshold")]
     public class StagedStaircaseIntParameterTemplate : ControlledParameterTemplate, IIntParameterTemplate
     {
