@@ -45,7 +45,7 @@ namespace Stimuli.MultiBurst
 
 			for (int i = 0; i < toneCount; i++)
 			{
-				MultiBurstRenderer.MarkTone(toneMask, temporalOffset[i], toneIndex[i], temporalCoherence[i], targetProtectiveDecoherence.GetDecoherencePattern(), targetProtectiveDecoherence.GetTemporalDecoherence(), targetProtectiveDecoherence.GetSpectralDecoherence(), 4 + i, 0, -1);
+				MultiBurstRenderer.MarkTone(toneMask, temporalOffset[i], toneIndex[i], temporalCoherence[i], targetProtectiveDecoherence.GetDecoherencePattern(), targetProtectiveDecoherence.GetTemporalDecoherence(), targetProtectiveDecoherence.GetSpectralDecoherence(), MultiBurstRenderer.TONE_INDEX + i, 0, -1);
 				toneList.Add(new ComplexCarrierTone(frequencies[i], Complex64.FromPolarCoordinates(1, Math.PI * 2 * targetComposer.Randomizer.NextDouble())));
 			}
 

@@ -142,7 +142,7 @@ namespace Stimuli.MultiBurst
                         {
                             int selectedTone = SelectRandomTone(Randomizer, toneMask, chord, currentBound, partitions[i]);
                             if (selectedTone != -1)
-                                MarkTone(toneMask, chord, selectedTone, Stimulus.MaskerCoherence.GetMaskerTemporalCoherence(), Stimulus.MaskerDecoherence.GetDecoherencePattern(), Stimulus.MaskerDecoherence.GetTemporalDecoherence(), Stimulus.MaskerDecoherence.GetSpectralDecoherence(), 2, currentBound, partitions[i]);
+                                MarkTone(toneMask, chord, selectedTone, Stimulus.MaskerCoherence.GetMaskerTemporalCoherence(), Stimulus.MaskerDecoherence.GetDecoherencePattern(), Stimulus.MaskerDecoherence.GetTemporalDecoherence(), Stimulus.MaskerDecoherence.GetSpectralDecoherence(), TONE_RENDER_MASKER, currentBound, partitions[i]);
                         }
 
                         currentBound = partitions[i];
@@ -190,10 +190,10 @@ namespace Stimuli.MultiBurst
                 {
                     if (target)
                     {
-                        if (toneMask[chordIndex, toneIndex] == 1 || (toneMask[chordIndex, toneIndex] >= 4 && carrierToneSupplemental != null))
+                        if (toneMask[chordIndex, toneIndex] == TONE_RENDER_TARGET || (toneMask[chordIndex, toneIndex] >= TONE_INDEX && carrierToneSupplemental != null))
                         {
                             ComplexCarrierTone t;
-                            if (toneMask[chordIndex, toneIndex] == 1)
+                            if (toneMask[chordIndex, toneIndex] == TONE_RENDER_TARGET)
                             {
                                 // Add regular frequency tone
                                 t = Stimulus.ToneComposition.GetTone(toneIndex);
@@ -201,12 +201,12 @@ namespace Stimuli.MultiBurst
                             else
                             {
                                 // Add non-standard tone
-                                t = carrierToneSupplemental[toneMask[chordIndex, toneIndex] - 4];
+                                t = carrierToneSupplemental[toneMask[chordIndex, toneIndex] - TONE_INDEX];
                             }
                             chordTargetList.Add(t);
                         }
                     }
-                    if(toneMask[chordIndex, toneIndex] == 2)
+                    if(toneMask[chordIndex, toneIndex] == TONE_RENDER_MASKER)
                     {
                         chordMaskerList.Add(Stimulus.ToneComposition.GetTone(toneIndex));
                     }

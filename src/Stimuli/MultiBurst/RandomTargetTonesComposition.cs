@@ -47,7 +47,7 @@ namespace Stimuli.MultiBurst
 						toneIndex[j] = MultiBurstRenderer.SelectRandomTone(composer.Randomizer, toneMask, i, 0, -1);
 						if(toneIndex[j] != -1)
 						{
-							MultiBurstRenderer.MarkTone(toneMask, temporalOffset[j], toneIndex[j], temporalCoherence[j], targetProtectiveDecoherence.GetDecoherencePattern(), targetProtectiveDecoherence.GetTemporalDecoherence(), targetProtectiveDecoherence.GetSpectralDecoherence(), 1, 0, -1);
+							MultiBurstRenderer.MarkTone(toneMask, temporalOffset[j], toneIndex[j], temporalCoherence[j], targetProtectiveDecoherence.GetDecoherencePattern(), targetProtectiveDecoherence.GetTemporalDecoherence(), targetProtectiveDecoherence.GetSpectralDecoherence(), MultiBurstRenderer.TONE_RENDER_TARGET, 0, -1);
 						}
 					}
 				}
