@@ -94,7 +94,7 @@ namespace Stimuli.MultiBurst
                 // Fill in masker tones
 
                 int[] partitions = Stimulus.MaskerProperties.GetMaskerDistribution().GetPartitions(toneMask.GetLength(1)).ToArray();
-                int[] totalToneNeededForPartition = new int[partitions.Length];
+                int[] maskersInPartition = new int[partitions.Length];
 
                 for (int chord = 0; chord < toneMask.GetLength(0); chord++)
                 {
@@ -113,8 +113,8 @@ namespace Stimuli.MultiBurst
                     int currentBound = 0;
                     for (int i = 0; i < partitions.Length; i++)
                     {
-                        totalToneNeededForPartition[i] = CountMaskers(toneMask, chord, currentBound, partitions[i]);
-                        if (totalToneNeededForPartition[i] > baseChordPartitionMaskerNeeded)
+                        maskersInPartition[i] = CountMaskers(toneMask, chord, currentBound, partitions[i]);
+                        if (maskersInPartition[i] > baseChordPartitionMaskerNeeded)
                         {
                             // Subtract from the number of tones we have available for the partitions
                             extraChordMaskerNeeded--;
@@ -130,14 +130,14 @@ namespace Stimuli.MultiBurst
                         // If we still have extra tones (the remainder!) to place, we want to do so. But it shouldn't just all
                         // start at the bottom of the frequency range - the distribution will be too one-sided.
                         // We can place them randomly by calculating the odds each partition will get one
-                        if (extraChordMaskerNeeded > 0 && totalToneNeededForPartition[i] <= baseChordPartitionMaskerNeeded && Randomizer.Next(0, partitions.Length - i) < extraChordMaskerNeeded)
+                        if (extraChordMaskerNeeded > 0 && maskersInPartition[i] <= baseChordPartitionMaskerNeeded && Randomizer.Next(0, partitions.Length - i) < extraChordMaskerNeeded)
                         {
                             extraChordMaskerNeeded--;
                             allowance = 1;
                         }
 
                         // Place tones enough to meet the target for the partition
-                        int tonesToPlace = baseChordPartitionMaskerNeeded + allowance - totalToneNeededForPartition[i];
+                        int tonesToPlace = baseChordPartitionMaskerNeeded + allowance - maskersInPartition[i];
                         for (int j = 0; j < tonesToPlace; j++)
                         {
                             int selectedTone = SelectRandomTone(Randomizer, toneMask, chord, currentBound, partitions[i]);
