@@ -80,7 +80,7 @@ namespace Stimuli.FM {
                 ComplexCarrierTone tone = t;
                 double carrierRateTerm = 2 * Math.PI * tone.frequency;
                 for (int sampleIndex = 0; sampleIndex < totalSamples; sampleIndex += 2) {
-                    double t_s = (double)sampleIndex/(Stimulus.SamplingRate * 2);
+                    double t_s = sampleIndex/(Stimulus.SamplingRate * 2);
                     for (int channel = 0; channel < 2; channel++) {
                         audioData[sampleIndex + channel] +=
                             (float) (amplitudeCache[channel] *

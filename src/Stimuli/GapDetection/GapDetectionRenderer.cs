@@ -19,9 +19,9 @@ namespace Stimuli.GapDetection
 			var gapDurationInSamples = (int)(Stimulus.GapDuration.GetDuration(target) * Stimulus.SamplingRate);
 			if (gapDurationInSamples > 0)
 			{
-				var gapMidPoint = (int)(Stimulus.GapPosition.GetOffset(target) * Stimulus.SamplingRate) + (int)(numberOfSamples / 2);
+				var gapMidPoint = (int)(Stimulus.GapPosition.GetOffset(target) * Stimulus.SamplingRate) + numberOfSamples / 2;
 
-				var gapPreviousSamplesCount = System.Math.Max(0, System.Math.Min(numberOfSamples - gapDurationInSamples, gapMidPoint - (int)(gapDurationInSamples / 2)));
+				var gapPreviousSamplesCount = System.Math.Max(0, System.Math.Min(numberOfSamples - gapDurationInSamples, gapMidPoint - gapDurationInSamples / 2));
 
 				var envelopeStream = new EnvelopeConcatenator(new IBGCEnvelopeStream[]
 				{

@@ -325,8 +325,8 @@ namespace Stimuli.MultiBurst
                             {
                                 if (toneMask[chord, f] == TONE_FREE)
                                 {
-                                    var threshold = (double)Math.Abs(f - tone) / (double)spectralDecoherence;
-                                    var decoherenceFactor = 1 + (double)(chord - onsetChord) / (double)temporalDecoherence;
+                                    var threshold = (double)Math.Abs(f - tone) / spectralDecoherence;
+                                    var decoherenceFactor = 1 + (double)(chord - onsetChord) / temporalDecoherence;
                                     if (threshold <= decoherenceFactor)
                                         toneMask[chord, f] = TONE_BLOCKED;
                                 }
@@ -353,8 +353,8 @@ namespace Stimuli.MultiBurst
                             {
                                 if (toneMask[chord, f] == TONE_FREE)
                                 {
-                                    var threshold = (double)Math.Abs(f - tone) / (double)spectralDecoherence;
-                                    var decoherenceFactor = 1 + (double)(onsetChord + temporalCoherence - chord) / (double)temporalDecoherence;
+                                    var threshold = (double)Math.Abs(f - tone) / spectralDecoherence;
+                                    var decoherenceFactor = 1 + (double)(onsetChord + temporalCoherence - chord) / temporalDecoherence;
                                     if (threshold <= decoherenceFactor)
                                         toneMask[chord, f] = TONE_BLOCKED;
                                 }
