@@ -76,8 +76,7 @@ namespace Stimuli.FM {
             }
             
             // now we can generate the tones, presently without an IBGCStream
-            foreach (var t in Stimulus.CarrierDistribution.GetCarrierTones(target)) {
-                ComplexCarrierTone tone = t;
+            foreach (var tone in Stimulus.CarrierDistribution.GetCarrierTones(target)) {
                 double carrierRateTerm = 2 * Math.PI * tone.frequency;
                 for (int sampleIndex = 0; sampleIndex < totalSamples; sampleIndex += 2) {
                     double t_s = sampleIndex/(Stimulus.SamplingRate * 2);
