@@ -24,9 +24,9 @@ namespace Stimuli.Clicks
             AudioChannel secondChannel = Stimulus.PresentationOptions.GetSecondaryAudioChannel();
 
             var meanPeakTime = (firstPeakTime + secondPeakTime) / 2.0;
-            var canonBangLinedUp = meanPeakTime - Math.Floor(meanPeakTime * Stimulus.SamplingRate) / Stimulus.SamplingRate;
-            firstPeakTime += canonBangLinedUp;
-            secondPeakTime += canonBangLinedUp;
+            var subSampleOffset = meanPeakTime - Math.Floor(meanPeakTime * Stimulus.SamplingRate) / Stimulus.SamplingRate;
+            firstPeakTime += subSampleOffset;
+            secondPeakTime += subSampleOffset;
 
             switch (Stimulus.CarrierComposition.CarrierScheme)
             {
