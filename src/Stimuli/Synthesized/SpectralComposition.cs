@@ -233,10 +233,9 @@ namespace Stimuli.Synthesized
       // lower limit is above the base frequency.
       var firstIndex = 1;
 
-      // Loop limit, distinct from the upperBound limit above only by letter case. Without a lower
-      // cut, it yields count+1 frequencies. For example, 200 Hz with count 15 gives 200 through
-      // 3200 Hz.
-      var upperbound = count + 1;
+      // Loop limit. Without a lower cut, it yields count+1 frequencies. For example, 200 Hz with
+      // count 15 gives 200 through 3200 Hz.
+      var loopLimit = count + 1;
 
       if (fundamentalFreq < lowerBound)
       {
@@ -246,10 +245,10 @@ namespace Stimuli.Synthesized
         firstIndex = (int)Math.Ceiling(lowerBound / fundamentalFreq);
         // When the lower cut applies, exactly count frequencies are produced. For example,
         // continuing the case above with count 15 gives 600 through 3400 Hz.
-        upperbound = count;
+        loopLimit = count;
       }
 
-      for (int i = 0; i < upperbound; i++)
+      for (int i = 0; i < loopLimit; i++)
       {
         var freq = fundamentalFreq * (i + firstIndex);
 
