@@ -4,8 +4,8 @@ using BGC.Audio;
 namespace Stimuli.Clicks
 {
     [PropertyChoiceTitle("Fixed Channels")]
-    [EnumDropdownDisplay("LeadingChannel", "Leading Click Channel", 0, "AudioChannelLRBPresentationNames")]
-    [EnumDropdownDisplay("FollowingChannel", "Following Click Channel", 0, "GetFollowingChoices")]
+    [EnumDropdownDisplay("LeadingChannel", "Leading Click Channel", (int)AudioChannel.Left, "AudioChannelLRBPresentationNames")]
+    [EnumDropdownDisplay("FollowingChannel", "Following Click Channel", (int)FollowingChannelBehavior.Same, "GetFollowingChoices")]
     public class FixedDoubleClickPresentation : StimulusPropertyGroup, IDoubleClickPresentationOptions
     {
         [DisplayInputField("LeadingChannel")] public AudioChannel LeadingChannel { get; set; }

@@ -7,7 +7,7 @@ namespace Stimuli.Clicks
 {
     [PropertyChoiceTitle("Randomized Leading Channel")]
     [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Trial, "GenFreq123")]
-    [EnumDropdownDisplay("FollowingChannel", "Following Click Channel", 0, "GetFollowingChoices")]
+    [EnumDropdownDisplay("FollowingChannel", "Following Click Channel", (int)FollowingChannelBehavior.Same, "GetFollowingChoices")]
     public class RandomizedDoubleClickPresentation : RandomizingStimulusPropertyGroup, IDoubleClickPresentationOptions
     {
         [DisplayInputField("GenerationFrequency")] public GenerationPhase GenerationFrequency { get; set; }

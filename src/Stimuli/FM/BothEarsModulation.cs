@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Stimuli.FM {
     [PropertyChoiceTitle("Binaural", "")]
-    [EnumDropdownDisplay("FMBothBehavior", "Binaural Presentation", 1, nameof(GetModulationBothChoices))]
+    [EnumDropdownDisplay("FMBothBehavior", "Binaural Presentation", (int)FMBothEarsModulation.Diotic, nameof(GetModulationBothChoices))]
     public class BothEarsModulation : StimulusPropertyGroup, IModulationPresentation {
         [DisplayInputField("FMBothBehavior")]
         public FMBothEarsModulation FMBothBehavior { get; set; }

@@ -4,8 +4,8 @@ using UnityEngine;
 
 namespace Stimuli.FM {
     [PropertyChoiceTitle("Fixed Lateralization", "")]
-    [EnumDropdownDisplay("ModulationLateralization", "Modulation Lateralization", 0, nameof(GetModulationLatChoices))]
-    [EnumDropdownDisplay("Contralateral", "Contralateral Presentation", 0, nameof(GetModulationContraLatChoices))]
+    [EnumDropdownDisplay("ModulationLateralization", "Modulation Lateralization", (int)AudioChannel.Left, nameof(GetModulationLatChoices))]
+    [EnumDropdownDisplay("Contralateral", "Contralateral Presentation", (int)FMOtherEar.Reference, nameof(GetModulationContraLatChoices))]
     public class OneEarFixedModulation : StimulusPropertyGroup, IModulationPresentation {
         [DisplayInputField("ModulationLateralization")]
         public AudioChannel TargetChannel { get; set; }

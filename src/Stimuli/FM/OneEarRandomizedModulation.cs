@@ -5,8 +5,8 @@ using UnityEngine;
 
 namespace Stimuli.FM {
     [PropertyChoiceTitle("Randomized Lateralization", "")]
-    [EnumDropdownDisplay("Contralateral", "Contralateral Presentation", 0, nameof(GetModulationContraLatChoices))]
-    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", 2, nameof(StimulusPropertyGroupExtensions.GenFreq123))]
+    [EnumDropdownDisplay("Contralateral", "Contralateral Presentation", (int)FMOtherEar.Reference, nameof(GetModulationContraLatChoices))]
+    [EnumDropdownDisplay("GenerationFrequency", "Generation Frequency", (int)GenerationPhase.Trial, nameof(StimulusPropertyGroupExtensions.GenFreq123))]
     public class OneEarRandomizedModulation : RandomizingStimulusPropertyGroup, IModulationPresentation {
         // private state variable
         private AudioChannel _audioChannel;

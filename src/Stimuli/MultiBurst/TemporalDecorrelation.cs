@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Stimuli.MultiBurst
 {
 	[PropertyChoiceTitle("", "Fixed", ChoiceRenderingModifier.Normal)]
-	[EnumDropdownDisplay("DecoherencePattern", "Decoherence Pattern", 0, "GetDecoherencePatternChoices")]
+	[EnumDropdownDisplay("DecoherencePattern", "Decoherence Pattern", (int)DecoherencePattern.Rectangular, "GetDecoherencePatternChoices")]
 	[IntFieldDisplay("TemporalDecoherence", "Temporal Decoherence", 8, 0, 10000, "chords")]
 	[IntFieldDisplay("SpectralDecoherence", "Spectral Decoherence", 3, 0, 10000, "tones")]
 	public class FixedTargetProtectiveDecoherence : StimulusPropertyGroup, ITargetProtectiveDecoherence

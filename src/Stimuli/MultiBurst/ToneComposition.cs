@@ -7,7 +7,7 @@ using UnityEngine;
 namespace Stimuli.MultiBurst
 {
 	[PropertyChoiceTitle("", "Default", ChoiceRenderingModifier.Normal)]
-	[EnumDropdownDisplay("ToneDistribution", "Tone Distribution", 1, "GetToneDistributionChoices")]
+	[EnumDropdownDisplay("ToneDistribution", "Tone Distribution", (int)ToneDistribution.Exponential, "GetToneDistributionChoices")]
 	[IntFieldDisplay("DiscreteToneCount", "Discrete Tone Count", 200, 1, 100000, "tones")]
 	[DoubleFieldDisplay("LowerBound", "Frequency Lower Bound", 180, 0, 20000, "Hz")]
 	[DoubleFieldDisplay("UpperBound", "Frequency Upper Bound", 8000, 0, 20000, "Hz")]

@@ -36,7 +36,7 @@ namespace Stimuli.Synthesized
   /// band with ComponentCount frequencies.
   /// </summary>
   [PropertyChoiceTitle("Spectral Band"), PropertyGroupInfo("Frequencies distributed over a band defined by a central value and a range")]
-  [EnumDropdownDisplay("FrequencyDistribution", "Frequency Distribution", 0, "FrequencyDistributionChoices")]
+  [EnumDropdownDisplay("FrequencyDistribution", "Frequency Distribution", (int)FrequencyDistribution.Exponential, "FrequencyDistributionChoices")]
   [IntFieldDisplay("ComponentCount", "Component Count", 1000, 0, 100000, "components")]
   public class SpectralBandComposition : StimulusPropertyGroup, ISpectralComposition
   {
@@ -123,7 +123,7 @@ namespace Stimuli.Synthesized
   /// independent frequency sources instead of a center and bandwidth.
   /// </summary>
   [PropertyChoiceTitle("Spectral Range"), PropertyGroupInfo("Frequencies distributed over a band defined by the lower and upper bound")]
-  [EnumDropdownDisplay("FrequencyDistribution", "Frequency Distribution", 0, "FrequencyDistributionChoices")]
+  [EnumDropdownDisplay("FrequencyDistribution", "Frequency Distribution", (int)FrequencyDistribution.Exponential, "FrequencyDistributionChoices")]
   [IntFieldDisplay("ComponentCount", "Component Count", 1000, 0, 100000, "components")]
   public class SpectralRangeComposition : StimulusPropertyGroup, ISpectralComposition
   {
