@@ -41,9 +41,7 @@ namespace Stimuli.Clicks
                 }
                 case CarrierScheme.ToneCollection:
                 {
-                    var carrierTones = Stimulus.CarrierComposition.GetCarrierTones(target);
-
-                    var collection = carrierTones.ToArray();
+                    var collection = Stimulus.CarrierComposition.GetCarrierTones(target).ToArray();
                     var firstStream = ClickStimulus.ConstructClick(duration, firstPeakTime,
                         Stimulus.CarrierComposition.GetWaveform(), collection, firstPeakTime);
                     var secondStream = ClickStimulus.ConstructClick(duration, secondPeakTime,

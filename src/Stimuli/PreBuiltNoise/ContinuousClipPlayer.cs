@@ -49,8 +49,7 @@ namespace Stimuli.PreBuiltNoise
                     break;
             }
 
-            var clip = PreBuiltNoiseLibrary.GetContinuousRefClip(leftFactor, rightFactor);
-            clipPlayer.SetStream(clip);
+            clipPlayer.SetStream(PreBuiltNoiseLibrary.GetContinuousRefClip(leftFactor, rightFactor));
         }
 
         public static void Play(double level, AudioChannel channel = AudioChannel.Both) => instance._Play(level, channel);
