@@ -78,11 +78,11 @@ namespace Stimuli.SpatialRelease
         private List<SelectionNumber> GetSelectionNumbers()
         {
             var list = new List<SelectionNumber>();
-            for (var num = SelectionNumber._1; num < SelectionNumber.MAX; num++)
+            for (var number = SelectionNumber._1; number < SelectionNumber.MAX; number++)
             {
-                if (_numbers[(int)num])
+                if (_numbers[(int)number])
                 {
-                    list.Add(num);
+                    list.Add(number);
                 }
             }
             return list;

@@ -75,11 +75,11 @@ namespace Stimuli.SpatialRelease
         private List<Talker> GetTalkers()
         {
             var list = new List<Talker>();
-            for (var num = Talker._0; num < Talker.MAX; num++)
+            for (var talker = Talker._0; talker < Talker.MAX; talker++)
             {
-                if (Talkers[(int)num])
+                if (Talkers[(int)talker])
                 {
-                    list.Add(num);
+                    list.Add(talker);
                 }
             }
             return list;

@@ -17,9 +17,9 @@ namespace Stimuli.SpatialRelease
         {
             var list = new List<ValueNamePair>();
 
-            for (var num = Talker._0; num < Talker.MAX; num++)
+            for (var talker = Talker._0; talker < Talker.MAX; talker++)
             {
-                list.Add(new ValueNamePair((int)num, num.ToCleanString()));
+                list.Add(new ValueNamePair((int)talker, talker.ToCleanString()));
             }
 
             return list;

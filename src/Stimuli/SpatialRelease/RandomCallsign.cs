@@ -23,9 +23,9 @@ namespace Stimuli.SpatialRelease
         private List<Callsign> GetCallsigns()
         {
             List<Callsign> callsigns = new List<Callsign>();
-            for (Callsign type = Callsign.Charlie; type < Callsign.MAX; type++)
+            for (Callsign callsign = Callsign.Charlie; callsign < Callsign.MAX; callsign++)
             {
-                callsigns.Add(type);
+                callsigns.Add(callsign);
             }
             return callsigns;
         }

@@ -48,12 +48,12 @@ namespace Stimuli.SpatialRelease {
                 return _callsign;
             }
 
-            List<Callsign> availableNumbers = GetCallsigns();
+            List<Callsign> availableCallsigns = GetCallsigns();
             if (EnforceExclusivity) {
-                availableNumbers.Remove(targetTrack.GetCallsign());
-                availableNumbers.Remove(maskingTrack.GetCallsign());
+                availableCallsigns.Remove(targetTrack.GetCallsign());
+                availableCallsigns.Remove(maskingTrack.GetCallsign());
             }
-            _callsign = SpatialReleaseEnumExtensions.GetRandomElement(availableNumbers, Randomizer);
+            _callsign = SpatialReleaseEnumExtensions.GetRandomElement(availableCallsigns, Randomizer);
             return _callsign;
         }
 

@@ -18,9 +18,9 @@ namespace Stimuli.SpatialRelease
         private List<Talker> GetTalkers()
         {
             var list = new List<Talker>();
-            for (var num = Talker._0; num < Talker.MAX; num++)
+            for (var talker = Talker._0; talker < Talker.MAX; talker++)
             {
-                list.Add(num);
+                list.Add(talker);
             }
 
             return list;

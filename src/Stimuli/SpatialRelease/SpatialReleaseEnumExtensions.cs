@@ -341,7 +341,7 @@ namespace Stimuli.SpatialRelease {
 
         public static int ToInt(this Talker talker) { return (int)talker; }
 
-        public static Talker NewRandomValue(this Talker number, System.Random random, Talker exclude1 = Talker.MAX, Talker exclude2 = Talker.MAX )
+        public static Talker NewRandomValue(this Talker talker, System.Random random, Talker exclude1 = Talker.MAX, Talker exclude2 = Talker.MAX )
         {
             return (Talker)GenerateNewValue(random, (int)exclude1, (int)exclude2, 8);
         }

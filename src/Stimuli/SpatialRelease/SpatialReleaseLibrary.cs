@@ -55,8 +55,8 @@ namespace Stimuli.SpatialRelease
             string assetArchive = Path.Combine(moduleDir, talker.ToAssetName() + ".zip");
             if (File.Exists(assetArchive))
             {
-                var archiveFullpath = Path.Combine(moduleDir, talker.ToAssetName());
-                var success = Zip.DecompressFile(assetArchive, archiveFullpath);
+                var assetFolder = Path.Combine(moduleDir, talker.ToAssetName());
+                var success = Zip.DecompressFile(assetArchive, assetFolder);
                 if (!success)
                 {
                     Debug.LogError("Unable to unarchive asset: " + assetArchive);
