@@ -59,8 +59,7 @@ namespace Stimuli.DichoticSentences {
             // now actually create the audio
             var trackA = Stimulus.TrackAProperties.ApplyTransforms(DichoticSentencesLibrary.GetSentenceTrack(nextTrial.Item1), target);
             var trackB = Stimulus.TrackBProperties.ApplyTransforms(DichoticSentencesLibrary.GetSentenceTrack(nextTrial.Item2), target);
-            var output = new StreamAdder(trackA, trackB);
-            return output;
+            return new StreamAdder(trackA, trackB);
         }
         
         

@@ -231,7 +231,7 @@ namespace Stimuli.SpatialRelease {
         }
 
 
-        public static int ToInt(this SelectionNumber number) { return (int)1 + (int)number; }
+        public static int ToInt(this SelectionNumber number) { return 1 + (int)number; }
 
 
         public static SelectionNumber NewRandomValue(this SelectionNumber number, System.Random random, SelectionNumber exclude1 = SelectionNumber.MAX, SelectionNumber exclude2 = SelectionNumber.MAX)
