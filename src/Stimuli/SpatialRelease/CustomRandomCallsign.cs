@@ -50,7 +50,7 @@ namespace Stimuli.SpatialRelease
 
         // End user specified variables
         
-        private bool[] _callsigns = new bool[8];
+        private bool[] _callsigns = new bool[(int)Callsign.MAX];
         private Callsign _callsign = Callsign.MAX;
         
         private List<Callsign> GetCallsigns()

@@ -50,7 +50,7 @@ namespace Stimuli.SpatialRelease
 
         // End user specified variables
 
-        private bool[] _colors = new bool[4];
+        private bool[] _colors = new bool[(int)SelectionColor.MAX];
         private SelectionColor _color = SelectionColor.MAX;
         
         private List<SelectionColor> GetSelectionColors()

@@ -45,21 +45,21 @@ namespace Stimuli.SpatialRelease
         private Talker _talker = Talker.MAX;
 
         [DisplayInputField("Talker0")]
-        public bool Talker0 { get { return Talkers[0]; } set{ Talkers[(int)Talker._0] = value; } }
+        public bool Talker0 { get { return Talkers[(int)Talker._0]; } set{ Talkers[(int)Talker._0] = value; } }
         [DisplayInputField("Talker1")]
-        public bool Talker1 { get { return Talkers[1]; } set{ Talkers[(int)Talker._1] = value; } }
+        public bool Talker1 { get { return Talkers[(int)Talker._1]; } set{ Talkers[(int)Talker._1] = value; } }
         [DisplayInputField("Talker2")]
-        public bool Talker2 { get { return Talkers[2]; } set { Talkers[(int)Talker._2] = value; } }
+        public bool Talker2 { get { return Talkers[(int)Talker._2]; } set { Talkers[(int)Talker._2] = value; } }
         [DisplayInputField("Talker3")]
-        public bool Talker3 { get { return Talkers[3]; } set { Talkers[(int)Talker._3] = value; } }
+        public bool Talker3 { get { return Talkers[(int)Talker._3]; } set { Talkers[(int)Talker._3] = value; } }
         [DisplayInputField("Talker4")]
-        public bool Talker4 { get { return Talkers[4]; } set { Talkers[(int)Talker._4] = value; } }
+        public bool Talker4 { get { return Talkers[(int)Talker._4]; } set { Talkers[(int)Talker._4] = value; } }
         [DisplayInputField("Talker5")]
-        public bool Talker5 { get { return Talkers[5]; } set{ Talkers[(int)Talker._5] = value; } }
+        public bool Talker5 { get { return Talkers[(int)Talker._5]; } set{ Talkers[(int)Talker._5] = value; } }
         [DisplayInputField("Talker6")]
-        public bool Talker6 { get { return Talkers[6]; } set{ Talkers[(int)Talker._6] = value; } }
+        public bool Talker6 { get { return Talkers[(int)Talker._6]; } set{ Talkers[(int)Talker._6] = value; } }
         [DisplayInputField("Talker7")]
-        public bool Talker7 { get { return Talkers[7]; } set { Talkers[(int)Talker._7] = value; } }
+        public bool Talker7 { get { return Talkers[(int)Talker._7]; } set { Talkers[(int)Talker._7] = value; } }
 
         // Gets the list of talkers that are enabled.
         private List<Talker> GetTalkers()

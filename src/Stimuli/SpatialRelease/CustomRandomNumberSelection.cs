@@ -82,7 +82,7 @@ namespace Stimuli.SpatialRelease
 
         // End user specified variables
 
-        private bool[] _numbers = new bool[8];
+        private bool[] _numbers = new bool[(int)SelectionNumber.MAX];
         private SelectionNumber _number = SelectionNumber.MAX;
      
         private List<SelectionNumber> GetSelectionNumbers()

@@ -47,7 +47,7 @@ namespace Stimuli.SpatialRelease
 
         // End user specified variables
         
-        private bool[] _callsigns = new bool[8];
+        private bool[] _callsigns = new bool[(int)Callsign.MAX];
         private ThreadLocal<Callsign> _threadLocalCallsign = new ThreadLocal<Callsign>(() => Callsign.MAX);
         private Callsign _callsign = Callsign.MAX;
         

@@ -21,7 +21,7 @@ namespace Stimuli.SpatialRelease
     [BoolDisplay("Eight", "Eight", true)]
     public class CustomRandomSimpleNumberSelection : RandomizingStimulusPropertyGroup, INumberSelection
     {
-        bool[] _numbers = new bool[8];
+        bool[] _numbers = new bool[(int)SelectionNumber.MAX];
         private ThreadLocal<SelectionNumber> _threadLocalNumber = new ThreadLocal<SelectionNumber>(() => SelectionNumber.MAX);
         SelectionNumber _number = SelectionNumber.MAX;
 

@@ -20,7 +20,7 @@ namespace Stimuli.SpatialRelease
     [BoolDisplay("Talker7", "Talker 7 (Female)", true)]
     public class CustomRandomSimpleTalker : RandomizingStimulusPropertyGroup, ITalkerSelection
     {
-        bool[] Talkers = new bool[8];
+        bool[] Talkers = new bool[(int)Talker.MAX];
         private ThreadLocal<Talker> _threadLocalTalker = new ThreadLocal<Talker>(() => Talker.MAX);
         Talker _talker = Talker.MAX;
 

@@ -18,7 +18,7 @@ namespace Stimuli.SpatialRelease
     [BoolDisplay("Talker7", "Talker 7 (Female)", true)]
     public class CustomRandomTalker : RandomizingStimulusPropertyGroup, ITalkerSelection
     {
-        bool[] Talkers = new bool[8];
+        bool[] Talkers = new bool[(int)Talker.MAX];
         Talker _talker = Talker.MAX;
         [DisplayInputField("GenerationFrequency")]
         public GenerationPhase GenerationFrequency { get; set; }

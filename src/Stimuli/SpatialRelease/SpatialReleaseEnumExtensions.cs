@@ -97,7 +97,7 @@ namespace Stimuli.SpatialRelease {
         public static Callsign NewRandomValue(this Callsign callsign, System.Random random, Callsign exclude1 = Callsign.MAX, Callsign exclude2 = Callsign.MAX )
         {
             
-            return (Callsign)GenerateNewValue(random, (int)exclude1, (int)exclude2, 8);
+            return (Callsign)GenerateNewValue(random, (int)exclude1, (int)exclude2, (int)Callsign.MAX);
         }
 
 
@@ -160,7 +160,7 @@ namespace Stimuli.SpatialRelease {
 
         public static SelectionColor NewRandomValue(this SelectionColor color, System.Random random, SelectionColor exclude1 = SelectionColor.MAX, SelectionColor exclude2 = SelectionColor.MAX)
         {
-            return (SelectionColor)GenerateNewValue(random, (int)exclude1, (int)exclude2, 4);
+            return (SelectionColor)GenerateNewValue(random, (int)exclude1, (int)exclude2, (int)SelectionColor.MAX);
         }
 
         /// <summary>
@@ -236,7 +236,7 @@ namespace Stimuli.SpatialRelease {
 
         public static SelectionNumber NewRandomValue(this SelectionNumber number, System.Random random, SelectionNumber exclude1 = SelectionNumber.MAX, SelectionNumber exclude2 = SelectionNumber.MAX)
         {
-            return (SelectionNumber)GenerateNewValue(random, (int)exclude1, (int)exclude2, 8);
+            return (SelectionNumber)GenerateNewValue(random, (int)exclude1, (int)exclude2, (int)SelectionNumber.MAX);
         }
 
 
@@ -343,7 +343,7 @@ namespace Stimuli.SpatialRelease {
 
         public static Talker NewRandomValue(this Talker talker, System.Random random, Talker exclude1 = Talker.MAX, Talker exclude2 = Talker.MAX )
         {
-            return (Talker)GenerateNewValue(random, (int)exclude1, (int)exclude2, 8);
+            return (Talker)GenerateNewValue(random, (int)exclude1, (int)exclude2, (int)Talker.MAX);
         }
 
         public static Talker GetRandomElement(this List<Talker> list, System.Random randomizer)
